@@ -1,0 +1,103 @@
+using CommunityToolkit.Maui.Converters;
+using DorraNor.DTOs.Shift;
+using DorraNor.ViewModels.Shift;
+using DorraNor.Models;
+using DorraNor.Helpers;
+
+namespace DorraNor.Pages.Shift;
+
+[QueryProperty(nameof(ShiftId), "shiftId")]
+[QueryProperty(nameof(ShiftEmployeeId), "shiftEmployeeId")]
+[QueryProperty(nameof(ReadOnly), "readOnly")]
+public partial class ShiftDetails : ContentPage
+{
+    protected override void OnNavigatedTo(NavigatedToEventArgs args)
+    {
+        base.OnNavigatedTo(args);
+
+        // Insets are applied on every navigation to the page, after the base handler, so the
+        // header, content and footer are offset again whenever the page returns.
+        SafeInsetsHelper.Apply(
+            grid: Grid1,
+            header: HeaderGrid,
+            content: ShiftDetailsView,
+            bottom: FooterGrid
+        );
+    }
+
+    // Item layout for one employee assigned to the shift.
+    private static DataTemplate CreateShiftEmployeeTemplate()
+    {
+        // The factory runs once per item, so each employee row gets its own controls. The typed
+        // bindings below assume every item is a ShiftEmployeeViewModel.
+        return new DataTemplate(() =>
+        {
+            var employeeName = new Label { FontAttributes = FontAttributes.Bold };
+            employeeName.SetBinding(Label.TextProperty, static (ShiftEmployeeViewModel vm) => vm.EmployeeName);
+
+            var meetAtSiteText = new Label();
+            meetAtSiteText.SetBinding(Label.TextProperty, static (ShiftEmployeeViewModel vm) => vm.MeetAtSiteText);
+
+            // Disabled so the box only reflects MeetAtSite and cannot be toggled from this page.
+            var meetAtSite = new CheckBox { IsEnabled = false };
+            meetAtSite.SetBinding(CheckBox.IsCheckedProperty, static (ShiftEmployeeViewModel vm) => vm.MeetAtSite);
+
+            var depotStartTime = new Label();
+            depotStartTime.SetBinding(Label.TextProperty, static (ShiftEmployeeViewModel vm) => vm.DeportStartTime);
+
+            var depotStartDate = new Label();
+            depotStartDate.SetBinding(Label.TextProperty, static (ShiftEmployeeViewModel vm) => vm.DepotStartDateText);
+
+            var siteStartTime = new Label();
+            siteStartTime.SetBinding(Label.TextProperty, static (ShiftEmployeeViewModel vm) => vm.SiteStartTime);
+
+            var siteStartDate = new Label();
+            siteStartDate.SetBinding(Label.TextProperty, static (ShiftEmployeeViewModel vm) => vm.SiteStartDateText);
+
+            var phoneNumber = new Label();
+            phoneNumber.SetBinding(Label.TextProperty, static (ShiftEmployeeViewModel vm) => vm.PhoneNumber);
+
+            var phoneTap = new TapGestureRecognizer();
+            // The phone number travels as the command parameter, so whichever command is attached
+            // receives the number itself rather than the view model.
+            phoneTap.SetBinding(TapGestureRecognizer.CommandParameterProperty, static (ShiftEmployeeViewModel vm) => vm.PhoneNumber);
+            phoneNumber.GestureRecognizers.Add(phoneTap);
+
+            var callButton = new Button { Text = "Call" };
+            callButton.SetBinding(Button.CommandParameterProperty, static (ShiftEmployeeViewModel vm) => vm.PhoneNumber);
+
+            var messageButton = new Button { Text = "Message" };
+            messageButton.SetBinding(Button.CommandParameterProperty, static (ShiftEmployeeViewModel vm) => vm.PhoneNumber);
+
+            var phoneRow = new HorizontalStackLayout
+            {
+                Spacing = 8,
+                Children = { phoneNumber, callButton, messageButton }
+            };
+            // One binding governs the whole row, so hiding the number also removes the call and
+            // message buttons; the converter flips the flag because the view model stores "hide"
+            // while the row needs "visible".
+            phoneRow.SetBinding(VisualElement.IsVisibleProperty, static (ShiftEmployeeViewModel vm) => vm.HidePhoneNumber,
+                converter: new InvertedBoolConverter());
+
+            var license = new Label();
+            license.SetBinding(Label.TextProperty, static (ShiftEmployeeViewModel vm) => vm.License);
+
+            // In each start row the date comes before the time, and the depot row sits above the
+            // site row.
+            return new VerticalStackLayout
+            {
+                Spacing = 4,
+                Children =
+                {
+                    employeeName,
+                    new HorizontalStackLayout { Children = { meetAtSite, meetAtSiteText } },
+                    new HorizontalStackLayout { Spacing = 8, Children = { depotStartDate, depotStartTime } },
+                    new HorizontalStackLayout { Spacing = 8, Children = { siteStartDate, siteStartTime } },
+                    phoneRow,
+                    license
+                }
+            };
+        });
+    }
+}

@@ -1,0 +1,11 @@
+using Microsoft.Maui.Controls;
+
+namespace DorraNor.Pages.Shift
+{
+    [QueryProperty(nameof(ShiftDocketId), "shiftDocketId")]
+    [QueryProperty(nameof(ReadOnly), "readOnly")]
+    [QueryProperty(nameof(IgnoreIncompleteChecklists), "iic")]
+    public partial class ShiftDocketApproval : ContentPage
+    {
+    }
+}

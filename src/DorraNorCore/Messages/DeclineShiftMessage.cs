@@ -1,0 +1,11 @@
+using CommunityToolkit.Mvvm.Messaging.Messages;
+
+namespace DorraNorCore.Messages
+{
+    public class DeclineShiftMessage : ValueChangedMessage<string>
+    {
+        public DeclineShiftMessage(string value) : base(value)
+        {
+        }
+    }
+}

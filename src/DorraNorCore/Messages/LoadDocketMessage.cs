@@ -1,0 +1,11 @@
+using CommunityToolkit.Mvvm.Messaging.Messages;
+
+namespace DorraNorCore.Messages
+{
+    public class LoadDocketMessage : ValueChangedMessage<string>
+    {
+        public LoadDocketMessage(string value) : base(value)
+        {
+        }
+    }
+}
