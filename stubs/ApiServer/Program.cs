@@ -1,0 +1,3 @@
+// The server stand-in for the company's API server (see README).
+var app = WebApplication.CreateBuilder(args).Build();
+app.Run();
