@@ -46,7 +46,7 @@ public static class DateExtensions
     /// </summary>
     /// <param name="standardDate">The standard date.</param>
     /// <returns>The display date.</returns>
-    public static string GetDisplayDate(string standardDate)
+    public static string GetDisplayDate(this string standardDate)
     {
 
         // The string is parsed by ToDateTime without a format argument, unlike GetDisplayDateTime,
@@ -117,7 +117,7 @@ public static class DateExtensions
     /// </summary>
     /// <param name="date">The date.</param>
     /// <returns>The display date.</returns>
-    public static string GetDisplayDateFromDate(DateTime? date)
+    public static string GetDisplayDateFromDate(this DateTime? date)
     {
         // A null date gives an empty string, so bindings with no value show nothing.
         if(date != null)
@@ -152,7 +152,7 @@ public static class DateExtensions
     /// </summary>
     /// <param name="date">The date.</param>
     /// <returns>The display date time.</returns>
-    public static string GetDisplayDateTimeFromDate(DateTime? date)
+    public static string GetDisplayDateTimeFromDate(this DateTime? date)
     {
         if(date != null)
         {
@@ -167,7 +167,7 @@ public static class DateExtensions
     /// </summary>
     /// <param name="date">The date.</param>
     /// <returns>The display date time.</returns>
-    public static string GetDisplayDateTimeFromDate(DateTime date)
+    public static string GetDisplayDateTimeFromDate(this DateTime date)
     {
         string dateTime = string.Empty;
         // Both preferences are read on every call, so a settings change takes effect on the next
