@@ -1,0 +1,232 @@
+// Stands in for Android.App of Mono.Android: the manifest attributes, Activity, Application, Service, notifications
+// (shown as text where the device host sees them), PendingIntent and TimePickerDialog.
+using Android.Content;
+using Android.Content.PM;
+using Android.OS;
+using Android.Runtime;
+using TimePicker = Android.Widget.TimePicker;
+
+namespace Android.App;
+
+#region Manifest attributes
+
+[AttributeUsage(AttributeTargets.Class)]
+public sealed class ApplicationAttribute : Attribute
+{
+}
+
+[AttributeUsage(AttributeTargets.Class)]
+public sealed class ActivityAttribute : Attribute
+{
+    public string? Theme { get; set; }
+    public bool MainLauncher { get; set; }
+    public ConfigChanges ConfigurationChanges { get; set; }
+}
+
+[AttributeUsage(AttributeTargets.Class)]
+public sealed class ServiceAttribute : Attribute
+{
+    public bool Exported { get; set; }
+}
+
+[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+public sealed class IntentFilterAttribute : Attribute
+{
+    public IntentFilterAttribute(string[] actions) => Actions = actions;
+
+    public string[] Actions { get; }
+}
+
+#endregion
+
+#region Components
+
+public class Application : ContextWrapper
+{
+    static Application? current;
+
+    protected Application(IntPtr javaReference, JniHandleOwnership transfer)
+    {
+        current = this;
+    }
+
+    public static Context? Context => current;
+
+    public virtual void OnCreate()
+    {
+    }
+}
+
+/// <summary>
+/// The device host plays Android's part by calling PerformCreate and PerformStart.
+/// </summary>
+public class Activity : ContextWrapper
+{
+    public void PerformCreate(Bundle? savedInstanceState) => OnCreate(savedInstanceState);
+
+    public void PerformStart() => OnStart();
+
+    protected virtual void OnCreate(Bundle? savedInstanceState)
+    {
+    }
+
+    protected virtual void OnStart()
+    {
+    }
+
+    /// <summary>
+    /// Answers at once, as if the user granted every permission the host has not denied.
+    /// </summary>
+    public void RequestPermissions(string[] permissions, int requestCode) =>
+        OnRequestPermissionsResult(requestCode, permissions, permissions.Select(CheckSelfPermission).ToArray());
+
+    public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, Permission[] grantResults)
+    {
+    }
+}
+
+public class Service : ContextWrapper
+{
+}
+
+#endregion
+
+#region Notifications
+
+public enum NotificationImportance
+{
+    High = 4
+}
+
+public class NotificationChannel
+{
+    public NotificationChannel(string id, string name, NotificationImportance importance)
+    {
+        Id = id;
+        Name = name;
+        Importance = importance;
+    }
+
+    public string Id { get; }
+    public string Name { get; }
+    public NotificationImportance Importance { get; }
+    public string? Description { get; set; }
+}
+
+public class Notification
+{
+    public string? ChannelId { get; init; }
+    public string? Title { get; init; }
+    public string? Text { get; init; }
+    public string? BigText { get; init; }
+    public int SmallIcon { get; init; }
+    public bool AutoCancel { get; init; }
+    public bool ShowWhen { get; init; }
+    public PendingIntent? ContentIntent { get; init; }
+
+    public override string ToString() => $"{Title}: {BigText ?? Text} (channel {ChannelId})";
+}
+
+public class NotificationManager
+{
+    internal static NotificationManager Instance { get; } = new();
+
+    readonly Dictionary<string, NotificationChannel> channels = new();
+
+    /// <summary>
+    /// The device host subscribes to show posted notifications (id, notification); with no subscriber they go to
+    /// the console.
+    /// </summary>
+    public static event Action<int, Notification>? Posted;
+
+    public static NotificationManager FromContext(Context context) => Instance;
+
+    public IList<NotificationChannel> NotificationChannels => channels.Values.ToList();
+
+    // Creating a channel again updates it.
+    public void CreateNotificationChannel(NotificationChannel channel) => channels[channel.Id] = channel;
+
+    /// <summary>
+    /// As on Android from API 33, nothing is shown without the POST_NOTIFICATIONS grant. Channels are not checked:
+    /// the app creates its channel only when OperatingSystem.IsAndroidVersionAtLeast(26), which is false off Android.
+    /// </summary>
+    public void Notify(int id, Notification notification)
+    {
+        if (Build.VERSION.SdkInt >= BuildVersionCodes.Tiramisu && Context.DeniedPermissions.Contains(Manifest.Permission.PostNotifications))
+        {
+            Console.WriteLine($"[notification {id} not shown: notifications are not permitted]");
+            return;
+        }
+
+        if (Posted is { } posted)
+        {
+            posted(id, notification);
+        }
+        else
+        {
+            Console.WriteLine($"[notification {id}] {notification}");
+        }
+    }
+}
+
+[Flags]
+public enum PendingIntentFlags
+{
+    Mutable = 0x02000000,
+    OneShot = 0x40000000
+}
+
+public sealed class PendingIntent
+{
+    PendingIntent(Intent intent, PendingIntentFlags flags)
+    {
+        Intent = intent;
+        Flags = flags;
+    }
+
+    public Intent Intent { get; }
+    public PendingIntentFlags Flags { get; }
+
+    public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new(intent, flags);
+}
+
+#endregion
+
+#region TimePickerDialog
+
+/// <summary>
+/// Holds the dialog's TimePicker; a change of the picker's time calls OnTimeChanged, as Android's listener does.
+/// </summary>
+public class TimePickerDialog
+{
+    readonly TimePicker timePicker;
+
+    public TimePickerDialog(Context context, EventHandler<TimeSetEventArgs> callBack, int hourOfDay, int minute, bool is24HourView)
+    {
+        timePicker = new TimePicker(hourOfDay, minute, OnTimeChanged);
+    }
+
+    public virtual void OnTimeChanged(TimePicker view, int hourOfDay, int minute)
+    {
+    }
+
+    public void UpdateTime(int hourOfDay, int minuteOfHour)
+    {
+        timePicker.Hour = hourOfDay;
+        timePicker.Minute = minuteOfHour;
+    }
+
+    public class TimeSetEventArgs : EventArgs
+    {
+        public TimeSetEventArgs(int hourOfDay, int minute)
+        {
+            HourOfDay = hourOfDay;
+            Minute = minute;
+        }
+
+        public int HourOfDay { get; }
+        public int Minute { get; }
+    }
+}
+
+#endregion

@@ -1,0 +1,72 @@
+// Stands in for Android.Content (Context, ContextWrapper, Intent, ActivityFlags) and Android.Content.PM
+// (Permission, ConfigChanges) of Mono.Android.
+using Android.Content.PM;
+
+namespace Android.Content
+{
+    public abstract class Context
+    {
+        public const string NotificationService = "notification";
+
+        /// <summary>
+        /// Permissions the device host has denied; every other permission is granted.
+        /// </summary>
+        public static ISet<string> DeniedPermissions { get; } = new HashSet<string>();
+
+        public virtual object? GetSystemService(string name) => name == NotificationService ? Android.App.NotificationManager.Instance : null;
+
+        public virtual Permission CheckSelfPermission(string permission) => DeniedPermissions.Contains(permission) ? Permission.Denied : Permission.Granted;
+    }
+
+    public class ContextWrapper : Context
+    {
+    }
+
+    [Flags]
+    public enum ActivityFlags
+    {
+        ClearTop = 0x04000000,
+        SingleTop = 0x20000000
+    }
+
+    public class Intent
+    {
+        public Intent(Context packageContext, Type type)
+        {
+            Context = packageContext;
+            ComponentType = type;
+        }
+
+        public Context Context { get; }
+        public Type ComponentType { get; }
+        public ActivityFlags Flags { get; private set; }
+
+        public Intent AddFlags(ActivityFlags flags)
+        {
+            Flags |= flags;
+            return this;
+        }
+
+        public override string ToString() => $"{ComponentType.Name} ({Flags})";
+    }
+}
+
+namespace Android.Content.PM
+{
+    public enum Permission
+    {
+        Denied = -1,
+        Granted = 0
+    }
+
+    [Flags]
+    public enum ConfigChanges
+    {
+        Orientation = 0x80,
+        ScreenLayout = 0x100,
+        UiMode = 0x200,
+        ScreenSize = 0x400,
+        SmallestScreenSize = 0x800,
+        Density = 0x1000
+    }
+}
