@@ -2,13 +2,10 @@ using System;
 
 
 using DorraNorCore.Messages;
-using DorraNorCore.Models.Generic;
 using DorraNorCore.Providers;
-using DorraNorCore.Services.Generic;
 
 using RennoNia.Models.Enums;
 using DorraNor.Pages;
-using DorraNorCore.Models;
 
 using Syncfusion.Licensing;
 

@@ -19,7 +19,7 @@ namespace DorraNor.Bindings
         /// </summary>
         new public DateTime Date
         {
-            get { return base.Date; }
+            get { return (DateTime)base.Date; }
             set
             {
                 base.Date = value;

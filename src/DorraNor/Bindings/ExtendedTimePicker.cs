@@ -19,7 +19,7 @@ namespace DorraNor.Bindings
         /// </summary>
         new public TimeSpan Time
         {
-            get { return base.Time; }
+            get { return (TimeSpan)base.Time; }
             set
             {
                 base.Time = value;

@@ -35,11 +35,14 @@ namespace DorraNor.Handlers
                 
                 if (datePicker != null && !datePicker.NullableDate.HasValue)
                 {
+#if ANDROID
                     PlatformView.Text = string.Empty;
+#endif
                 }
             }
         }
 
+#if ANDROID
         protected override Microsoft.Maui.Platform.MauiDatePicker CreatePlatformView()
         {
             return base.CreatePlatformView();
@@ -54,18 +57,23 @@ namespace DorraNor.Handlers
         {
             base.DisconnectHandler(platformView);
         }
+#endif
 
         public static void MapNullableDate(ExtendedDatePickerHandler handler, ExtendedDatePicker datepicker)
         {
             if (datepicker.NullableDate is null)
             {
+#if ANDROID
                 handler.PlatformView.Text = string.Empty;
+#endif
                 return;
             }
 
+#if ANDROID
             // Uses the invariant culture, so the picker's Format is applied without local month
             // names.
             handler.PlatformView.Text = datepicker.NullableDate.Value.ToString(datepicker.Format, CultureInfo.InvariantCulture);
+#endif
         }
     }
 }

@@ -32,11 +32,14 @@ namespace DorraNor.Handlers
 
                 if (timepicker != null && !timepicker.NullableTime.HasValue)
                 {
+#if ANDROID
                     PlatformView.Text = string.Empty;
+#endif
                 }
             }
         }
 
+#if ANDROID
         protected override void ConnectHandler(Microsoft.Maui.Platform.MauiTimePicker platformView)
         {
             base.ConnectHandler(platformView);
@@ -51,20 +54,26 @@ namespace DorraNor.Handlers
         {
             return base.CreatePlatformView();
         }
+#endif
 
         public static void MapNullableTime(ExtendedTimePickerHandler handler, ExtendedTimePicker timepicker)
         {
             if (timepicker.NullableTime is null)
             {
+#if ANDROID
                 handler.PlatformView.Text = string.Empty;
+#endif
                 return;
             }
 
+#if ANDROID
             // Shows Time and not NullableTime, so the two are assumed to agree when a value is
             // set.
             handler.PlatformView.Text = $"{timepicker.Time.Hours:00}:{timepicker.Time.Minutes:00}".GetDisplayTime();
+#endif
         }
 
+#if ANDROID
         protected override TimePickerDialog CreateTimePickerDialog(int hour, int minute)
         {
             var minuteStep = (VirtualView as ExtendedTimePicker).MinuteStep;
@@ -80,6 +89,7 @@ namespace DorraNor.Handlers
 
             return base.CreateTimePickerDialog(hour, minute);
         }
+#endif
 
         void UpdateDuration(object sender, TimePickerDialog.TimeSetEventArgs e)
         {

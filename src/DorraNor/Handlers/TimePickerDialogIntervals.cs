@@ -25,7 +25,7 @@ namespace DorraNor.Handlers
             this.TimePickerInterval = minuteStep;
         }
 
-        public override void OnTimeChanged(TimePicker view, int hourOfDay, int minute)
+        public override void OnTimeChanged(Android.Widget.TimePicker view, int hourOfDay, int minute)
         {
             base.OnTimeChanged(view, hourOfDay, minute);
 

@@ -5,7 +5,6 @@ using Android.Content;
 using Android.OS;
 using Firebase.Messaging;
 using RennoNia.Models.Enums;
-using RennoNia.Providers;
 using DorraNorCore.Providers;
 
 namespace DorraNor.Notifications;
@@ -67,7 +66,7 @@ public class FirebaseNotificationMessagingService : Firebase.Messaging.FirebaseM
 
         PendingIntent contentIntent = PendingIntent.GetActivity(this, 0, mIntent, flags);
 
-        var notificationBuilder = new AndroidX.Core.App.NotificationCompat.Builder(this, DorraNorCore.Providers.Constants.PushNotificationChannelId)
+        var notificationBuilder = new AndroidX.Core.App.NotificationCompat.Builder(this, DorraNor.Constants.PushNotificationChannelId)
             .SetContentTitle("QUADEZO Notification")
             .SetSmallIcon(Resource.Mipmap.appicon)
             .SetAutoCancel(true)
@@ -79,7 +78,7 @@ public class FirebaseNotificationMessagingService : Firebase.Messaging.FirebaseM
         // From API 26 a notification without a channel is not shown.
         if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
         {
-            notificationBuilder.SetChannelId(DorraNorCore.Providers.Constants.PushNotificationChannelId);
+            notificationBuilder.SetChannelId(DorraNor.Constants.PushNotificationChannelId);
         }
 
         var notificationManager = NotificationManager.FromContext(this);

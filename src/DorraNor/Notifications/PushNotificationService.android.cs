@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using RennoNia.Models.Enums;
 using RennoNia.Models.Notifications;
-using RennoNia.Providers;
 using DorraNorCore.Providers;
 
 namespace DorraNor.Notifications

@@ -64,7 +64,7 @@ namespace DorraNor.Pages
                                   "You can attempt registration again from the Profile page." +
                                   "Please contact your office for support contact details.";
 
-                        loginViewModel.SetMessage(msg, showMessage: true);
+                        loginViewModel.SetMessage(msg, isError: true);
                     }
 
                     // Login is enabled whether registration failed or succeeded.

@@ -19,6 +19,11 @@ namespace DorraNor.Validations
         #region Properties
         public List<IValidationRule<T>> ValidationRules { get; } = new List<IValidationRule<T>>();
 
+        /// <summary>
+        /// Runs after every set of Value, including a set to null.
+        /// </summary>
+        public Action OnValueChanged { get; set; }
+
         public T Value
         {
             get => _value;
@@ -26,6 +31,7 @@ namespace DorraNor.Validations
             {
                 _value = value;
                 OnPropertyChanged();
+                OnValueChanged?.Invoke();
             }
         }
 
@@ -67,6 +73,19 @@ namespace DorraNor.Validations
         {
             Errors = new List<string>();
             IsValid = true;
+        }
+        #endregion
+
+        #region Methods
+        /// <summary>
+        /// Turns the required rules on or off; a rule that is off lets every value pass.
+        /// </summary>
+        public void SetRequired(bool required)
+        {
+            foreach (var rule in ValidationRules.OfType<RequiredValidationRule<T>>())
+            {
+                rule.Enabled = required;
+            }
         }
         #endregion
     }

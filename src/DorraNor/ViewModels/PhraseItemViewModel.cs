@@ -27,7 +27,7 @@ namespace DorraNor.ViewModels
                 if (_selected != value)
                 {
                     _selected = value;
-                    RaisePropertyChanged();
+                    OnPropertyChanged();
                     OnSelectionChanged?.Invoke();
                 }
             }
@@ -40,6 +40,18 @@ namespace DorraNor.ViewModels
             Id = model.Id;
             Text = model.Text;
             Value = model.Value;
+            Selected = model.Selected;
+        }
+
+        public PhraseItemModel GetData()
+        {
+            return new PhraseItemModel
+            {
+                Id = Id,
+                Text = Text,
+                Value = Value,
+                Selected = Selected
+            };
         }
         #endregion
     }

@@ -42,7 +42,7 @@ namespace DorraNor.ViewModels
                 if (_busy != value)
                 {
                     _busy = value;
-                    RaisePropertyChanged();
+                    OnPropertyChanged();
                 }
             }
         }
@@ -56,7 +56,7 @@ namespace DorraNor.ViewModels
                 if (_refreshing != value)
                 {
                     _refreshing = value;
-                    RaisePropertyChanged();
+                    OnPropertyChanged();
                 }
             }
         }
@@ -69,7 +69,7 @@ namespace DorraNor.ViewModels
                 if (_loaded != value)
                 {
                     _loaded = value;
-                    RaisePropertyChanged();
+                    OnPropertyChanged();
                 }
             }
         }
@@ -85,7 +85,7 @@ namespace DorraNor.ViewModels
                 // null to empty also notifies.
                 if (string.Equals(_message, value, StringComparison.Ordinal)) return;
                 _message = value;
-                RaisePropertyChanged();
+                OnPropertyChanged();
             }
         }
 
@@ -108,7 +108,7 @@ namespace DorraNor.ViewModels
                 // assigning another list notifies.
                 if (Equals(_validatables, value)) return;
                 _validatables = value;
-                RaisePropertyChanged();
+                OnPropertyChanged();
             }
         }
 
@@ -131,7 +131,7 @@ namespace DorraNor.ViewModels
             var message = RennoNia.Models.Extensions.StringExtensions.Concat(Environment.NewLine, true, messages.ToArray());
             SetMessage(message, true);
         }
-        public void SetMessage(string message, bool error)
+        public void SetMessage(string message, bool isError)
         {
             Message = message;
         }
@@ -430,9 +430,19 @@ namespace DorraNor.ViewModels
         /// <summary>
         /// CallerMemberName supplies the calling property's name when none is passed.
         /// </summary>
-        protected void RaisePropertyChanged([CallerMemberName] string propertyName = "")
+        protected void OnPropertyChanged([CallerMemberName] string propertyName = "")
         {
             this.PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
+
+        /// <summary>
+        /// Stores the value and raises PropertyChanged only when it differs from the current one.
+        /// </summary>
+        protected void SetProperty<T>(ref T backingStore, T value, [CallerMemberName] string propertyName = "")
+        {
+            if (EqualityComparer<T>.Default.Equals(backingStore, value)) return;
+            backingStore = value;
+            OnPropertyChanged(propertyName);
         }
         #endregion
     }
