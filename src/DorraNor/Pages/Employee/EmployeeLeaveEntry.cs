@@ -5,6 +5,9 @@ using Microsoft.Maui.Controls.Internals;
 namespace DorraNor.Pages.Employee {
     public partial class EmployeeLeaveEntry : Microsoft.Maui.Controls.ContentPage {
 
+        private Button btnSave;
+        private Button btnCancel;
+
         /// <summary>
         /// Only btnSave and btnCancel are stored in fields; the field rows keep fixed pairs, a
         /// 45-unit input row then an auto-height error row.

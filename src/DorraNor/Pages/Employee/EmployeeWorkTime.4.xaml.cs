@@ -3,8 +3,6 @@ using SkiaSharp.Views.Maui;
 using SkiaSharp.Views.Maui.Controls;
 using System;
 using RennoNia.Models.Employee;
-using DorraNor.Components.Employee;
-using DorraNor.Services.Employee;
 
 namespace DorraNor.Pages.Employee;
 

@@ -8,6 +8,7 @@ public partial class EmployeeWorkTime : ContentPage
 	public EmployeeWorkTime()
 	{
 		InitializeComponent();
+		cvEmployeeWorkTimes.ItemTemplate = CreateWorkTimeItemTemplate();
 
 		var vm = new EmployeeWorkTimeViewModel();
 		

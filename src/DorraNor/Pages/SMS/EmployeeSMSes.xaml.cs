@@ -1,3 +1,4 @@
+using RennoNia.Models.SMS;
 using DorraNor.ViewModels.SMS;
 
 namespace DorraNor.Pages.SMS;
@@ -24,5 +25,12 @@ public partial class EmployeeSMSes : ContentPage
     protected override void OnDisappearing()
     {
         base.OnDisappearing();
+    }
+
+    private async void btnAcknowledgeSMS_Clicked(object sender, EventArgs e)
+    {
+        // CommandParameter is bound to the message; the button shows only while it awaits
+        // acknowledgement.
+        await employeeSMSViewModel.AcknowledgeSMS((sender as Button).CommandParameter as SMSModel);
     }
 }

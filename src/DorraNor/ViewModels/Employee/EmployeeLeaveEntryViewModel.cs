@@ -272,9 +272,9 @@ namespace DorraNor.ViewModels.Employee
             this.ShiftTypes = new ObservableRangeCollection<PhraseItemModel>();
 
             //-> adding includes blank as first row
-            this.UnavailableReasons.ReplaceRange(model.UnavailableReasons.ToCaptionedList());
-            this.ShiftTypes.ReplaceRange(model.ShiftTypes.ToCaptionedList());
-            this.UnavailableShiftTypes.ReplaceRange(model.UnavailableShiftTypes.ToCaptionedList());
+            this.UnavailableReasons.ReplaceRange(model.UnavailableReasons.ToCaptionedList(string.Empty));
+            this.ShiftTypes.ReplaceRange(model.ShiftTypes.ToCaptionedList(string.Empty));
+            this.UnavailableShiftTypes.ReplaceRange(model.UnavailableShiftTypes.ToCaptionedList(string.Empty));
 
             //-> now updating dates pickers and drop down list values
 

@@ -2,7 +2,6 @@ using MvvmHelpers;
 using System.Windows.Input;
 using RennoNia.Models;
 using RennoNia.Models.Core;
-using RennoNia.Models.Episode;
 using DorraNor.ApplicationModule;
 using DorraNor.ViewModels;
 

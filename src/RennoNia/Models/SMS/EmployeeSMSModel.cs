@@ -22,6 +22,9 @@ namespace RennoNia.Models.SMS
         public DateTime? SendDateTime { get; set; }
         public string MessageType { get; set; }
         public string SMS { get; set; }
+        public bool RequiresAcknowledgement { get; set; }
+        public bool Acknowledged { get; set; }
+        public DateTime? AcknowledgedDateTime { get; set; }
     }
 
     public class AcknowledgeSMSRequest

@@ -84,7 +84,7 @@ namespace VelreTec.ViewModels.Employee.Availability {
 				}
 			}
 			else {
-				SetMessage(Constants.NoNetworkMessage, true);
+				SetMessage(DorraNor.Constants.NoNetworkMessage, true);
 				return;
 			}
 		}
@@ -113,7 +113,7 @@ namespace VelreTec.ViewModels.Employee.Availability {
 				Busy = false;
 			}
 			else {
-				SetMessage(Constants.NoNetworkMessage, true);
+				SetMessage(DorraNor.Constants.NoNetworkMessage, true);
 				return;
 			}
 		}
