@@ -1,6 +1,5 @@
 using Microsoft.Extensions.Primitives;
 using Syncfusion.Maui.PdfViewer;
-using DorraNor.BusinessObjects.Checklist;
 
 namespace DorraNor.Controls;
 

@@ -10,7 +10,6 @@ using DorraNor.Models;
 using DorraNor.Extensions;
 using Syncfusion.Maui.PdfViewer;
 using DorraNor.ViewModels.Checklist;
-using DorraNor.Helpers;
 
 #if DEBUG
 using Sentry;

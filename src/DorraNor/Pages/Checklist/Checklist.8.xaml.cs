@@ -1,5 +1,6 @@
 using Microsoft.Maui.Controls;
 using DorraNor.Controls;
+using DorraNor.DataTemplateSelectors;
 
 namespace DorraNor.Pages.Checklist;
 
@@ -52,6 +53,29 @@ public partial class Checklist : ContentPage
 		footer.SetBinding(BindableObject.BindingContextProperty, new Binding("."));
 		layout.Children.Add(footer);
 
+		return layout;
+	}
+
+	/// <summary>
+	/// Hands the question type selector the answer templates built in code: number (.4), time (.5)
+	/// and drop down list (above). Each shows the question header above the answer and the photo
+	/// footer below it, as the drop down list template does.
+	/// </summary>
+	private void SetCodeBuiltAnswerTemplates()
+	{
+		var selector = (QuestionTypeTemplateSelector)Resources["QuestionTypeTemplateSelector"];
+		selector.NumberTemplate = new DataTemplate(() => CreateAnswerTemplate(CreateNumberAnswerView()));
+		selector.TimeTemplate = new DataTemplate(() => CreateAnswerTemplate((View)CreateTimeAnswerTemplate().CreateContent()));
+		selector.DropDownListTemplate = new DataTemplate(CreateAnswerTemplate);
+	}
+
+	private static View CreateAnswerTemplate(View answerView)
+	{
+		var layout = new VerticalStackLayout { Spacing = 5 };
+		layout.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsVisible"));
+		layout.Children.Add(new ChecklistAnswerHeader());
+		layout.Children.Add(answerView);
+		layout.Children.Add(new ChecklistAnswerFooter());
 		return layout;
 	}
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using CommunityToolkit.Maui.Core;
 using CommunityToolkit.Maui.Core.Views;
 using CommunityToolkit.Mvvm.Messaging;
 using Microsoft.Maui.ApplicationModel;
@@ -66,6 +67,7 @@ namespace DorraNor.Pages.Checklist
         public Checklist()
         {
             InitializeComponent();
+            SetCodeBuiltAnswerTemplates();
 
             checklistEntryViewModel = new();
             BindingContext = checklistEntryViewModel;

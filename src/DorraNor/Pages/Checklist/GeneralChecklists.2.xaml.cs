@@ -1,4 +1,5 @@
 using DorraNor.Controls;
+using Microsoft.Maui.Controls.Internals;
 using DorraNor.ViewModels.Checklist;
 
 namespace DorraNor.Pages.Checklist
@@ -9,15 +10,6 @@ namespace DorraNor.Pages.Checklist
         private Picker pickerTemplate;
         private Button btnStart;
         private VerticalStackLayout slChecklistItems;
-
-        /// <summary>
-        /// InitializeComponent here is a hand-written builder in this file; it constructs the whole
-        /// tree in code rather than loading markup.
-        /// </summary>
-        public GeneralChecklists()
-        {
-            InitializeComponent();
-        }
 
         /// <summary>
         /// Looks in page resources first, then application resources; returns null when neither has
@@ -216,6 +208,10 @@ namespace DorraNor.Pages.Checklist
             Grid.SetRow(checklistScrollView, 4);
 
             slChecklistItems = new VerticalStackLayout();
+            // Registered so the item template can find the list (and the page's view model) by name.
+            INameScope nameScope = new NameScope();
+            NameScope.SetNameScope(this, nameScope);
+            nameScope.RegisterName("slChecklistItems", slChecklistItems);
             slChecklistItems.SetBinding(BindableLayout.ItemsSourceProperty, new Binding("ChecklistItems"));
             var checklistItemTemplate = new ChecklistItemTemplate { root = this };
             BindableLayout.SetItemTemplate(slChecklistItems, new DataTemplate(checklistItemTemplate.LoadDataTemplate));

@@ -9,6 +9,8 @@ public partial class GeneralChecklists : ContentPage
 {
     private sealed partial class ChecklistItemTemplate
     {
+        internal GeneralChecklists root;
+
         internal object LoadDataTemplate()
         {
             // Row 2 is a fixed 2-unit strip for the separator, and column 1 is fixed at 160 so the
@@ -27,7 +29,7 @@ public partial class GeneralChecklists : ContentPage
 
             // Each generated row gets its own name scope, so "btnChecklistDocumentAction" can be
             // registered once per row without colliding with the page's names or with other rows.
-            var nameScope = new NameScope();
+            INameScope nameScope = new NameScope();
             NameScope.SetNameScope(grid, nameScope);
 
             var titleLabel = new Label

@@ -622,7 +622,7 @@ public class ChecklistAnswerViewModel : ViewModelBase
         model.DefaultValue = DefaultValue;
         model.DocumentFileName = DocumentFileName;
 
-        var answerType = ChecklistAnswerTypeId.Value;
+        int answerType = ChecklistAnswerTypeId.Value;
         // A hidden question saves no Answer and no ChecklistMultiChoiceAnswerId. Stale input
         // behind a visibility rule is therefore not stored. Multi-select answers are carried only
         // through the Selected flags on AnswerChoices.
@@ -747,7 +747,7 @@ public class ChecklistAnswerViewModel : ViewModelBase
     public string GetAnswerValueAsString()
     {
         string answerValue = null;
-        DataTypes data = ChecklistAnswerTypeId.Value.ToEnumValue<DataTypes>();
+        DataTypes data = ((int)ChecklistAnswerTypeId.Value).ToEnumValue<DataTypes>();
         switch (data)
         {
             case DataTypes.Text:
@@ -823,7 +823,7 @@ public class ChecklistAnswerViewModel : ViewModelBase
 
         if (IsVisible && section.IsVisible)
         {
-            switch (ChecklistAnswerTypeId.Value.ToEnumValue<DataTypes>())
+            switch (((int)ChecklistAnswerTypeId.Value).ToEnumValue<DataTypes>())
             {
                 case DataTypes.Tickbox:
                     break;
@@ -951,7 +951,7 @@ public class ChecklistAnswerViewModel : ViewModelBase
     /// </summary>
     void SetValue(ChecklistAnswerModel model)
     {
-        switch (model.ChecklistAnswerTypeId.Value.ToEnumValue<DataTypes>())
+        switch (((int)model.ChecklistAnswerTypeId.Value).ToEnumValue<DataTypes>())
         {
             
             case DataTypes.Text:
@@ -1005,7 +1005,7 @@ public class ChecklistAnswerViewModel : ViewModelBase
     /// </summary>
     void ClearValue()
     {
-        switch (ChecklistAnswerTypeId.Value.ToEnumValue<DataTypes>())
+        switch (((int)ChecklistAnswerTypeId.Value).ToEnumValue<DataTypes>())
         {
             case DataTypes.Date:
                 DateValue.Value = null;

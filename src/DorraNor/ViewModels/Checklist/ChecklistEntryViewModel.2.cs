@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using DorraNor.ApplicationModule;
 using DorraNor.Services;
-using DorraNor.Enums;
 using DorraNor.Extensions;
 using RennoNia.Models.Core;
 using RennoNia.Models.Checklist;
@@ -584,7 +583,7 @@ namespace DorraNor.ViewModels.Checklist
                 {
                     // Value is read without a null check, so every answer must carry an answer
                     // type id or this throws InvalidOperationException.
-                    var dataType = a.ChecklistAnswerTypeId.Value;
+                    int dataType = a.ChecklistAnswerTypeId.Value;
                     a.ChecklistAnswerId = null;
                     a.ChecklistSectionId = null;
                     // UniqueId answers keep their existing value in the copy; every other type

@@ -8,7 +8,6 @@ using RennoNia.Models.Checklist;
 using RennoNia.Models.Core;
 using RennoNia.Models.Extensions;
 using DorraNor.Extensions;
-using DorraNor.Helpers;
 using DorraNorCore.Messages;
 using DorraNorCore.Providers;
 
