@@ -9,5 +9,7 @@ namespace RennoNia.Models
         public string Text { get; set; }
         public string FormattedText { get; set; }
         public string Value { get; set; }
+        public bool Selected { get; set; }
+        public string ItemGroup { get; set; }
     }
 }
