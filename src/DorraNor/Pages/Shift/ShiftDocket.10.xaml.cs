@@ -1,4 +1,3 @@
-using DorraNor.Utils;
 using DorraNor.ViewModels.Shift;
 using DorraNor.ViewModels.Shift.Docket;
 using System.Timers;
@@ -13,9 +12,10 @@ namespace DorraNor.Pages.Shift;
 public partial class ShiftDocket : ContentPage
 {
     /// <summary>
-    /// Item layout for ShiftDocket.Vehicles
+    /// Item layout for ShiftDocket.Vehicles, with editable fields (the page lists vehicles with
+    /// CreateVehicleTemplate)
     /// </summary>
-    private static DataTemplate CreateVehicleTemplate()
+    private static DataTemplate CreateVehicleEntryTemplate()
     {
         // The factory runs once per item, so every vehicle gets fresh controls and a fresh radio
         // group; the bindings resolve against that item's ShiftDocketVehicleViewModel.

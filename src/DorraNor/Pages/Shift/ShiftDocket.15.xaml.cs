@@ -1,8 +1,3 @@
-using DorraNor.Classes;
-using DorraNor.Pages.Modal;
-using DorraNor.Pages.Tasks;
-using DorraNor.Pages.Transitions;
-
 namespace DorraNor.Pages.Shift;
 
 [QueryProperty(nameof(ShiftDocketId), "shiftDocketId")]

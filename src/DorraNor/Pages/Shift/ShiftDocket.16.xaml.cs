@@ -15,13 +15,25 @@ public partial class ShiftDocket : ContentPage
 	{
 		private const string ClearGlyph = "\uDB80\uDC6E";
 
+		private readonly ShiftDocket root;
+		private readonly INameScope _scope0;
+
+		/// <summary>
+		/// Rows look up "AfterCaresList" in the page's name scope and resources in the page first.
+		/// </summary>
+		internal AfterCareItemTemplate(ShiftDocket root)
+		{
+			this.root = root;
+			_scope0 = NameScope.GetNameScope(root);
+		}
+
 		/// <summary>
 		/// Builds one after-care row. The row gets its own name scope, so every row can register
 		/// "pickupDate" without clashing with the other rows.
 		/// </summary>
 		internal object LoadDataTemplate()
 		{
-			var nameScope = new NameScope();
+			INameScope nameScope = new NameScope();
 			var itemLayout = new VerticalStackLayout();
 			NameScope.SetNameScope(itemLayout, nameScope);
 			itemLayout.SetValue(VisualElement.StyleProperty, FindResource("sl-listitem"));
@@ -219,7 +231,7 @@ public partial class ShiftDocket : ContentPage
 			// Scopes are searched from the row's own scope outward and the first match wins, so a
 			// nearer scope that also registers "AfterCaresList" hides the outer one. Null scopes
 			// are skipped, and a name found nowhere gives a null source.
-			foreach (var scope in new INameScope[] { templateScope, _scope375, _scope372, _scope367, _scope349, _scope10, _scope7, _scope0 })
+			foreach (var scope in new INameScope[] { templateScope, _scope0 })
 			{
 				var found = scope?.FindByName(name);
 				if (found != null)

@@ -1,6 +1,5 @@
 using CommunityToolkit.Maui.Views;
 using Microsoft.Maui.Controls;
-using DorraNor.Helpers;
 
 namespace DorraNor.Pages.Shift
 {

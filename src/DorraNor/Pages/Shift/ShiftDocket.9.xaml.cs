@@ -3,8 +3,6 @@ using DorraNor.Controls;
 using DorraNor.MarkupExtensions;
 using DorraNor.Services;
 using DorraNor.ViewModels.Shift.Docket;
-using DorraNor.ViewModels.Shift.PrePostShiftChecklist;
-using DorraNor.ViewModels.Shift.Sign_Off;
 
 namespace DorraNor.Pages.Shift;
 

@@ -4,15 +4,10 @@ using NodaTime;
 using Syncfusion.Licensing;
 using Syncfusion.Maui.PdfViewer;
 using System.Net.Http.Headers;
-using DorraNor.Classes;
-using DorraNor.Classes.API.Responses;
 using DorraNor.ViewModels;
 
 namespace DorraNor.Pages.Shift;
 
-[QueryProperty(nameof(ShiftDocketViewModel.ShiftDocketId), "shiftDocketId")]
-[QueryProperty(nameof(ShiftDocketViewModel.ReadOnly), "readOnly")]
-[QueryProperty(nameof(ShiftDocketViewModel.IgnoreIncompleteChecklists), "iic")]
 public partial class ShiftDocketApproval : ContentPage {
 
     /// <summary>

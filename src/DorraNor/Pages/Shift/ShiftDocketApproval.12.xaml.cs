@@ -44,7 +44,7 @@ public partial class ShiftDocketApproval : ContentPage
 		replacementCaption.SetValue(Label.TextProperty, ProvideDisplayLabel(new DisplayLabelMarkupExtension
 		{
 			LabelKey = "Equipment",
-			DefaultValue = "This replaces damaged or missing equipment",
+			DefaultValue = "Equipment",
 			Prefix = "This replaces damaged or missing"
 		}));
 		layout.Children.Add(replacementCaption);
@@ -78,7 +78,7 @@ public partial class ShiftDocketApproval : ContentPage
 		vehicleCaption.SetValue(Label.TextProperty, ProvideDisplayLabel(new DisplayLabelMarkupExtension
 		{
 			LabelKey = "Equipment",
-			DefaultValue = "Equipment Taken From Vehicle",
+			DefaultValue = "Equipment",
 			Suffix = "Taken From Vehicle"
 		}));
 		layout.Children.Add(vehicleCaption);

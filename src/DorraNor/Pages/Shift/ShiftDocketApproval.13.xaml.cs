@@ -1,9 +1,5 @@
-using DorraNor.Constants;
-using DorraNor.Enums;
 using DorraNor.Extensions;
 using DorraNor.Interfaces;
-using DorraNor.Mappers;
-using DorraNor.Pages.MopupPages;
 using DorraNor.Services;
 using DorraNor.ViewModels.Shift;
 

@@ -4,30 +4,41 @@ namespace DorraNor.Pages.Shift;
 
 public partial class ShiftDocketApproval : ContentPage
 {
+    /// <summary>
+    /// Puts the tab bar, message and docket details first in the page's docket layout and gives
+    /// the after-care list its item layout.
+    /// </summary>
+    private void BuildShiftDocketLayout()
+    {
+        slShiftDocket.Children.Insert(0, BuildTabBar());
+        slShiftDocket.Children.Insert(1, BuildMessage());
+        slShiftDocket.Children.Insert(2, BuildShiftDocketDetails());
+        cvAfterCares.ItemTemplate = new DataTemplate(LoadAfterCareItemTemplate);
+    }
+
     private View BuildTabBar()
     {
         return new HorizontalStackLayout
         {
             Children =
             {
-                CreateTabButton("Docket", nameof(ShiftDocketViewModel.ShowShiftDocketDetails)),
-                CreateTabButton("Employees", nameof(ShiftDocketViewModel.ShowEmployees)),
-                CreateTabButton("Vehicles", nameof(ShiftDocketViewModel.ShowVehicles)),
-                CreateTabButton("Safe Work", nameof(ShiftDocketViewModel.ShowArrowBoards)),
-                CreateTabButton("Aftercare", nameof(ShiftDocketViewModel.ShowAfterCares)),
-                CreateTabButton("Sign Off", nameof(ShiftDocketViewModel.ShowSignOff))
+                CreateTabButton("Docket", "Details", nameof(ShiftDocketViewModel.ShowShiftDocketDetails)),
+                CreateTabButton("Employees", "Employees", nameof(ShiftDocketViewModel.ShowEmployees)),
+                CreateTabButton("Vehicles", "Vehicles", nameof(ShiftDocketViewModel.ShowVehicles)),
+                CreateTabButton("Safe Work", "ArrowBoards", nameof(ShiftDocketViewModel.ShowArrowBoards)),
+                CreateTabButton("Aftercare", "AfterCares", nameof(ShiftDocketViewModel.ShowAfterCares)),
+                CreateTabButton("Sign Off", "SignOff", nameof(ShiftDocketViewModel.ShowSignOff))
             }
         };
     }
 
     /// <summary>
-    /// Each tab's command binding has no CommandParameter, so ShowTabCommand receives null
-    /// whichever tab is tapped. selectedPath only drives the bold trigger, and the tab whose flag
-    /// is true is shown bold.
+    /// ShowTabCommand receives the tab's name. selectedPath only drives the bold trigger, and the
+    /// tab whose flag is true is shown bold.
     /// </summary>
-    private static Button CreateTabButton(string text, string selectedPath)
+    private static Button CreateTabButton(string text, string tab, string selectedPath)
     {
-        var button = new Button { Text = text };
+        var button = new Button { Text = text, CommandParameter = tab };
         // The command is resolved against the page's BindingContext, so that context must be a
         // ShiftDocketViewModel or every tab does nothing.
         button.SetBinding(Button.CommandProperty, nameof(ShiftDocketViewModel.ShowTabCommand));
@@ -103,7 +114,7 @@ public partial class ShiftDocketApproval : ContentPage
         comment.SetBinding(Editor.TextProperty, nameof(ShiftDocketViewModel.Comment));
         details.Children.Add(comment);
 
-        var employees = new CollectionView();
+        var employees = new CollectionView { ItemTemplate = (DataTemplate)Resources["EmployeeTemplate"] };
         employees.SetBinding(ItemsView.ItemsSourceProperty, nameof(ShiftDocketViewModel.Employees));
         details.Children.Add(employees);
 

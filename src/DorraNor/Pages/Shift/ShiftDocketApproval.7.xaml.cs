@@ -7,12 +7,7 @@ using CommunityToolkit.Mvvm.Input;
 using Newtonsoft.Json;
 using NodaTime;
 using NodaTime.TimeZones;
-using DorraNor.Enums;
-using DorraNor.Models.ChecklistTemplates;
-using DorraNor.Models.DTOs;
-using DorraNor.Models.Shared;
 using DorraNor.Pages.Checklist;
-using DorraNor.RequestProviders;
 using DorraNor.ViewModels.Shift;
 using DateTimeOffset = System.DateTimeOffset;
 using Instant = NodaTime.Instant;
@@ -101,80 +96,4 @@ public partial class ShiftDocketApproval : ContentPage
 			}
 		};
 	});
-
-	// Private Methods
-	private async Task LoadShiftDocketAsync()
-    {
-        // Loading only happens when the view model holds no docket yet, so once one is loaded this
-        // returns at once and a later call (including Refresh) does not fetch again.
-        if (Services.GetRequiredService<ShiftDocketApprovalViewModel>().ShiftDocket is null is false)
-            return;
-
-        // Settings.UserId and ShiftDocketId are unwrapped with .Value, so both must be set before
-        // this runs or an InvalidOperationException is thrown and handled by the catch below.
-        var request = new GetShiftDocketRequestProvider(
-            LorleRioApiClient.Instance.HttpClient,
-            RestApiConfiguration.Hosts,
-            Settings.UserId!.Value,
-            ReadOnly,
-            ShiftDocketId!.Value);
-
-        try
-        {
-            using var loadingToast = new LoadingToast("Loading shift docket...", Dispatcher);
-            // The toast is disposed when the try block exits, so it only lasts as long as the load
-            // itself.
-            _ = loadingToast.ShowAsync(); // Fire and forget, allowing the toast to show while loading
-
-            await Services.GetRequiredService<ShiftDocketApprovalViewModel>().LoadShiftDocketAsync(request, IgnoreIncompleteChecklists);
-
-            // When checklists fail to load, the page leaves without reading the manager heading or
-            // setting button state; the busy flag is cleared here and again in finally.
-            if (Services.GetRequiredService<ShiftDocketApprovalViewModel>().FailedToLoadChecklists)
-            {
-                await MainThread.InvokeOnMainThreadAsync(() => PageSyncfusionToolkitEffectsView.IsBusy = false);
-                await MainThread.InvokeOnMainThreadAsync(() => OnBackButtonPressed());
-                return;
-            }
-
-            await LoadManagerHeadingAsync();
-            SetButtonsState();
-
-            // Ensure PDF and RTF are loaded and preview is initiated after shift docket is loaded
-            _ = Task.Run(async () =>
-            {
-                await GetAndSetPdfAndRtfAsync();
-                await InitiatePreviewAsync();
-            });
-        }
-        catch (Exception ex)
-        {
-            await Toast.Make("Failed to load shift docket.").Show();
-            Logger.Error("Failed to load shift docket.", ex);
-            Crashes.TrackError(ex);
-            await MainThread.InvokeOnMainThreadAsync(() => OnBackButtonPressed());
-        }
-        finally
-        {
-            // Clearing the busy state runs on every path, including the early return and the
-            // failure path.
-            await MainThread.InvokeOnMainThreadAsync(() => PageSyncfusionToolkitEffectsView.IsBusy = false);
-        }
-    }
-
-	// Public Methods
-	[RelayCommand(IncludeCancelCommand = true)]
-    public async Task Refresh(CancellationToken cancellationToken)
-    {
-        try
-        {
-            await LoadShiftDocketAsync();
-        }
-        catch (Exception ex)
-        {
-            await Toast.Make("Error occured while refreshing shift docket.").Show(cancellationToken);
-            Crashes.TrackError(ex);
-            Logger.Error("Error occured while refreshing shift docket.", ex);
-        }
-    }
 }

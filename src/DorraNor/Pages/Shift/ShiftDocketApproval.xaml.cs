@@ -3,14 +3,10 @@
 using CommunityToolkit.Maui;
 using CommunityToolkit.Maui.Core.Views;
 using CommunityToolkit.Maui.Views;
-using DorraNor.Helper.Other;
 using DorraNor.Providers;
 using DorraNor.Services;
 using DorraNor.ViewModels.Shift.Docket;
-using DorraNor.GlobalData;
 using CommunityToolkit.Maui.Core;
-using DorraNor.Helper;
-using static DorraNor.Enums;
 
 #endregion
 
@@ -86,6 +82,7 @@ public partial class ShiftDocketApproval : ContentPage
     public ShiftDocketApproval()
     {
         InitializeComponent();
+        BuildShiftDocketLayout();
         shiftDocketViewModel = new ShiftDocketViewModel();
         BindingContext = shiftDocketViewModel;
         docketSystemLabel = AppSetupProvider.GetDisplayLabel("Docket", "Docket", false);

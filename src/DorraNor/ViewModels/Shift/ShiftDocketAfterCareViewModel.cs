@@ -9,7 +9,7 @@ namespace DorraNor.ViewModels.Shift
     /// <summary>
     /// Shift Docket After Care View Model
     /// </summary>
-    public class ShiftDocketAfterCareViewModel : ViewModelBase
+    public partial class ShiftDocketAfterCareViewModel : ViewModelBase
     {
         /// <summary>
         /// Owning docket view model. It supplies the equipment and vehicle lists used to resolve

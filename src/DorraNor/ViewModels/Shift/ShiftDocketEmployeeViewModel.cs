@@ -1,24 +1,11 @@
 using System.Windows.Input;
 using RennoNia.Models;
-using RennoNia.Models.Enums.Shift;
 using RennoNia.Models.Extensions;
 using RennoNia.Models.Shift;
 using RennoNia.Models.Shift.Docket;
 using RennoNia.Models.UI;
-using DorraNor.ModelMappers.Shift;
-using DorraNor.ModelMappers.Shift.Docket;
-using DorraNor.ModelMappers.Shift.Docket.Employees;
-using DorraNor.ModelMappers.Shift.Docket.Files;
-using DorraNor.ModelMappers.Shift.Docket.Files.Metadata;
-using DorraNor.Services.Fakes;
-using DorraNor.Services.Network;
-using DorraNor.Services.Storage;
 using DorraNor.ViewModels.Shift.Docket;
-using VelreTec.Components.Alerts;
-using VelreTec.Models.Shift;
-using VelreTec.Services;
-using VelreTec.Views;
-using static VelreTec.Shared.Constants;
+using static RennoNia.Models.Constants;
 
 namespace DorraNor.ViewModels.Shift
 {

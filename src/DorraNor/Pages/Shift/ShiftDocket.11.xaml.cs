@@ -1,9 +1,0 @@
-using Microsoft.Maui.Controls;
-namespace DorraNor.Pages.Shift;
-
-[QueryProperty(nameof(ShiftDocketId), "shiftDocketId")]
-[QueryProperty(nameof(IgnoreIncompleteChecklists), "iic")]
-public partial class ShiftDocket
-	: ContentPage
-{
-}
