@@ -436,6 +436,11 @@ namespace DorraNor.ViewModels
         }
 
         /// <summary>
+        /// The name the docket view model raises PropertyChanged by.
+        /// </summary>
+        protected void NotifyPropertyChanged([CallerMemberName] string propertyName = "") => OnPropertyChanged(propertyName);
+
+        /// <summary>
         /// Stores the value and raises PropertyChanged only when it differs from the current one.
         /// </summary>
         protected void SetProperty<T>(ref T backingStore, T value, [CallerMemberName] string propertyName = "")
