@@ -42,11 +42,24 @@ public partial class EmployeeShifts : ContentPage
         {
             await employeeShiftsViewModel.GetShifts();
         });
+
+        // A row's confirm or decline went through; the reload shows the shift's new state.
+        WeakReferenceMessenger.Default.Register<ConfirmShiftMessage>(this, async (r, m) =>
+        {
+            await employeeShiftsViewModel.GetShifts();
+        });
+
+        WeakReferenceMessenger.Default.Register<DeclineShiftMessage>(this, async (r, m) =>
+        {
+            await employeeShiftsViewModel.GetShifts();
+        });
     }
 
     private void DisposeSubscriptions()
     {
         WeakReferenceMessenger.Default.Unregister<ForegroundPushNotificationReceivedMessage>(this);
+        WeakReferenceMessenger.Default.Unregister<ConfirmShiftMessage>(this);
+        WeakReferenceMessenger.Default.Unregister<DeclineShiftMessage>(this);
     }
 
     async void btnShowLinkedShifts_Clicked(object sender, EventArgs e)
@@ -62,6 +75,16 @@ public partial class EmployeeShifts : ContentPage
         await NavigationService.NavigateTo($"LinkedShifts?shiftEmployeeId={shiftEmployeeId}");
 
         // 🏁 End loading spin.
+        employeeShiftsViewModel.Busy = false;
+    }
+
+    async void btnDetails_Clicked(object sender, EventArgs e)
+    {
+        // CommandParameter is bound to the row itself.
+        var shift = (sender as Button).CommandParameter as ShiftEmployeeViewModel;
+
+        employeeShiftsViewModel.Busy = true;
+        await NavigationService.NavigateTo($"ShiftDetails?shiftId={shift.ShiftId}&shiftEmployeeId={shift.ShiftEmployeeId}");
         employeeShiftsViewModel.Busy = false;
     }
 }

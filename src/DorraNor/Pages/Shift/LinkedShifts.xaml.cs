@@ -1,5 +1,3 @@
-using DorraNor.Core.Services;
-using DorraNor.Core.Services.Interfaces;
 using DorraNor.Services;
 using DorraNor.ViewModels.Shift;
 

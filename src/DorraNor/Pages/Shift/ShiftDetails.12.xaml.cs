@@ -1,8 +1,6 @@
 using Microsoft.Maui.Controls;
 using NodaTime;
 using DorraNor.Models;
-using DorraNor.Pages.OnCall;
-using DorraNor.Utils;
 
 namespace DorraNor.Pages.Shift;
 

@@ -6,13 +6,6 @@ using CommunityToolkit.Mvvm.Input;
 using Microsoft.Maui.Devices;
 using NodaTime;
 using NodaTime.Text;
-using Pages.PopUps;
-using DorraNor.API.Communicator;
-using DorraNor.API.Communicator.Payload.Account;
-using DorraNor.API.Communicator.Payload.Area;
-using DorraNor.API.Communicator.Payload.Employee;
-using DorraNor.API.Communicator.Payload.Shift;
-using DorraNor.Domain;
 
 /// <summary>
 /// Xaml to show details about a specific shift

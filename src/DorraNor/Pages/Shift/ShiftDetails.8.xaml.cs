@@ -1,8 +1,6 @@
 using CommunityToolkit.Maui.Converters;
-using DorraNor.DTOs.Shift;
 using DorraNor.ViewModels.Shift;
 using DorraNor.Models;
-using DorraNor.Helpers;
 
 namespace DorraNor.Pages.Shift;
 
@@ -11,20 +9,6 @@ namespace DorraNor.Pages.Shift;
 [QueryProperty(nameof(ReadOnly), "readOnly")]
 public partial class ShiftDetails : ContentPage
 {
-    protected override void OnNavigatedTo(NavigatedToEventArgs args)
-    {
-        base.OnNavigatedTo(args);
-
-        // Insets are applied on every navigation to the page, after the base handler, so the
-        // header, content and footer are offset again whenever the page returns.
-        SafeInsetsHelper.Apply(
-            grid: Grid1,
-            header: HeaderGrid,
-            content: ShiftDetailsView,
-            bottom: FooterGrid
-        );
-    }
-
     // Item layout for one employee assigned to the shift.
     private static DataTemplate CreateShiftEmployeeTemplate()
     {

@@ -69,6 +69,9 @@ public partial class ShiftDetails
 	{
 		InitializeComponent();
 
+        // The team list's rows are built in code.
+        lvTrafficControllers.ItemTemplate = new DataTemplate(LoadTrafficControllerTemplate);
+
         shiftDetailsViewModel = new ShiftDetailsViewModel();
 
         BindingContext = shiftDetailsViewModel;

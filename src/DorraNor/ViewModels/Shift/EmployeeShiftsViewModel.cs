@@ -125,6 +125,7 @@ namespace DorraNor.ViewModels.Shift
 			// ReplaceRange swaps the whole list in one change notification instead of one per
 			// item.
 			Shifts.ReplaceRange(shifts);
+			SetBadgeNumber();
 
 			// An empty result shows the message; any shift clears it.
 			NoShiftMessage = shifts.Any() ? string.Empty : "You have no pending shifts.";

@@ -19,9 +19,13 @@ namespace RennoNia.Models.Shift
         public int ShiftEmployeeID { get; set; }
         public int ShiftId { get; set; }
         public string ShiftDate { get; set; }
+        public string ShiftType { get; set; }
         public string Client { get; set; }
         public string Location { get; set; }
-        public bool HasLinkedShifts { get; set; }
+        /// <summary>
+        /// How many other shifts of the same job the employee works.
+        /// </summary>
+        public int LinkedShiftCount { get; set; }
 
         public string EmployeeName { get; set; }
         public string PhoneNumber { get; set; }
@@ -35,6 +39,7 @@ namespace RennoNia.Models.Shift
         /// </summary>
         public bool MeetAtSite { get; set; }
         public string MeetAtSiteText { get; set; }
+        public string MeetingDateText { get; set; }
         public string SiteStartDate { get; set; }
         public string StartSiteTimeText { get; set; }
         public string DepotStartDate { get; set; }
@@ -50,6 +55,7 @@ namespace RennoNia.Models.Shift
         /// Set once the employee has seen a cancellation or change.
         /// </summary>
         public bool Acknowledged { get; set; }
+        public string CancelledDateTime { get; set; }
         public string CancelledText { get; set; }
     }
 

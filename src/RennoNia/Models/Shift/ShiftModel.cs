@@ -35,7 +35,16 @@ namespace RennoNia.Models.Shift
     public class ShiftVehicleModel
     {
         public int ShiftVehicleId { get; set; }
-        public string Vehicle { get; set; }
+        public LinkedItem Vehicle { get; set; }
+        public string Type { get; set; }
+        public string Rego { get; set; }
+        public bool RoofMountedArrowBoard { get; set; }
+        /// <summary>
+        /// Null while no driver is assigned.
+        /// </summary>
+        public LinkedItem DriverEmployee { get; set; }
+        public bool DriverEmployeeConfirmed { get; set; }
+        public bool DriverEmployeeNoShow { get; set; }
     }
 
     public class ShiftArrowBoardModel
