@@ -2092,7 +2092,7 @@ namespace DorraNor.ViewModels.Shift
                 }
                 else
                 {
-                    await Services.AlertService.Alert("Invalid Template", "Please select checklist template.");
+                    await Services.AlertService.Alert("Invalid Template", "Please select checklist template.", "OK");
                 }
             }
             else
