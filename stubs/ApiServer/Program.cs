@@ -22,8 +22,9 @@ namespace ApiServer
             if (string.IsNullOrEmpty(builder.Configuration["urls"]))
                 builder.WebHost.UseUrls("http://127.0.0.1:5080");
             builder.Logging.SetMinimumLevel(LogLevel.Warning);
-            var app = builder.Build();
             var store = new Store(dataFile ?? builder.Configuration["data"] ?? Path.Combine(AppContext.BaseDirectory, "data.json"));
+            builder.Services.AddSingleton(store);
+            var app = builder.Build();
             app.Use(async (ctx, next) =>
             {
                 // Every api call but the company lookup and push registration carries a bearer token.
