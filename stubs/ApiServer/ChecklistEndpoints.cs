@@ -26,11 +26,12 @@ namespace ApiServer
                     ["ChecklistTemplates"] = ChecklistData.GeneralTemplates(store, depotId),
                     ["ChecklistItems"] = new JArray(ChecklistData.GeneralItems(store, me, date).Select(c => ChecklistData.Item(store, c, (int)me["EmployeeId"], BaseUrl(ctx)))),
                     ["EmployeeActiveShifts"] = store.List("Shifts").Children<JObject>().Count(s => DateTime.Today.AddDays((int?)s["DayOffset"] ?? 0) == date.Date
-                        && s["Staff"] is JArray staff && staff.Any(e => (int?)e["EmployeeId"] == (int)me["EmployeeId"] && (bool?)e["Declined"] != true)),
+                        && store.List("ShiftEmployees").Any(e => (int?)e["ShiftId"] == (int?)s["ShiftId"] && (int?)e["EmployeeId"] == (int)me["EmployeeId"] && (bool?)e["Declined"] != true)),
                 };
             });
             Post("GeneralChecklistTemplates", (ctx, me, body) => ChecklistData.GeneralTemplates(store, (int?)body["Id"] ?? throw new RequestRefused("A depot is required.")));
-            Post("GeneralChecklistItems", (ctx, me, body) => ChecklistData.GeneralItems(store, me, DateTime.Today).Select(c => ChecklistData.Item(store, c, (int)me["EmployeeId"], BaseUrl(ctx))).ToList());
+            // A reload also makes the reports still pending of the checklists it lists.
+            Post("GeneralChecklistItems", (ctx, me, body) => ChecklistData.GeneralItems(store, me, DateTime.Today).Select(c => { c.Remove("ReportPending"); return ChecklistData.Item(store, c, (int)me["EmployeeId"], BaseUrl(ctx)); }).ToList());
             Post("CreateShiftCheckList", (ctx, me, body) =>
             {
                 var template = ChecklistData.Template(store, (int?)body["ChecklistTemplateId"]) ?? throw new RequestRefused("A checklist template is required.");
@@ -276,6 +277,7 @@ namespace ApiServer
         public static JObject Item(Store store, JObject checklist, int employeeId, string baseUrl)
         {
             var submitted = Submitted(checklist);
+            var report = submitted && (bool?)checklist["ReportPending"] != true;
             return new JObject
             {
                 ["Checklist"] = new JObject { ["Id"] = checklist["ChecklistId"], ["Name"] = checklist["Name"], ["Entity"] = "Checklist", ["Signature"] = null },
@@ -286,8 +288,8 @@ namespace ApiServer
                 ["StartDateTime"] = checklist["StartDateTime"],
                 ["FinishDateTime"] = checklist["FinishDateTime"],
                 ["Remarks"] = checklist["Remarks"],
-                ["ChecklistReportFileName"] = submitted ? $"{checklist["Name"]} {checklist["ChecklistId"]}.pdf" : null,
-                ["ChecklistReportURL"] = submitted ? $"{baseUrl}/files/checklist-report-{checklist["ChecklistId"]}.pdf" : null,
+                ["ChecklistReportFileName"] = report ? $"{checklist["Name"]} {checklist["ChecklistId"]}.pdf" : null,
+                ["ChecklistReportURL"] = report ? $"{baseUrl}/files/checklist-report-{checklist["ChecklistId"]}.pdf" : null,
                 ["HasTCEditableSections"] = checklist["Sections"].Any(s => (bool?)s["EditableByTC"] == true),
                 ["CreatedByEmployeeId"] = checklist["CreatedByEmployeeId"],
                 ["CreatedByEmployeeName"] = EmployeeName(store, checklist["CreatedByEmployeeId"]),
@@ -305,6 +307,8 @@ namespace ApiServer
             {
                 var file = (string)Question(store, (int)answer["ChecklistQuestionId"])?["QuestionDrawingFile"];
                 answer["QuestionDrawingStorageUrl"] = file == null ? null : $"{baseUrl}/files/{file}";
+                var image = (string)Question(store, (int)answer["ChecklistQuestionId"])?["DescriptionImageFile"];
+                answer["DescriptionImageUrl"] = image == null ? null : $"{baseUrl}/files/{image}";
                 if ((int)answer["ChecklistAnswerTypeId"] is OptionButtons or DropDownList)
                     foreach (var choice in answer["AnswerChoices"])
                         choice["Selected"] = (int?)choice["Id"] == (int?)answer["ChecklistMultiChoiceAnswerId"];
@@ -393,7 +397,7 @@ namespace ApiServer
                         ["ChecklistQuestion"] = new JObject { ["Id"] = question["ChecklistQuestionId"], ["Name"] = question["QuestionText"], ["Entity"] = "ChecklistQuestion", ["Signature"] = null },
                         ["IsRequired"] = false, ["IsRangeRequired"] = false, ["AllowDecimal"] = false, ["AllowPhotos"] = false, ["AllowChecklistCameraRoll"] = false,
                     };
-                    foreach (var property in question.Properties().Where(p => p.Name is not ("Choices" or "QuestionDrawingFile")))
+                    foreach (var property in question.Properties().Where(p => p.Name is not ("Choices" or "QuestionDrawingFile" or "DescriptionImageFile")))
                         answer[property.Name] = property.Value.DeepClone();
                     answer["Photos"] = new JArray();
                     answer["AnswerChoices"] = new JArray((question["Choices"] ?? new JArray()).Select(c => new JObject
@@ -563,6 +567,8 @@ namespace ApiServer
         {
             if (!Submitted(checklist))
                 throw new RequestRefused($"The report of {checklist["Name"]} is made when it is submitted.");
+            if ((bool?)checklist["ReportPending"] == true)
+                throw new RequestRefused($"The report of {checklist["Name"]} is not made yet; reload the checklists.");
             var depot = store.List("Depots").FirstOrDefault(d => (int?)d["Id"] == (int?)checklist["DepotId"]);
             var lines = new List<string>
             {

@@ -22,6 +22,11 @@ namespace DorraNor.Controls {
             set => SetValue(RequiredProperty, value);
         }
 
+        public bool Bold {
+            get => FontAttributes.HasFlag(FontAttributes.Bold);
+            set => FontAttributes = value ? FontAttributes.Bold : FontAttributes.None;
+        }
+
         private static void OnCaptionChanged(BindableObject bindable, object oldValue, object newValue) {
             var label = (RequiredLabel)bindable;
             var caption = new FormattedString();
