@@ -1,6 +1,8 @@
 // Stands in for Android starting the app: it creates the app's Application (VelreTec.MainApplication, whose
 // OnCreate builds MauiProgram.CreateMauiApp()), runs MainActivity's OnCreate/OnStart, and plays Firebase,
-// which hands the app a device token (OnNewToken) and delivers push messages (OnMessageReceived).
+// which hands the app a device token (OnNewToken) and delivers push messages (OnMessageReceived). The
+// notifications the app posts are shown on the phone.
+using Android.App;
 using Android.Runtime;
 using Firebase.Messaging;
 
@@ -9,24 +11,22 @@ namespace DeviceHost;
 static class AppWiring
 {
     static VelreTec.MainActivity activity;
-    static bool started; // false when the phone runs another MauiApp (Phone.Start's createApp)
+    static Phone phone;
 
-    /// <summary>A new start: a new app process.</summary>
-    public static void Reset() => (activity, started) = (null, false);
-
-    /// <summary>Android creates the Application named in the manifest through its handle constructor, then calls OnCreate.</summary>
-    public static IPlatformApplication CreateApplication()
+    /// <summary>A new start, a new app process: Android creates the Application named in the manifest through its
+    /// handle constructor, then calls OnCreate.</summary>
+    public static IPlatformApplication CreateApplication(Phone device)
     {
+        if (phone == null) NotificationManager.Posted += (id, notification) => phone.Say($"notification {id}: {notification}");
+        (phone, activity) = (device, null);
         var application = new VelreTec.MainApplication(IntPtr.Zero, JniHandleOwnership.DoNotTransfer);
         application.OnCreate();
-        started = true;
         return application;
     }
 
     /// <summary>Runs a lifecycle step (OnCreate with no saved state, OnStart) of the launcher activity, MainActivity.</summary>
     public static void Activity(string step)
     {
-        if (!started) return;
         activity ??= new VelreTec.MainActivity();
         if (step == "OnCreate") activity.PerformCreate(null); else activity.PerformStart();
     }
@@ -34,7 +34,6 @@ static class AppWiring
     /// <summary>Firebase makes a token on the first start of an install (kept in the data folder) and hands it to the app.</summary>
     public static void FirstToken(Phone device)
     {
-        if (!started) return;
         var file = Path.Combine(device.DataFolder, "firebase-token");
         if (!File.Exists(file)) NewToken(device, Convert.ToHexString(Guid.NewGuid().ToByteArray()).ToLowerInvariant());
     }

@@ -24,14 +24,14 @@ public class Phone
     public List<string> Said { get; } = [];
     public Action<string> Output { get; set; } = text => Console.WriteLine("[device] " + text);
 
-    /// <summary>Starts the app as Android would. createApp builds another MauiApp instead of VelreTec's (for trying the host).</summary>
-    public static async Task<Phone> Start(string dataFolder = null, Func<MauiApp> createApp = null)
+    /// <summary>Starts the app as Android would.</summary>
+    public static async Task<Phone> Start(string dataFolder = null)
     {
         var phone = new Phone { DataFolder = Path.GetFullPath(dataFolder ?? Environment.GetEnvironmentVariable("DEVICEHOST_DATA") ?? "devicehost-data") };
         Directory.CreateDirectory(phone.DataFolder);
         phone.Loop.Crashed = e => phone.Say($"unhandled exception on the UI thread (Android would close the app): {e}");
         PlatformServices.Install(phone);
-        await phone.Loop.Run(() => phone.Launch(createApp));
+        await phone.Loop.Run(phone.Launch);
         await phone.Settle();
         await Task.Run(() => AppWiring.FirstToken(phone));
         await phone.Settle();
@@ -39,11 +39,9 @@ public class Phone
         return phone;
     }
 
-    void Launch(Func<MauiApp> createApp)
+    void Launch()
     {
-        AppWiring.Reset();
-        var platformApp = createApp == null ? AppWiring.CreateApplication() : new HostApplication(createApp());
-        IPlatformApplication.Current = platformApp;
+        var platformApp = AppWiring.CreateApplication(this);
         // Android gives the app and its window handlers with a MauiContext: pages made by MAUI (ShellContent,
         // routes) take their services from it.
         var context = new MauiContext(platformApp.Services);
@@ -56,12 +54,6 @@ public class Phone
         AppWiring.Activity("OnStart");
         window.Resumed();
         window.Activated();
-    }
-
-    sealed class HostApplication(MauiApp app) : IPlatformApplication
-    {
-        public IServiceProvider Services => app.Services;
-        public IApplication Application { get; } = app.Services.GetRequiredService<IApplication>();
     }
 
     sealed class ContextHandler(IMauiContext context) : IElementHandler
@@ -329,7 +321,7 @@ public class Phone
 
     #region Commands
 
-    /// <summary>Runs one typed command (see README-devicehost.md), waits until the app has settled and renders the screen.</summary>
+    /// <summary>Runs one typed command (see README.md), waits until the app has settled and renders the screen.</summary>
     public async Task Execute(string command)
     {
         var parts = command.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);

@@ -1,5 +1,5 @@
 // Stands in for the Android phone: the console where the user sees the app's screen and types what they do
-// on it (see README-devicehost.md). Settings: --data DIR or DEVICEHOST_DATA (data folder), DEVICEHOST_LOCATION.
+// on it (see README.md). Settings: --data DIR or DEVICEHOST_DATA (data folder), DEVICEHOST_LOCATION.
 using DeviceHost;
 
 var dataIndex = Array.IndexOf(args, "--data");

@@ -135,6 +135,9 @@ namespace DorraNor.ViewModels.Account
             }
             PushNotificationStatus = status;
             CanRegisterPushNotifications = status == PushNotificationRegistrationStatus.Failed.ToString();
+            // The button reads CanExecute again only when told; a failure that arrives while the page
+            // is open would otherwise leave it disabled.
+            (RegisterPushnotificationCommand as Command)?.ChangeCanExecute();
             string token = string.Empty;
             // Same platform split as at login; other platforms show an empty token.
             if (DeviceInfo.Current.Platform == DevicePlatform.Android || DeviceInfo.Platform == DevicePlatform.WinUI)
