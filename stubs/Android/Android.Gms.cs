@@ -41,7 +41,7 @@ namespace Android.Gms.Common
         public static GoogleApiAvailability Instance { get; } = new();
 
         /// <summary>
-        /// What the device answers for Play Services; the device host may set another ConnectionResult code.
+        /// What the device answers for Play Services; set another ConnectionResult code to stop them (the tests do).
         /// </summary>
         public int Availability { get; set; } = ConnectionResult.Success;
 
