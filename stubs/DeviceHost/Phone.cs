@@ -296,6 +296,10 @@ public class Phone
             var rowText = row is TextCell textCell ? [textCell.Text, textCell.Detail] : Texts(view);
             text.AppendLine($"{indent}{Number(new Target(view, list, items[i], i))}. [row] {string.Join(" | ", rowText.Where(t => !string.IsNullOrEmpty(t)))}");
             if (view is View) foreach (var child in ((IVisualTreeElement)view).GetVisualChildren().OfType<Element>()) Walk(child, text, indent + "  ", true);
+            // A grouped ListView's row is its group's header; the group's members follow it.
+            if (list is ListView { IsGroupingEnabled: true } grouped)
+                foreach (var member in ((ITemplatedItemsView<Cell>)grouped).TemplatedItems.GetGroup(i).OfType<ViewCell>())
+                    Walk(member.View, text, indent + "  ", false);
         }
         Part(list, footer, text, indent);
     }

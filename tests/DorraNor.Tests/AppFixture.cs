@@ -38,6 +38,8 @@ public sealed class AppFixture : IAsyncLifetime
     public async Task<Phone> Start(bool keepData = false)
     {
         var folder = keepData && Phone != null ? Phone.DataFolder : Path.Combine(Path.GetTempPath(), "dorranor-tests", Guid.NewGuid().ToString("N"));
+        // The last start's pages end with it: none of them may still answer the app's messages.
+        CommunityToolkit.Mvvm.Messaging.WeakReferenceMessenger.Default.Reset();
         Phone = await Phone.Start(folder);
         Phone.Output = null;
         return Phone;
