@@ -19,7 +19,7 @@ namespace ApiServer
                 var me = store.EmployeeFor(ctx);
                 object model;
                 try { lock (store) model = action(request, me, $"{ctx.Request.Scheme}://{ctx.Request.Host}"); }
-                catch (ShiftApi.Refused refused) { await Fail(ctx, refused.Message); return; }
+                catch (ShiftApi.Refused refused) { await Fail(ctx, refused.Message, refused.Model); return; }
                 await Ok(ctx, model);
             });
             Post("/api/Shift/GetShifts", (r, me, _) => api.GetShifts(r, me));
@@ -49,7 +49,7 @@ namespace ApiServer
     /// </summary>
     public class ShiftApi
     {
-        public class Refused(string message) : Exception(message);
+        public class Refused(string message, object model = null) : Exception(message) { public object Model => model; }
 
         public const string DateFormat = "dd/MM/yyyy", DateTimeFormat = "dd/MM/yyyy HH:mm", TimeFormat = "HH:mm";
         static readonly string[] Formats = { DateTimeFormat, DateFormat, "dd/MM/yyyy HH:mm:ss", "d/M/yyyy H:mm", "d/M/yyyy", "yyyy-MM-dd", "yyyy-MM-dd HH:mm", "yyyy-MM-dd HH:mm:ss", "yyyy-MM-ddTHH:mm:ss", "yyyyMMdd" };
@@ -771,15 +771,15 @@ namespace ApiServer
         {
             var docket = DocketById(me, (int?)r["ShiftDocketId"], out var shift, out _);
             var settings = (JObject)store.Data["DocketSettings"];
-            if (Is(docket["Approved"])) throw new Refused("This docket has already been approved.");
+            if (Is(docket["Approved"])) throw new Refused("This docket has already been approved.", false);
             var notAvailable = Is(r["SupervisorNotAvailable"]);
-            if (!notAvailable && string.IsNullOrWhiteSpace((string)r["ApprovedBy"])) throw new Refused("Approved By is required.");
-            if (!notAvailable && !Is(r["VerbalApproval"]) && string.IsNullOrEmpty((string)r["Signature"])) throw new Refused("The supervisor's signature is required.");
-            if (!notAvailable && Is(r["VerbalApproval"]) && string.IsNullOrWhiteSpace((string)r["SignatureNotAvailableReason"])) throw new Refused("Signature not available reason is required.");
+            if (!notAvailable && string.IsNullOrWhiteSpace((string)r["ApprovedBy"])) throw new Refused("Approved By is required.", false);
+            if (!notAvailable && !Is(r["VerbalApproval"]) && string.IsNullOrEmpty((string)r["Signature"])) throw new Refused("The supervisor's signature is required.", false);
+            if (!notAvailable && Is(r["VerbalApproval"]) && string.IsNullOrWhiteSpace((string)r["SignatureNotAvailableReason"])) throw new Refused("Signature not available reason is required.", false);
             if (notAvailable && Is(settings["DocketSupervisorNotAvailableReasonCode"])
                 && (string.IsNullOrWhiteSpace((string)r["ApprovalCode"]) || string.IsNullOrWhiteSpace((string)r["NotAvailableReason"])))
-                throw new Refused("Approval code and not available reason are required.");
-            if ((int?)r["Rating"] is int rating && (rating < 1 || rating > (int)settings["ShiftDocketMaxRating"])) throw new Refused("Invalid rating.");
+                throw new Refused("Approval code and not available reason are required.", false);
+            if ((int?)r["Rating"] is int rating && (rating < 1 || rating > (int)settings["ShiftDocketMaxRating"])) throw new Refused("Invalid rating.", false);
 
             docket["Approved"] = true;
             docket["SupervisorNotAvailable"] = notAvailable;

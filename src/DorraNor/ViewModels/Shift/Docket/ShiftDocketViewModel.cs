@@ -917,10 +917,10 @@ namespace DorraNor.ViewModels.Shift.Docket
         {
             SaveShiftDocketCommand = new Command(async () =>
             {
-                // OnShiftDocketSaved is called even when the save was refused or failed
-                // validation, so the shift list refreshes either way.
-                await SaveShiftDocket(false);
-                OnShiftDocketSaved();
+                // Only a saved docket returns to the shift list; a refused or invalid save stays
+                // on the page with its messages (and the concurrency reload).
+                if (await SaveShiftDocket(false))
+                    OnShiftDocketSaved();
             });
 
             SignOffDocketCommand = new Command(async () =>
