@@ -171,9 +171,10 @@ namespace ApiServer
     {
         /// <summary>
         /// Maps one action: reads the JSON body (a multipart form stays on the request), computes the reply under
-        /// the store's lock and answers in the envelope; a RequestRefused becomes a refusal.
+        /// the store's lock and answers in the envelope; a RequestRefused becomes a refusal (with refusedModel as its
+        /// model: an answer type that is not nullable, a bool, is read as false).
         /// </summary>
-        public static void Map(WebApplication app, Store store, string verb, string route, Func<HttpContext, JObject, JObject, object> handler)
+        public static void Map(WebApplication app, Store store, string verb, string route, Func<HttpContext, JObject, JObject, object> handler, object refusedModel = null)
         {
             app.MapMethods(route, new[] { verb }, async ctx =>
             {
@@ -189,7 +190,7 @@ namespace ApiServer
                     try { model = handler(ctx, store.EmployeeFor(ctx), body); }
                     catch (RequestRefused ex) { refusal = ex.Message; }
                 }
-                await (refusal == null ? Server.Ok(ctx, model) : Server.Fail(ctx, refusal));
+                await (refusal == null ? Server.Ok(ctx, model) : Server.Fail(ctx, refusal, refusedModel));
             });
         }
     }

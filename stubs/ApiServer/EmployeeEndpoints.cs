@@ -1,7 +1,7 @@
 // Stands in for the company's API server: the Employee controller's endpoints. Leave in "EmployeeLeaves" (reasons in
 // "UnavailableReasons"), the document wallet in "WalletDocuments", the shared folder tree in "GeneralDocuments" (files
 // beside data.json), work times in "WorkTimes", weekday availability in "EmployeeAvailabilities"; confirmed shifts
-// for the availability warning are read from "Shifts".
+// for the availability warning are read from "Shifts" and "ShiftEmployees".
 namespace ApiServer
 {
     using Newtonsoft.Json.Linq;
@@ -11,11 +11,11 @@ namespace ApiServer
         static void MapEmployee(WebApplication app, Store store)
         {
             EmployeeData.Seed(store);
-            void Map(string verb, string action, Func<HttpContext, JObject, JObject, object> handler) => Handlers.Map(app, store, verb, "/api/Employee/" + action, handler);
+            void Map(string verb, string action, Func<HttpContext, JObject, JObject, object> handler, object refusedModel = null) => Handlers.Map(app, store, verb, "/api/Employee/" + action, handler, refusedModel);
 
             Map("POST", "EmployeeLeaveEntryModel", (ctx, me, body) =>
             {
-                var leave = (int?)body["Id"] == null ? null : EmployeeData.Leave(store, me, (int?)body["Id"]);
+                var leave = (int?)body["Id"] == null ? null : EmployeeData.Leave(store, me, (int?)body["Id"], body);
                 return new JObject
                 {
                     ["EmployeeUnavailableId"] = leave?["EmployeeUnavailableId"],
@@ -39,7 +39,7 @@ namespace ApiServer
                     throw new RequestRefused("Invalid Employee.");
                 return EmployeeData.Leaves(store, me).OrderByDescending(l => (DateTime)l["StartDate"]).Select(l => new JObject
                 {
-                    ["EmployeeUnavailableItem"] = new JObject { ["Id"] = l["EmployeeUnavailableId"], ["Name"] = EmployeeData.Reason(store, l), ["Entity"] = "EmployeeUnavailable", ["Signature"] = null },
+                    ["EmployeeUnavailableItem"] = new JObject { ["Id"] = l["EmployeeUnavailableId"], ["Name"] = EmployeeData.Reason(store, l), ["Entity"] = "EmployeeUnavailable", ["Signature"] = EmployeeData.Sign("EmployeeUnavailable", (int)l["EmployeeUnavailableId"]) },
                     ["EmployeeUnavailableId"] = l["EmployeeUnavailableId"],
                     ["EmployeeId"] = l["EmployeeId"],
                     ["UnavailableReason"] = EmployeeData.Reason(store, l),
@@ -94,15 +94,15 @@ namespace ApiServer
                 leave["Comments"] = body["Comments"];
                 leave["LeaveStatus"] = 0;
                 return true;
-            });
+            }, false);
             Map("POST", "DeleteEmployeeLeave", (ctx, me, body) =>
             {
-                var leave = EmployeeData.Leave(store, me, (int?)body["Id"]);
+                var leave = EmployeeData.Leave(store, me, (int?)body["Id"], body);
                 if ((int?)leave["LeaveStatus"] is > 0)
                     throw new RequestRefused($"This leave has been {EmployeeData.LeaveStatuses[(int)leave["LeaveStatus"]].ToLowerInvariant()} and can no longer be deleted.");
                 leave.Remove();
                 return true;
-            });
+            }, false);
             Map("POST", "EmployeeDocumentWallet", (ctx, me, body) => new JObject
             {
                 ["Documents"] = new JArray(store.List("WalletDocuments").Where(d => (int)d["EmployeeId"] == (int)me["EmployeeId"]).Select(d => EmployeeData.Document(store, d, "EmployeeDocument"))),
@@ -183,6 +183,15 @@ namespace ApiServer
 
         public static JObject Leave(Store store, JObject employee, int? id) => Leaves(store, employee).FirstOrDefault(l => (int)l["EmployeeUnavailableId"] == id) ?? throw new RequestRefused("Leave not found.");
 
+        /// <summary>A leave the app names by the linked item it was given ({Id, Entity, Signature}): the signature must be the one issued.</summary>
+        public static JObject Leave(Store store, JObject employee, int? id, JObject item) =>
+            (string)item["Signature"] == Sign((string)item["Entity"], id ?? 0) ? Leave(store, employee, id) : throw new RequestRefused("Invalid leave request.");
+
+        static readonly byte[] SigningKey = System.Security.Cryptography.RandomNumberGenerator.GetBytes(32);
+
+        /// <summary>The signature the server issues with a linked item, so the app cannot name another record.</summary>
+        public static string Sign(string entity, int id) => Convert.ToHexString(System.Security.Cryptography.HMACSHA256.HashData(SigningKey, System.Text.Encoding.UTF8.GetBytes($"{entity}:{id}")))[..16];
+
         public static string Reason(Store store, JToken leave) => (string)store.List("UnavailableReasons").FirstOrDefault(r => (int)r["Id"] == (int)leave["UnavailableReasonId"])?["Text"];
 
         /// <summary>A DocumentItem for a file in the data ({Id, Name, File, DayOffset}): its size is the real file's.</summary>
@@ -262,10 +271,10 @@ namespace ApiServer
         /// <summary>Names the confirmed shifts from today on that fall on the row's weekday in a part of the day now marked unavailable.</summary>
         public static string AvailabilityWarning(Store store, JObject employee, JToken availability)
         {
-            var clashes = store.List("Shifts").Children<JObject>()
+            var clashes = store.List("Shifts").Children<JObject>().Where(s => (bool?)s["Cancelled"] != true)
                 .Select(s => (Shift: s, Date: DateTime.Today.AddDays((int?)s["DayOffset"] ?? 0), Night: s["ShiftType"]?.Type == JTokenType.Integer ? (int)s["ShiftType"] == 2 : (string)s["ShiftType"] is "Night" or "night" or "2"))
                 .Where(s => s.Date >= DateTime.Today && ((int)s.Date.DayOfWeek + 6) % 7 + 1 == (int)availability["WeekDay"]
-                    && s.Shift["Staff"] is JArray staff && staff.Any(e => (int?)e["EmployeeId"] == (int)employee["EmployeeId"] && (bool?)e["Confirmed"] == true)
+                    && store.List("ShiftEmployees").Any(e => (int?)e["ShiftId"] == (int)s.Shift["ShiftId"] && (int?)e["EmployeeId"] == (int)employee["EmployeeId"] && (bool?)e["Confirmed"] == true)
                     && !(bool)availability[s.Night ? "AvailableNight" : "AvailableDay"])
                 .OrderBy(s => s.Date).Select(s => $"{(s.Night ? "night" : "day")} shift on {DateText.Date(s.Date)}").ToList();
             return clashes.Count == 0 ? null : $"You are confirmed for a {string.Join(", ", clashes)}. Those shifts still stand; please speak to your supervisor.";

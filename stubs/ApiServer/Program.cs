@@ -113,8 +113,8 @@ namespace ApiServer
         /// <summary>The app's envelope for a successful call.</summary>
         public static Task Ok(HttpContext ctx, object model) => Json(ctx, new { IsSuccess = true, Model = model, ScriptException = (object)null });
 
-        /// <summary>The app's envelope for a refused call: the app shows the message.</summary>
-        public static Task Fail(HttpContext ctx, string message) => Json(ctx, new { IsSuccess = false, Model = (object)null, ScriptException = new { Message = message, UnAuthorizedAccess = false } });
+        /// <summary>The app's envelope for a refused call: the app shows the message. model is the answer type's default where it is not nullable (a bool's false).</summary>
+        public static Task Fail(HttpContext ctx, string message, object model = null) => Json(ctx, new { IsSuccess = false, Model = model, ScriptException = new { Message = message, UnAuthorizedAccess = false } });
 
         #endregion
     }
