@@ -12,24 +12,25 @@ namespace ApiServer
         static void MapShift(WebApplication app, Store store)
         {
             var api = new ShiftApi(store);
-            // Each action runs under the store's lock; a ShiftApi.Refused becomes the envelope's failure message.
-            void Post(string path, Func<JObject, JObject, string, object> action) => app.MapPost(path, async ctx =>
+            // Each action runs under the store's lock; a ShiftApi.Refused becomes the envelope's failure message, with
+            // the model a refusal carries (false for the actions the app reads as a bool).
+            void Post(string path, Func<JObject, JObject, string, object> action, object refusal = null) => app.MapPost(path, async ctx =>
             {
                 var request = await Body(ctx);
                 var me = store.EmployeeFor(ctx);
                 object model;
                 try { lock (store) model = action(request, me, $"{ctx.Request.Scheme}://{ctx.Request.Host}"); }
-                catch (ShiftApi.Refused refused) { await Fail(ctx, refused.Message, refused.Model); return; }
+                catch (ShiftApi.Refused refused) { await Fail(ctx, refused.Message, refused.Model ?? refusal); return; }
                 await Ok(ctx, model);
             });
             Post("/api/Shift/GetShifts", (r, me, _) => api.GetShifts(r, me));
             Post("/api/Shift/GetLinkedShiftList", (r, me, _) => api.GetLinkedShiftList(r, me));
             Post("/api/Shift/PastShiftList", (r, me, _) => api.PastShiftList(r, me));
-            Post("/api/Shift/ConfirmShiftEmployee", (r, me, _) => api.ConfirmShiftEmployee(r, me, true));
-            Post("/api/Shift/DeclineShiftEmployee", (r, me, _) => api.ConfirmShiftEmployee(r, me, false));
+            Post("/api/Shift/ConfirmShiftEmployee", (r, me, _) => api.ConfirmShiftEmployee(r, me, true), false);
+            Post("/api/Shift/DeclineShiftEmployee", (r, me, _) => api.ConfirmShiftEmployee(r, me, false), false);
             Post("/api/Shift/ShiftDetails", api.ShiftDetails);
-            Post("/api/Shift/ActivateShiftPermit", (r, me, _) => api.ShiftPermit(r, me, true));
-            Post("/api/Shift/DeactivateShiftPermit", (r, me, _) => api.ShiftPermit(r, me, false));
+            Post("/api/Shift/ActivateShiftPermit", (r, me, _) => api.ShiftPermit(r, me, true), false);
+            Post("/api/Shift/DeactivateShiftPermit", (r, me, _) => api.ShiftPermit(r, me, false), false);
             Post("/api/Shift/ShiftDocuments", api.ShiftDocuments);
             Post("/api/Shift/DownloadShiftDocument", (r, me, _) => api.DownloadShiftDocument(r, me));
             Post("/api/Shift/TakeOverLinkedShiftDocket", (r, me, _) => api.TakeOverLinkedShiftDocket(r, me));
