@@ -12,24 +12,25 @@ namespace ApiServer
         static void MapShift(WebApplication app, Store store)
         {
             var api = new ShiftApi(store);
-            // Each action runs under the store's lock; a ShiftApi.Refused becomes the envelope's failure message.
-            void Post(string path, Func<JObject, JObject, string, object> action) => app.MapPost(path, async ctx =>
+            // Each action runs under the store's lock; a ShiftApi.Refused becomes the envelope's failure message, with
+            // the model a refusal carries (false for the actions the app reads as a bool).
+            void Post(string path, Func<JObject, JObject, string, object> action, object refusal = null) => app.MapPost(path, async ctx =>
             {
                 var request = await Body(ctx);
                 var me = store.EmployeeFor(ctx);
                 object model;
                 try { lock (store) model = action(request, me, $"{ctx.Request.Scheme}://{ctx.Request.Host}"); }
-                catch (ShiftApi.Refused refused) { await Fail(ctx, refused.Message); return; }
+                catch (ShiftApi.Refused refused) { await Fail(ctx, refused.Message, refused.Model ?? refusal); return; }
                 await Ok(ctx, model);
             });
             Post("/api/Shift/GetShifts", (r, me, _) => api.GetShifts(r, me));
             Post("/api/Shift/GetLinkedShiftList", (r, me, _) => api.GetLinkedShiftList(r, me));
             Post("/api/Shift/PastShiftList", (r, me, _) => api.PastShiftList(r, me));
-            Post("/api/Shift/ConfirmShiftEmployee", (r, me, _) => api.ConfirmShiftEmployee(r, me, true));
-            Post("/api/Shift/DeclineShiftEmployee", (r, me, _) => api.ConfirmShiftEmployee(r, me, false));
+            Post("/api/Shift/ConfirmShiftEmployee", (r, me, _) => api.ConfirmShiftEmployee(r, me, true), false);
+            Post("/api/Shift/DeclineShiftEmployee", (r, me, _) => api.ConfirmShiftEmployee(r, me, false), false);
             Post("/api/Shift/ShiftDetails", api.ShiftDetails);
-            Post("/api/Shift/ActivateShiftPermit", (r, me, _) => api.ShiftPermit(r, me, true));
-            Post("/api/Shift/DeactivateShiftPermit", (r, me, _) => api.ShiftPermit(r, me, false));
+            Post("/api/Shift/ActivateShiftPermit", (r, me, _) => api.ShiftPermit(r, me, true), false);
+            Post("/api/Shift/DeactivateShiftPermit", (r, me, _) => api.ShiftPermit(r, me, false), false);
             Post("/api/Shift/ShiftDocuments", api.ShiftDocuments);
             Post("/api/Shift/DownloadShiftDocument", (r, me, _) => api.DownloadShiftDocument(r, me));
             Post("/api/Shift/TakeOverLinkedShiftDocket", (r, me, _) => api.TakeOverLinkedShiftDocket(r, me));
@@ -49,7 +50,7 @@ namespace ApiServer
     /// </summary>
     public class ShiftApi
     {
-        public class Refused(string message) : Exception(message);
+        public class Refused(string message, object model = null) : Exception(message) { public object Model => model; }
 
         public const string DateFormat = "dd/MM/yyyy", DateTimeFormat = "dd/MM/yyyy HH:mm", TimeFormat = "HH:mm";
         static readonly string[] Formats = { DateTimeFormat, DateFormat, "dd/MM/yyyy HH:mm:ss", "d/M/yyyy H:mm", "d/M/yyyy", "yyyy-MM-dd", "yyyy-MM-dd HH:mm", "yyyy-MM-dd HH:mm:ss", "yyyy-MM-ddTHH:mm:ss", "yyyyMMdd" };
@@ -771,15 +772,15 @@ namespace ApiServer
         {
             var docket = DocketById(me, (int?)r["ShiftDocketId"], out var shift, out _);
             var settings = (JObject)store.Data["DocketSettings"];
-            if (Is(docket["Approved"])) throw new Refused("This docket has already been approved.");
+            if (Is(docket["Approved"])) throw new Refused("This docket has already been approved.", false);
             var notAvailable = Is(r["SupervisorNotAvailable"]);
-            if (!notAvailable && string.IsNullOrWhiteSpace((string)r["ApprovedBy"])) throw new Refused("Approved By is required.");
-            if (!notAvailable && !Is(r["VerbalApproval"]) && string.IsNullOrEmpty((string)r["Signature"])) throw new Refused("The supervisor's signature is required.");
-            if (!notAvailable && Is(r["VerbalApproval"]) && string.IsNullOrWhiteSpace((string)r["SignatureNotAvailableReason"])) throw new Refused("Signature not available reason is required.");
+            if (!notAvailable && string.IsNullOrWhiteSpace((string)r["ApprovedBy"])) throw new Refused("Approved By is required.", false);
+            if (!notAvailable && !Is(r["VerbalApproval"]) && string.IsNullOrEmpty((string)r["Signature"])) throw new Refused("The supervisor's signature is required.", false);
+            if (!notAvailable && Is(r["VerbalApproval"]) && string.IsNullOrWhiteSpace((string)r["SignatureNotAvailableReason"])) throw new Refused("Signature not available reason is required.", false);
             if (notAvailable && Is(settings["DocketSupervisorNotAvailableReasonCode"])
                 && (string.IsNullOrWhiteSpace((string)r["ApprovalCode"]) || string.IsNullOrWhiteSpace((string)r["NotAvailableReason"])))
-                throw new Refused("Approval code and not available reason are required.");
-            if ((int?)r["Rating"] is int rating && (rating < 1 || rating > (int)settings["ShiftDocketMaxRating"])) throw new Refused("Invalid rating.");
+                throw new Refused("Approval code and not available reason are required.", false);
+            if ((int?)r["Rating"] is int rating && (rating < 1 || rating > (int)settings["ShiftDocketMaxRating"])) throw new Refused("Invalid rating.", false);
 
             docket["Approved"] = true;
             docket["SupervisorNotAvailable"] = notAvailable;
