@@ -12,7 +12,8 @@ namespace ApiServer
         static void MapChecklist(WebApplication app, Store store)
         {
             ChecklistData.Seed(store);
-            void Post(string action, Func<HttpContext, JObject, JObject, object> handler) => Handlers.Map(app, store, "POST", "/api/Checklist/" + action, handler);
+            // The actions answering a bool answer false when refused (the model the app reads).
+            void Post(string action, Func<HttpContext, JObject, JObject, object> handler, object refusedModel = null) => Handlers.Map(app, store, "POST", "/api/Checklist/" + action, handler, refusedModel);
             string BaseUrl(HttpContext ctx) => $"{ctx.Request.Scheme}://{ctx.Request.Host}";
 
             Post("GeneralChecklistModel", (ctx, me, body) =>
@@ -64,7 +65,7 @@ namespace ApiServer
                 store.List("ChecklistUploads").Where(u => (int?)u["ChecklistId"] == (int)checklist["ChecklistId"]).ToList().ForEach(u => u.Remove());
                 checklist.Remove();
                 return true;
-            });
+            }, false);
             Post("GetChecklist", (ctx, me, body) => ChecklistData.Entry(store, ChecklistData.Find(store, (int?)body["ChecklistId"]), BaseUrl(ctx)));
             Post("SaveCheckList", (ctx, me, body) =>
             {
@@ -84,7 +85,7 @@ namespace ApiServer
                 foreach (var key in new[] { "Latitude", "Longitude", "Address" })
                     checklist[key] = body[key];
                 return true;
-            });
+            }, false);
             Post("DeleteChecklistSection", (ctx, me, body) =>
             {
                 var sectionId = (int?)body["ChecklistSectionId"];
@@ -100,7 +101,7 @@ namespace ApiServer
                     copies[i]["MultiNumber"] = copies.Count > 1 ? i + 1 : null;
                 ChecklistData.Renumber(checklist);
                 return true;
-            });
+            }, false);
             Post("DeleteChecklistPhoto", (ctx, me, body) =>
             {
                 var checklist = ChecklistData.Editable(store, (int?)body["CheckListId"]);
@@ -113,7 +114,7 @@ namespace ApiServer
                     throw new RequestRefused("Photo not found.");
                 photos.Concat(uploads).ToList().ForEach(p => p.Remove());
                 return true;
-            });
+            }, false);
             Post("UploadChecklistPhoto", (ctx, me, body) =>
             {
                 var checklist = ChecklistData.Editable(store, int.TryParse(ctx.Request.Form["ChecklistId"], out var id) ? id : null);
@@ -270,7 +271,7 @@ namespace ApiServer
         public static IEnumerable<JObject> GeneralItems(Store store, JObject employee, DateTime date) => Checklists(store)
             .Where(c => (int?)c["CreatedByEmployeeId"] == (int)employee["EmployeeId"] && c["ShiftId"]?.Type is null or JTokenType.Null
                 && (!Submitted(c) || ((DateTime)c["CreatedDateTime"]).Date == date.Date))
-            .OrderByDescending(c => (DateTime)c["CreatedDateTime"]);
+            .OrderByDescending(c => (DateTime)c["CreatedDateTime"]).ThenByDescending(c => (int)c["ChecklistId"]);
 
         static string EmployeeName(Store store, JToken id) => (string)store.Employees.FirstOrDefault(e => (int)e["EmployeeId"] == (int?)id)?["EmployeeName"];
 
