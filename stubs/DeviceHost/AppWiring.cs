@@ -1,7 +1,7 @@
 // Stands in for Android starting the app: it creates the app's Application (VelreTec.MainApplication, whose
 // OnCreate builds MauiProgram.CreateMauiApp()), runs MainActivity's OnCreate/OnStart, and plays Firebase,
 // which hands the app a device token (OnNewToken) and delivers push messages (OnMessageReceived). The
-// notifications the app posts are shown on the phone.
+// notifications and toasts the app posts are shown on the phone.
 using Android.App;
 using Android.Runtime;
 using Firebase.Messaging;
@@ -17,7 +17,11 @@ static class AppWiring
     /// handle constructor, then calls OnCreate.</summary>
     public static IPlatformApplication CreateApplication(Phone device)
     {
-        if (phone == null) NotificationManager.Posted += (id, notification) => phone.Say($"notification {id}: {notification}");
+        if (phone == null)
+        {
+            NotificationManager.Posted += (id, notification) => phone.Say($"notification {id}: {notification}");
+            CommunityToolkit.Maui.Alerts.Toast.Shown += toast => phone.Say($"toast: {toast.Text}");
+        }
         (phone, activity) = (device, null);
         var application = new VelreTec.MainApplication(IntPtr.Zero, JniHandleOwnership.DoNotTransfer);
         application.OnCreate();
