@@ -276,7 +276,7 @@ namespace ApiServer
                 .Where(s => s.Date >= DateTime.Today && ((int)s.Date.DayOfWeek + 6) % 7 + 1 == (int)availability["WeekDay"]
                     && store.List("ShiftEmployees").Any(e => (int?)e["ShiftId"] == (int)s.Shift["ShiftId"] && (int?)e["EmployeeId"] == (int)employee["EmployeeId"] && (bool?)e["Confirmed"] == true)
                     && !(bool)availability[s.Night ? "AvailableNight" : "AvailableDay"])
-                .OrderBy(s => s.Date).Select(s => $"{(s.Night ? "night" : "day")} shift on {DateText.Date(s.Date)}").ToList();
+                .OrderBy(s => s.Date).Select(s => $"{(s.Night ? "night" : "day")} shift on {DateText.Date(s.Date)}").Distinct().ToList();
             return clashes.Count == 0 ? null : $"You are confirmed for a {string.Join(", ", clashes)}. Those shifts still stand; please speak to your supervisor.";
         }
     }
