@@ -32,9 +32,9 @@ public sealed class ServiceAttribute : Attribute
 [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 public sealed class IntentFilterAttribute : Attribute
 {
-    public IntentFilterAttribute(string[] actions) => Actions = actions;
-
-    public string[] Actions { get; }
+    public IntentFilterAttribute(string[] actions)
+    {
+    }
 }
 
 #endregion
@@ -102,14 +102,8 @@ public class NotificationChannel
 {
     public NotificationChannel(string id, string name, NotificationImportance importance)
     {
-        Id = id;
-        Name = name;
-        Importance = importance;
     }
 
-    public string Id { get; }
-    public string Name { get; }
-    public NotificationImportance Importance { get; }
     public string? Description { get; set; }
 }
 
@@ -119,10 +113,6 @@ public class Notification
     public string? Title { get; init; }
     public string? Text { get; init; }
     public string? BigText { get; init; }
-    public int SmallIcon { get; init; }
-    public bool AutoCancel { get; init; }
-    public bool ShowWhen { get; init; }
-    public PendingIntent? ContentIntent { get; init; }
 
     public override string ToString() => $"{Title}: {BigText ?? Text} (channel {ChannelId})";
 }
@@ -131,24 +121,21 @@ public class NotificationManager
 {
     internal static NotificationManager Instance { get; } = new();
 
-    readonly Dictionary<string, NotificationChannel> channels = new();
-
     /// <summary>
-    /// The device host subscribes to show posted notifications (id, notification); with no subscriber they go to
-    /// the console.
+    /// The device host subscribes to show posted notifications (id, notification).
     /// </summary>
     public static event Action<int, Notification>? Posted;
 
     public static NotificationManager FromContext(Context context) => Instance;
 
-    public IList<NotificationChannel> NotificationChannels => channels.Values.ToList();
-
-    // Creating a channel again updates it.
-    public void CreateNotificationChannel(NotificationChannel channel) => channels[channel.Id] = channel;
+    // Channels are not kept: the app creates its channel only when OperatingSystem.IsAndroidVersionAtLeast(26),
+    // which is false off Android, so Notify does not check them.
+    public void CreateNotificationChannel(NotificationChannel channel)
+    {
+    }
 
     /// <summary>
-    /// As on Android from API 33, nothing is shown without the POST_NOTIFICATIONS grant. Channels are not checked:
-    /// the app creates its channel only when OperatingSystem.IsAndroidVersionAtLeast(26), which is false off Android.
+    /// As on Android from API 33, nothing is shown without the POST_NOTIFICATIONS grant.
     /// </summary>
     public void Notify(int id, Notification notification)
     {
@@ -158,14 +145,7 @@ public class NotificationManager
             return;
         }
 
-        if (Posted is { } posted)
-        {
-            posted(id, notification);
-        }
-        else
-        {
-            Console.WriteLine($"[notification {id}] {notification}");
-        }
+        Posted?.Invoke(id, notification);
     }
 }
 
@@ -176,18 +156,10 @@ public enum PendingIntentFlags
     OneShot = 0x40000000
 }
 
+// The device host opens no notification, so the intent is not kept.
 public sealed class PendingIntent
 {
-    PendingIntent(Intent intent, PendingIntentFlags flags)
-    {
-        Intent = intent;
-        Flags = flags;
-    }
-
-    public Intent Intent { get; }
-    public PendingIntentFlags Flags { get; }
-
-    public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new(intent, flags);
+    public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new();
 }
 
 #endregion
@@ -195,25 +167,16 @@ public sealed class PendingIntent
 #region TimePickerDialog
 
 /// <summary>
-/// Holds the dialog's TimePicker; a change of the picker's time calls OnTimeChanged, as Android's listener does.
+/// The app's interval dialog derives from it; only MAUI's Android build creates one (ExtendedTimePickerHandler).
 /// </summary>
 public class TimePickerDialog
 {
-    readonly TimePicker timePicker;
-
     public TimePickerDialog(Context context, EventHandler<TimeSetEventArgs> callBack, int hourOfDay, int minute, bool is24HourView)
     {
-        timePicker = new TimePicker(hourOfDay, minute, OnTimeChanged);
     }
 
     public virtual void OnTimeChanged(TimePicker view, int hourOfDay, int minute)
     {
-    }
-
-    public void UpdateTime(int hourOfDay, int minuteOfHour)
-    {
-        timePicker.Hour = hourOfDay;
-        timePicker.Minute = minuteOfHour;
     }
 
     public class TimeSetEventArgs : EventArgs

@@ -29,25 +29,14 @@ namespace Android.Content
         SingleTop = 0x20000000
     }
 
+    // The device host opens no notification, so what the intent would start is not kept.
     public class Intent
     {
         public Intent(Context packageContext, Type type)
         {
-            Context = packageContext;
-            ComponentType = type;
         }
 
-        public Context Context { get; }
-        public Type ComponentType { get; }
-        public ActivityFlags Flags { get; private set; }
-
-        public Intent AddFlags(ActivityFlags flags)
-        {
-            Flags |= flags;
-            return this;
-        }
-
-        public override string ToString() => $"{ComponentType.Name} ({Flags})";
+        public Intent AddFlags(ActivityFlags flags) => this;
     }
 }
 

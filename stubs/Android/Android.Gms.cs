@@ -10,9 +10,6 @@ namespace Android.Gms.Tasks
 
         internal System.Threading.Tasks.Task<object?> Inner { get; }
 
-        public bool IsComplete => Inner.IsCompleted;
-        public object? Result => Inner.Result;
-
         internal static Task FromResult(object? result) => new(System.Threading.Tasks.Task.FromResult(result));
     }
 }

@@ -1,12 +1,8 @@
-// Stands in for Android.Graphics (Bitmap, BitmapFactory, Matrix, ColorSpace) of Mono.Android; the pixel work is
+// Stands in for Android.Graphics (Bitmap, BitmapFactory, Matrix) of Mono.Android; the pixel work is
 // handed on to SkiaSharp.
 using SkiaSharp;
 
 namespace Android.Graphics;
-
-public sealed class ColorSpace
-{
-}
 
 public sealed class Matrix : IDisposable
 {
@@ -37,9 +33,7 @@ public sealed class Bitmap : IDisposable
 
     public enum CompressFormat
     {
-        Jpeg,
-        Png,
-        Webp
+        Jpeg
     }
 
     public int Width => pixels.Width;
@@ -72,16 +66,8 @@ public sealed class Bitmap : IDisposable
         return new Bitmap(result);
     }
 
-    public bool Compress(CompressFormat format, int quality, Stream stream)
-    {
-        var encoded = format switch
-        {
-            CompressFormat.Png => SKEncodedImageFormat.Png,
-            CompressFormat.Webp => SKEncodedImageFormat.Webp,
-            _ => SKEncodedImageFormat.Jpeg
-        };
-        return pixels.Encode(stream, encoded, quality);
-    }
+    // JPEG is the only format the app asks for.
+    public bool Compress(CompressFormat format, int quality, Stream stream) => pixels.Encode(stream, SKEncodedImageFormat.Jpeg, quality);
 
     public void Recycle() => pixels.Dispose();
 

@@ -16,6 +16,6 @@ public static class Build
 {
     public static class VERSION
     {
-        public static BuildVersionCodes SdkInt { get; set; } = BuildVersionCodes.UpsideDownCake;
+        public static BuildVersionCodes SdkInt { get; } = BuildVersionCodes.UpsideDownCake;
     }
 }

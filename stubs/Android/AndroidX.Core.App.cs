@@ -26,33 +26,27 @@ public class NotificationCompat
         string channelId;
         string? title;
         string? text;
-        int smallIcon;
-        bool autoCancel;
-        bool showWhen = true;
         Style? style;
-        PendingIntent? contentIntent;
 
         public Builder(Context context, string channelId) => this.channelId = channelId;
 
         public Builder SetContentTitle(string title) { this.title = title; return this; }
         public Builder SetContentText(string text) { this.text = text; return this; }
-        public Builder SetSmallIcon(int icon) { smallIcon = icon; return this; }
-        public Builder SetAutoCancel(bool autoCancel) { this.autoCancel = autoCancel; return this; }
-        public Builder SetShowWhen(bool show) { showWhen = show; return this; }
         public Builder SetStyle(Style style) { this.style = style; return this; }
-        public Builder SetContentIntent(PendingIntent intent) { contentIntent = intent; return this; }
         public Builder SetChannelId(string channelId) { this.channelId = channelId; return this; }
+
+        // The phone shows notifications as text: the icon, how they behave when tapped and the time are not kept.
+        public Builder SetSmallIcon(int icon) => this;
+        public Builder SetAutoCancel(bool autoCancel) => this;
+        public Builder SetShowWhen(bool show) => this;
+        public Builder SetContentIntent(PendingIntent intent) => this;
 
         public Notification Build() => new()
         {
             ChannelId = channelId,
             Title = title,
             Text = text,
-            BigText = (style as BigTextStyle)?.Text,
-            SmallIcon = smallIcon,
-            AutoCancel = autoCancel,
-            ShowWhen = showWhen,
-            ContentIntent = contentIntent
+            BigText = (style as BigTextStyle)?.Text
         };
     }
 }

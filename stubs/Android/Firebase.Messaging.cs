@@ -16,30 +16,22 @@ public class FirebaseMessagingService : Android.App.Service
     }
 }
 
+/// <summary>
+/// A notification message with its body; the device host delivers no title or data.
+/// </summary>
 public class RemoteMessage
 {
-    readonly Notification? notification;
+    readonly Notification notification;
 
-    public RemoteMessage(string? title, string? body, IDictionary<string, string>? data = null)
-    {
-        notification = title is null && body is null ? null : new Notification(title, body);
-        Data = data ?? new Dictionary<string, string>();
-    }
+    public RemoteMessage(string body) => notification = new Notification(body);
 
-    public IDictionary<string, string> Data { get; }
-
-    public Notification? GetNotification() => notification;
+    public Notification GetNotification() => notification;
 
     public class Notification
     {
-        internal Notification(string? title, string? body)
-        {
-            Title = title;
-            Body = body;
-        }
+        internal Notification(string body) => Body = body;
 
-        public string? Title { get; }
-        public string? Body { get; }
+        public string Body { get; }
     }
 }
 
@@ -47,36 +39,34 @@ public class FirebaseMessaging
 {
     FirebaseMessagingService? service;
 
-    public static FirebaseMessaging Instance { get; } = new();
+    // The device's current token; null after DeleteToken until GetToken makes a new one.
+    string? token;
 
-    /// <summary>
-    /// The device's current token; null after DeleteToken until GetToken makes a new one.
-    /// </summary>
-    public string? Token { get; private set; }
+    public static FirebaseMessaging Instance { get; } = new();
 
     /// <summary>
     /// The app's messaging service, created on first use from the class the app marks [Service], as Android
     /// creates it from the manifest.
     /// </summary>
-    public FirebaseMessagingService Service => service ??= (FirebaseMessagingService)Activator.CreateInstance(
+    FirebaseMessagingService Service => service ??= (FirebaseMessagingService)Activator.CreateInstance(
         AppDomain.CurrentDomain.GetAssemblies()
             .Where(assembly => assembly.GetReferencedAssemblies().Any(name => name.Name == "Mono.Android")).SelectMany(assembly => assembly.GetTypes())
             .First(type => type.IsSubclassOf(typeof(FirebaseMessagingService)) && type.GetCustomAttribute<Android.App.ServiceAttribute>() is not null))!;
 
     public Android.Gms.Tasks.Task DeleteToken()
     {
-        Token = null;
+        token = null;
         return Android.Gms.Tasks.Task.FromResult(null);
     }
 
     // A device without a token gets a new one, and the app's service hears of it through OnNewToken.
     public Android.Gms.Tasks.Task GetToken()
     {
-        if (Token is null)
+        if (token is null)
         {
             SetToken($"{RandomToken(11)}:APA91b{RandomToken(134)}");
         }
-        return Android.Gms.Tasks.Task.FromResult(Token);
+        return Android.Gms.Tasks.Task.FromResult(token);
     }
 
     /// <summary>
@@ -84,7 +74,7 @@ public class FirebaseMessaging
     /// </summary>
     public void SetToken(string token)
     {
-        Token = token;
+        this.token = token;
         Service.OnNewToken(token);
     }
 

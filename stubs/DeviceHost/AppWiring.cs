@@ -50,5 +50,5 @@ static class AppWiring
     }
 
     /// <summary>Firebase delivers a notification message: OnMessageReceived with the text as the notification body.</summary>
-    public static void Push(string text) => FirebaseMessaging.Instance.Deliver(new RemoteMessage(null, text));
+    public static void Push(string text) => FirebaseMessaging.Instance.Deliver(new RemoteMessage(text));
 }

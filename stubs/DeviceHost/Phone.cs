@@ -2,12 +2,15 @@
 // shows the current screen as numbered text and carries out what the user does on it: typing, picking,
 // toggling, tapping, pull to refresh, the back button, the flyout menu, alerts and action sheets, drawing,
 // and the push messages and tokens that Firebase would deliver.
-using System.Collections;
 using System.Globalization;
 using System.Reflection;
 using System.Text;
+using CommunityToolkit.Maui.Views;
 using Microsoft.Maui.Controls.Internals;
 using Microsoft.Maui.Graphics;
+using SkiaSharp;
+using SkiaSharp.Views.Maui;
+using SkiaSharp.Views.Maui.Controls;
 
 namespace DeviceHost;
 
@@ -124,7 +127,6 @@ public class Phone
 
         protected override object Invoke(MethodInfo method, object[] args)
         {
-            var page = (Page)args[0];
             switch (args[1])
             {
                 case AlertArguments a:
@@ -135,12 +137,6 @@ public class Phone
                     var options = s.Buttons.Concat([s.Destruction, s.Cancel]).Where(b => b != null).ToList();
                     _ = device.Ask($"ACTION SHEET {s.Title}", options).ContinueWith(t => s.SetResult(t.Result ?? s.Cancel));
                     break;
-                case PromptArguments p:
-                    _ = device.Ask($"PROMPT {p.Title}: {p.Message} (type the answer, 'back' to cancel)", null).ContinueWith(t => p.SetResult(t.Result));
-                    break;
-                case bool busy:
-                    device.Say($"{page.Title} busy: {busy}");
-                    break;
             }
             return null;
         }
@@ -150,29 +146,14 @@ public class Phone
 
     #region The screen
 
-    record Target(Element Element, Element List = null, object Item = null, int Index = -1);
-    readonly List<Target> targets = [];
+    readonly List<Element> targets = [];
 
     public Page CurrentPage => Loop.IsUiThread ? Top() : Loop.Run(Top).GetAwaiter().GetResult();
 
-    Page Top()
-    {
-        Page page = Window.Navigation.ModalStack.LastOrDefault() ?? Window.Page;
-        while (true)
-        {
-            var inner = page switch
-            {
-                // A ShellContent's page is made when it is first shown.
-                Shell shell => shell.CurrentPage ?? ((IShellContentController)shell.CurrentItem?.CurrentItem?.CurrentItem)?.GetOrCreateContent(),
-                NavigationPage navigation => navigation.CurrentPage,
-                FlyoutPage flyout => flyout.Detail,
-                TabbedPage tabs => tabs.CurrentPage,
-                _ => null,
-            };
-            if (inner == null) return page;
-            page = inner;
-        }
-    }
+    // A ShellContent's page is made when it is first shown.
+    Page Top() => Window.Page is Shell shell
+        ? shell.CurrentPage ?? ((IShellContentController)shell.CurrentItem?.CurrentItem?.CurrentItem)?.GetOrCreateContent() ?? shell
+        : Window.Page;
 
     /// <summary>The pages on screen are platform-enabled, as their handlers would make them (alerts wait for it).
     /// Alerts and action sheets go to the window's AlertManager subscription, which the platform provides
@@ -204,24 +185,24 @@ public class Phone
         targets.Clear();
         var page = Top();
         var text = new StringBuilder($"== {page.Title ?? page.GetType().Name} ==\n");
-        if (Window.Page is Shell shell && Window.Navigation.ModalStack.Count == 0)
+        if (Window.Page is Shell shell)
             text.AppendLine("flyout: " + string.Join(" | ", FlyoutItems(shell).Select(Title)));
         foreach (var item in page.ToolbarItems)
-            text.AppendLine($"{Number(new Target(item))}. [toolbar] {item.Text}");
+            text.AppendLine($"{Number(item)}. [toolbar] {item.Text}");
         Walk(page is ContentPage content ? content.Content : page, text, "", false);
         if (Pending is { } question)
             text.AppendLine($"?? {question.Text}" + (question.Options == null ? "" : "  answer: " + string.Join(" | ", question.Options.Select((o, i) => $"{i + 1}) {o}"))));
         return text.ToString();
     }
 
-    int Number(Target target) { targets.Add(target); return targets.Count; }
+    int Number(Element target) { targets.Add(target); return targets.Count; }
 
     void Walk(Element e, StringBuilder text, string indent, bool interactiveOnly)
     {
         if (e == null || e is VisualElement { IsVisible: false }) return;
         var (line, numbered, inside) = Describe(e);
         if (line != null && (numbered || !interactiveOnly))
-            text.AppendLine(indent + (numbered ? $"{Number(new Target(e))}. " : "") + line
+            text.AppendLine(indent + (numbered ? $"{Number(e)}. " : "") + line
                 + (e is VisualElement { IsEnabled: false } ? " (disabled)" : ""));
         if (!inside) return;
         if (e is ItemsView or ListView)
@@ -259,12 +240,11 @@ public class Phone
             case CheckBox check: return ($"checkbox: [{(check.IsChecked ? "x" : " ")}]", true, false);
             case RadioButton radio: return ($"radio ({(radio.IsChecked ? "o" : " ")}) {radio.Content}", true, false);
             case Button button: return ($"[button] {button.Text}", true, false);
-            case ImageButton image: return ($"[image button] {image.AutomationId ?? image.Source?.ToString()}", true, false);
             case ActivityIndicator { IsRunning: true }: return ("(busy)", false, false);
             case RefreshView { IsRefreshing: true }: return ("(refreshing)", false, true);
+            case DrawingView drawing: return ($"[drawing] {drawing.Lines.Count} lines", true, false);
+            case SKCanvasView: return ("[canvas]", true, false);
         }
-        if (e.GetType().GetProperty("Lines")?.GetValue(e) is IList lines) return ($"[drawing] {lines.Count} lines", true, false);
-        if (e.GetType().Name == "SKCanvasView") return ("[canvas]", true, false);
         if (HasTap(e)) return ("[tap] " + string.Join(" | ", Texts(e)), true, true);
         return (null, false, true);
     }
@@ -277,23 +257,20 @@ public class Phone
     void Rows(Element list, StringBuilder text, string indent)
     {
         var items = ((list as ItemsView)?.ItemsSource ?? (list as ListView)?.ItemsSource)?.Cast<object>().ToList() ?? [];
-        var header = (list as StructuredItemsView)?.Header ?? (list as ListView)?.Header;
-        var footer = (list as StructuredItemsView)?.Footer ?? (list as ListView)?.Footer;
-        Part(list, header, text, indent);
         if (items.Count == 0) Part(list, (list as ItemsView)?.EmptyView, text, indent);
         for (int i = 0; i < items.Count; i++)
         {
             Element row = list is ListView listView ? Cell(listView, i) : RowView((ItemsView)list, items[i]);
             var view = row is ViewCell cell ? cell.View : row;
+            // A grouped ListView's group header is a TextCell (GroupDisplayBinding).
             var rowText = row is TextCell textCell ? [textCell.Text, textCell.Detail] : Texts(view);
-            text.AppendLine($"{indent}{Number(new Target(view, list, items[i], i))}. [row] {string.Join(" | ", rowText.Where(t => !string.IsNullOrEmpty(t)))}");
+            text.AppendLine($"{indent}{Number(view)}. [row] {string.Join(" | ", rowText.Where(t => !string.IsNullOrEmpty(t)))}");
             if (view is View) foreach (var child in ((IVisualTreeElement)view).GetVisualChildren().OfType<Element>()) Walk(child, text, indent + "  ", true);
             // A grouped ListView's row is its group's header; the group's members follow it.
             if (list is ListView { IsGroupingEnabled: true } grouped)
                 foreach (var member in ((ITemplatedItemsView<Cell>)grouped).TemplatedItems.GetGroup(i).OfType<ViewCell>())
                     Walk(member.View, text, indent + "  ", false);
         }
-        Part(list, footer, text, indent);
     }
 
     void Part(Element list, object part, StringBuilder text, string indent)
@@ -339,14 +316,14 @@ public class Phone
         {
             case "answer": await Loop.Run(() => Answer(rest)); break;
             case "back": await Loop.Run(() => { if (Pending != null) Answer(null); else Back(); }); break;
-            case "type": await Loop.Run(() => (Get(args[0]).Element as InputView ?? throw new ArgumentException("not an entry")).Text = arg2); break;
-            case "pick": await Loop.Run(() => Pick(Get(args[0]).Element, arg2)); break;
-            case "toggle": await Loop.Run(() => Toggle(Get(args[0]).Element)); break;
+            case "type": await Loop.Run(() => (Get(args[0]) as InputView ?? throw new ArgumentException("not an entry")).Text = arg2); break;
+            case "pick": await Loop.Run(() => Pick(Get(args[0]), arg2)); break;
+            case "toggle": await Loop.Run(() => Toggle(Get(args[0]))); break;
             case "tap": await Loop.Run(() => Tap(Get(args[0]))); break;
             case "refresh": await Loop.Run(Refresh); break;
             case "flyout": Say("flyout: " + await Loop.Run(() => string.Join(" | ", FlyoutItems(Shell()).Select((e, i) => $"{i + 1}) {Title(e)}")))); break;
             case "open": await Loop.Run(() => Open(rest)); break;
-            case "draw": await Loop.Run(() => Draw(Get(args[0]).Element, arg2)); break;
+            case "draw": await Loop.Run(() => Draw(Get(args[0]), arg2)); break;
             case "push": await Task.Run(() => AppWiring.Push(rest)); break;
             case "token": await Task.Run(() => AppWiring.NewToken(this, rest)); break;
             case "wait": await Task.Delay(TimeSpan.FromSeconds(double.Parse(rest == "" ? "1" : rest, CultureInfo.InvariantCulture))); break;
@@ -356,7 +333,7 @@ public class Phone
         Render();
     }
 
-    Target Get(string number) => int.TryParse(number, out int n) && n >= 1 && n <= targets.Count
+    Element Get(string number) => int.TryParse(number, out int n) && n >= 1 && n <= targets.Count
         ? targets[n - 1] : throw new ArgumentException($"no element {number} on the screen (render again)");
 
     Shell Shell() => Window.Page as Shell ?? throw new InvalidOperationException("the screen has no flyout");
@@ -388,9 +365,8 @@ public class Phone
         }
     }
 
-    static void Tap(Target target)
+    static void Tap(Element e)
     {
-        var e = target.Element;
         if (e is VisualElement { IsEnabled: false }) throw new InvalidOperationException("that element is disabled");
         switch (e)
         {
@@ -398,12 +374,7 @@ public class Phone
             case IButton button: button.Pressed(); button.Released(); button.Clicked(); return;
             case Switch or CheckBox or RadioButton: Toggle(e); return;
         }
-        if (target.List is ListView list) list.NotifyRowTapped(target.Index, Cell(list, target.Index));
-        if (target.List is SelectableItemsView items)
-        {
-            if (items.SelectionMode == SelectionMode.Single) items.SelectedItem = target.Item;
-            else if (items.SelectionMode == SelectionMode.Multiple && !items.SelectedItems.Remove(target.Item)) items.SelectedItems.Add(target.Item);
-        }
+        // A row or a view with a tap gesture: the app's lists select nothing, their rows take taps through gestures.
         var sendTapped = typeof(TapGestureRecognizer).GetMethod("SendTapped", Any)!;
         foreach (var tap in ((e as View)?.GestureRecognizers.OfType<TapGestureRecognizer>() ?? []).ToList())
             sendTapped.Invoke(tap, [e, null]);
@@ -411,11 +382,9 @@ public class Phone
 
     void Refresh()
     {
-        var page = Top();
-        var all = Descendants(page).ToList();
-        if (all.OfType<RefreshView>().FirstOrDefault(r => r.IsEnabled && r.IsRefreshEnabled) is { } refresh) refresh.IsRefreshing = true;
-        else if (all.OfType<ListView>().FirstOrDefault(l => l.IsPullToRefreshEnabled) is { } list) list.BeginRefresh();
-        else throw new InvalidOperationException("nothing to pull to refresh on this screen");
+        var refresh = Descendants(Top()).OfType<RefreshView>().FirstOrDefault(r => r.IsEnabled && r.IsRefreshEnabled)
+            ?? throw new InvalidOperationException("nothing to pull to refresh on this screen");
+        refresh.IsRefreshing = true;
     }
 
     static IEnumerable<Element> Descendants(Element e) =>
@@ -436,33 +405,26 @@ public class Phone
         return ((IShellController)shell).OnFlyoutItemSelectedAsync(item);
     }
 
-    /// <summary>Draws one line through the points: on a drawing view it becomes one of its Lines; a canvas gets the touches.</summary>
+    /// <summary>Draws one line through the points: on a drawing view it becomes one of its Lines, in the view's colour and
+    /// width; a canvas gets the touches.</summary>
     static void Draw(Element e, string pointsText)
     {
         var points = pointsText.Split(' ', StringSplitOptions.RemoveEmptyEntries)
             .Select(p => p.Split(',')).Select(p => new PointF(float.Parse(p[0], CultureInfo.InvariantCulture), float.Parse(p[1], CultureInfo.InvariantCulture))).ToList();
-        if (e.GetType().GetProperty("Lines")?.GetValue(e) is IList lines)
+        switch (e)
         {
-            var lineType = lines.GetType().GetGenericArguments()[0];
-            if (lineType.IsInterface)
-                lineType = lineType.Assembly.GetTypes().First(t => lineType.IsAssignableFrom(t) && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null);
-            var line = Activator.CreateInstance(lineType);
-            var linePoints = (IList)lineType.GetProperty("Points")!.GetValue(line);
-            foreach (var point in points) linePoints.Add(point);
-            lines.Add(line);
-            e.GetType().GetMethods(Any).FirstOrDefault(m => m.Name.EndsWith("OnDrawingLineCompleted") && m.GetParameters().Length == 1)?.Invoke(e, [line]);
-            return;
-        }
-        // A canvas takes touch events: pressed at the first point, moved through the rest, released at the last.
-        var onTouch = e.GetType().GetInterfaces().Append(e.GetType()).SelectMany(t => t.GetMethods(Any))
-            .FirstOrDefault(m => m.Name.EndsWith("OnTouch") && m.GetParameters().Length == 1) ?? throw new ArgumentException("nothing to draw on");
-        var argsType = onTouch.GetParameters()[0].ParameterType;
-        var ctor = argsType.GetConstructors().First(c => c.GetParameters().Length == 4);
-        var (actionType, pointType) = (ctor.GetParameters()[1].ParameterType, ctor.GetParameters()[2].ParameterType);
-        for (int i = 0; i < points.Count; i++)
-        {
-            var action = Enum.Parse(actionType, i == 0 ? "Pressed" : i == points.Count - 1 ? "Released" : "Moved");
-            onTouch.Invoke(e, [ctor.Invoke([1L, action, Activator.CreateInstance(pointType, points[i].X, points[i].Y), i < points.Count - 1])]);
+            case DrawingView drawing:
+                drawing.Lines.Add(new DrawingLine { Points = new(points), LineColor = drawing.LineColor, LineWidth = drawing.LineWidth });
+                break;
+            // A canvas takes touch events: pressed at the first point, moved through the rest, released at the last.
+            case SKCanvasView canvas:
+                for (int i = 0; i < points.Count; i++)
+                {
+                    var action = i == 0 ? SKTouchAction.Pressed : i == points.Count - 1 ? SKTouchAction.Released : SKTouchAction.Moved;
+                    canvas.SendTouch(new SKTouchEventArgs(1, action, new SKPoint(points[i].X, points[i].Y), i < points.Count - 1));
+                }
+                break;
+            default: throw new ArgumentException("nothing to draw on");
         }
     }
 

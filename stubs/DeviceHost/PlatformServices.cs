@@ -180,17 +180,13 @@ sealed class PlatformServices(Phone device) : IPreferences, ISecureStorage, IFil
         return new Location(double.Parse(parts[0], CultureInfo.InvariantCulture), double.Parse(parts[1], CultureInfo.InvariantCulture)) { Timestamp = DateTimeOffset.Now, Accuracy = 10 };
     }
 
-    public bool IsListeningForeground { get; private set; }
+    // The app asks for single locations only; it never listens for changes.
+    public bool IsListeningForeground => false;
     public bool IsEnabled => true;
-    public event EventHandler<GeolocationLocationChangedEventArgs> LocationChanged;
+    public event EventHandler<GeolocationLocationChangedEventArgs> LocationChanged { add { } remove { } }
     public event EventHandler<GeolocationListeningFailedEventArgs> ListeningFailed { add { } remove { } }
-    public Task<bool> StartListeningForegroundAsync(GeolocationListeningRequest request)
-    {
-        IsListeningForeground = true;
-        LocationChanged?.Invoke(this, new GeolocationLocationChangedEventArgs(CurrentLocation()));
-        return Task.FromResult(true);
-    }
-    public void StopListeningForeground() => IsListeningForeground = false;
+    public Task<bool> StartListeningForegroundAsync(GeolocationListeningRequest request) => throw new NotSupportedException();
+    public void StopListeningForeground() { }
 
     // This device has no geocoder backend (Android's Geocoder needs Google's online service): no addresses found.
     public Task<IEnumerable<Placemark>> GetPlacemarksAsync(double latitude, double longitude) => Task.FromResult(Enumerable.Empty<Placemark>());

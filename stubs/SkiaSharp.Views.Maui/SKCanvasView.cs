@@ -16,32 +16,24 @@ public class SKCanvasView : View
     }
 
     /// <summary>
-    /// The size of the last painted surface: the view's size, or 300x300 while it has not been laid out.
+    /// Paints a surface of the view's size, or 300x300 while it has not been laid out.
     /// </summary>
-    public SKSize CanvasSize { get; private set; }
-
     public void InvalidateSurface()
     {
         var info = Width > 0 && Height > 0 ? new SKImageInfo((int)Width, (int)Height) : new SKImageInfo(300, 300);
-        CanvasSize = new SKSize(info.Width, info.Height);
         using var surface = SKSurface.Create(info);
-        OnPaintSurface(new SKPaintSurfaceEventArgs(surface, info));
+        PaintSurface?.Invoke(this, new SKPaintSurfaceEventArgs(surface, info));
     }
 
     /// <summary>
     /// The device host delivers a touch here; like the platform view, it is passed on only when touch events
-    /// are enabled. Returns whether the handler marked it handled.
+    /// are enabled.
     /// </summary>
-    public bool SendTouch(SKTouchEventArgs e)
+    public void SendTouch(SKTouchEventArgs e)
     {
         if (EnableTouchEvents)
         {
-            OnTouch(e);
+            Touch?.Invoke(this, e);
         }
-        return e.Handled;
     }
-
-    protected virtual void OnPaintSurface(SKPaintSurfaceEventArgs e) => PaintSurface?.Invoke(this, e);
-
-    protected virtual void OnTouch(SKTouchEventArgs e) => Touch?.Invoke(this, e);
 }

@@ -14,55 +14,37 @@ public enum FlattenOptions
 
 public class SfPdfViewer : ContentView
 {
-    public static readonly BindableProperty ShowToolbarsProperty = BindableProperty.Create(nameof(ShowToolbars), typeof(bool), typeof(SfPdfViewer), true);
-
-    readonly Label licenseNotice = new();
     readonly Label document = new();
 
     public SfPdfViewer()
     {
-        Content = new VerticalStackLayout { Children = { licenseNotice, document } };
-        ShowLicenseNotice();
+        Content = new VerticalStackLayout { Children = { new Label { Text = SyncfusionLicenseProvider.UnlicensedNotice }, document } };
     }
 
-    public bool ShowToolbars
-    {
-        get => (bool)GetValue(ShowToolbarsProperty);
-        set => SetValue(ShowToolbarsProperty, value);
-    }
-
-    public int PageCount { get; private set; }
+    public bool ShowToolbars { get; set; } = true;
 
     /// <summary>
     /// Reads the whole stream (the caller keeps it open); a stream that is not a PDF shows a load failure, as the
     /// real viewer reports one instead of throwing.
     /// </summary>
-    public void LoadDocument(Stream stream, string? password = null, FlattenOptions flattenOptions = FlattenOptions.None)
+    public void LoadDocument(Stream stream, string? password, FlattenOptions flattenOptions)
     {
-        ShowLicenseNotice();
         using var buffer = new MemoryStream();
         stream.CopyTo(buffer);
         var bytes = buffer.ToArray();
         var raw = Encoding.Latin1.GetString(bytes);
         if (!raw.StartsWith("%PDF-"))
         {
-            PageCount = 0;
             document.Text = "The document could not be loaded: it is not a PDF file.";
             return;
         }
 
-        PageCount = Regex.Matches(raw, @"/Type\s*/Page(?![A-Za-z])").Count;
+        var pageCount = Regex.Matches(raw, @"/Type\s*/Page(?![A-Za-z])").Count;
         var text = ReadText(bytes, raw);
-        document.Text = $"PDF, {PageCount} page{(PageCount == 1 ? "" : "s")}" + (text.Length > 0 ? Environment.NewLine + text : "");
+        document.Text = $"PDF, {pageCount} page{(pageCount == 1 ? "" : "s")}" + (text.Length > 0 ? Environment.NewLine + text : "");
     }
 
-    public void UnloadDocument()
-    {
-        PageCount = 0;
-        document.Text = string.Empty;
-    }
-
-    void ShowLicenseNotice() => licenseNotice.Text = SyncfusionLicenseProvider.IsLicensed ? string.Empty : SyncfusionLicenseProvider.UnlicensedNotice;
+    public void UnloadDocument() => document.Text = string.Empty;
 
     /// <summary>
     /// The strings shown by Tj/TJ operators in the content streams (inflated when Flate-compressed).

@@ -7,8 +7,6 @@ public static class SyncfusionLicenseProvider
     internal const string UnlicensedNotice =
         "This application was built using an unlicensed Syncfusion component. A valid Syncfusion license key is required to remove this message.";
 
-    internal static bool IsLicensed => false;
-
     public static void RegisterLicense(string licenseKey)
     {
     }

@@ -1,50 +1,31 @@
-// Stands in for CommunityToolkit.Maui.Alerts.Toast, Core.IToast and Core.ToastDuration.
+// Stands in for CommunityToolkit.Maui.Alerts.Toast and Core.ToastDuration: the device host shows the toast's text.
 using CommunityToolkit.Maui.Core;
 
 namespace CommunityToolkit.Maui.Core
 {
     public enum ToastDuration
     {
-        Short,
-        Long
-    }
-
-    public interface IToast
-    {
-        string Text { get; }
-        ToastDuration Duration { get; }
-        double TextSize { get; }
-        Task Show(CancellationToken token = default);
+        Short
     }
 }
 
 namespace CommunityToolkit.Maui.Alerts
 {
-    public class Toast : IToast
+    public class Toast
     {
         /// <summary>
-        /// The device host subscribes to show toasts; with no subscriber the text goes to the console.
+        /// The device host subscribes to show toasts.
         /// </summary>
-        public static event Action<IToast>? Shown;
+        public static event Action<Toast>? Shown;
 
         public string Text { get; init; } = string.Empty;
-        public ToastDuration Duration { get; init; }
-        public double TextSize { get; init; }
 
-        public static IToast Make(string message, ToastDuration duration = ToastDuration.Short, double textSize = 14) =>
-            new Toast { Text = message, Duration = duration, TextSize = textSize };
+        // The phone shows text only, so the duration and text size are not kept.
+        public static Toast Make(string message, ToastDuration duration, double textSize) => new() { Text = message };
 
-        public Task Show(CancellationToken token = default)
+        public Task Show()
         {
-            token.ThrowIfCancellationRequested();
-            if (Shown is { } shown)
-            {
-                shown(this);
-            }
-            else
-            {
-                Console.WriteLine($"[toast] {Text}");
-            }
+            Shown?.Invoke(this);
             return Task.CompletedTask;
         }
     }

@@ -48,7 +48,7 @@ public class ByteArrayToImageSourceConverter : IValueConverter
 }
 
 /// <summary>
-/// Joins the non-blank items of a list with Separator (or with a string ConverterParameter).
+/// Joins the non-blank items of a list with Separator.
 /// </summary>
 public class ListToStringConverter : IValueConverter
 {
@@ -62,7 +62,7 @@ public class ListToStringConverter : IValueConverter
         }
 
         var texts = items.Cast<object?>().Select(item => item?.ToString()).Where(text => !string.IsNullOrWhiteSpace(text));
-        return string.Join(parameter as string ?? Separator, texts);
+        return string.Join(Separator, texts);
     }
 
     public object? ConvertBack(object? value, Type targetType, object? parameter, CultureInfo culture) => throw new NotSupportedException();

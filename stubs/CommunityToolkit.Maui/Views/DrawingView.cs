@@ -39,7 +39,7 @@ public class DrawingView : View
 
 public class DrawingLine : IDrawingLine
 {
-    public ObservableCollection<PointF> Points { get; set; } = new();
-    public Color LineColor { get; set; } = Colors.Black;
-    public float LineWidth { get; set; } = 5;
+    public ObservableCollection<PointF> Points { get; set; }
+    public Color LineColor { get; set; }
+    public float LineWidth { get; set; }
 }

@@ -59,7 +59,5 @@ public static class DrawingViewService
         return ValueTask.FromResult<Stream>(new MemoryStream(data.ToArray()));
     }
 
-    static SKColor ToSKColor(Color? color) => color is null
-        ? SKColors.Black
-        : new SKColor((byte)(color.Red * 255), (byte)(color.Green * 255), (byte)(color.Blue * 255), (byte)(color.Alpha * 255));
+    static SKColor ToSKColor(Color color) => new((byte)(color.Red * 255), (byte)(color.Green * 255), (byte)(color.Blue * 255), (byte)(color.Alpha * 255));
 }
