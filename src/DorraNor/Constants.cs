@@ -23,7 +23,6 @@ namespace DorraNor
 
         #region Messages
         public const string NoNetworkMessage = "Network connection required.";
-        public const string GeneralError = "Something went wrong. Please try again.";
         #endregion
 
         #region Notifications

@@ -1,14 +1,9 @@
 namespace DorraNor.Interfaces;
 
 /// <summary>
-/// Calls whose work differs by platform.
+/// Implemented by the platform's methods class (PlatformMethods_Windows); no caller goes through
+/// the interface, so it names no members.
 /// </summary>
 public interface IPlatformMethods
 {
-    string StampSystemVersion(string appVersion);
-    void Debug_Windows(string message);
-    void EnableProxySupport();
-    bool ValidateProxySettings();
-    bool ProxyAutoConfigUrlDetectionEnabled();
-    Uri? GetProxyAutoConfigUrl();
 }

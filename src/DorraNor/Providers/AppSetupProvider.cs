@@ -3,55 +3,55 @@ using RennoNia.Models.UI;
 
 namespace DorraNor.Providers
 {
-    /// <summary>
-    /// Holds the company's app setup, loaded once after login, and the labels it supplies.
-    /// </summary>
-    public static class AppSetupProvider
-    {
-        public static AppSetupModel AppSetupModel { get; private set; }
+	/// <summary>
+	/// Holds the company's app setup, loaded once after login, and the labels it supplies.
+	/// </summary>
+	public static class AppSetupProvider
+	{
+		public static AppSetupModel AppSetupModel { get; private set; }
 
-        /// <summary>
-        /// Why the last Initialize failed; empty after a success.
-        /// </summary>
-        public static string AppSetUpError { get; private set; }
+		/// <summary>
+		/// Why the last Initialize failed; empty after a success.
+		/// </summary>
+		public static string AppSetUpError { get; private set; }
 
-        public static async Task<bool> Initialize()
-        {
-            var result = await new ApplicationContext().ui.AppSetupModel();
+		public static async Task<bool> Initialize()
+		{
+			var result = await new ApplicationContext().ui.AppSetupModel();
 
-            if (result.IsSuccess)
-            {
-                AppSetupModel = result.Model;
-                AppSetUpError = string.Empty;
-            }
-            else
-            {
-                AppSetUpError = result.ScriptException?.Message;
-            }
+			if (result.IsSuccess)
+			{
+				AppSetupModel = result.Model;
+				AppSetUpError = string.Empty;
+			}
+			else
+			{
+				AppSetUpError = result.ScriptException?.Message;
+			}
 
-            return result.IsSuccess;
-        }
+			return result.IsSuccess;
+		}
 
-        /// <summary>
-        /// The company's label for key, or defaultValue when it has none.
-        /// </summary>
-        public static string GetDisplayLabel(string key, string defaultValue, bool plural = false)
-        {
-            var label = AppSetupModel?.DisplayLabels?.FirstOrDefault(l => l.Key == key);
+		/// <summary>
+		/// The company's label for key, or defaultValue when it has none.
+		/// </summary>
+		public static string GetDisplayLabel(string key, string defaultValue, bool plural = false)
+		{
+			var label = AppSetupModel?.DisplayLabels?.FirstOrDefault(l => l.Key == key);
 
-            if (label == null)
-                return defaultValue;
+			if (label == null)
+				return defaultValue;
 
-            return plural ? label.PluralLabel : label.Label;
-        }
+			return plural ? label.PluralLabel : label.Label;
+		}
 
-        /// <summary>
-        /// A ShiftRoleTypes value as the company names it; without a label the role name itself,
-        /// with "s" added for the plural.
-        /// </summary>
-        public static string GetShiftRoleDisplayName(string shiftRole, bool plural)
-        {
-            return GetDisplayLabel(shiftRole, plural ? shiftRole + "s" : shiftRole, plural);
-        }
-    }
+		/// <summary>
+		/// A ShiftRoleTypes value as the company names it; without a label the role name itself,
+		/// with "s" added for the plural.
+		/// </summary>
+		public static string GetShiftRoleDisplayName(string shiftRole, bool plural)
+		{
+			return GetDisplayLabel(shiftRole, plural ? shiftRole + "s" : shiftRole, plural);
+		}
+	}
 }

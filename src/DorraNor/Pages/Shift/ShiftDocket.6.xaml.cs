@@ -3,6 +3,7 @@ using Newtonsoft.Json;
 using System.Collections.ObjectModel;
 using System.Runtime.CompilerServices;
 using RennoNia.Models;
+using DorraNor.ViewModels.Shift;
 using DorraNor.ViewModels.Shift.Docket;
 namespace DorraNor.Pages.Shift;
 [QueryProperty("ShiftDocketId", "shiftDocketId")]

@@ -16,6 +16,5 @@ namespace RennoNia.Models.Notifications
 
     public class PushTemplate
     {
-        public string Body { get; set; }
     }
 }

@@ -34,8 +34,6 @@ namespace RennoNia.Models.Shift
 
     public class ShiftVehicleModel
     {
-        public int ShiftVehicleId { get; set; }
-        public LinkedItem Vehicle { get; set; }
         public string Type { get; set; }
         public string Rego { get; set; }
         public bool RoofMountedArrowBoard { get; set; }
