@@ -1,9 +1,14 @@
 namespace DorraNor.Interfaces;
 
 /// <summary>
-/// Implemented by the platform's methods class (PlatformMethods_Windows); no caller goes through
-/// the interface, so it names no members.
+/// Calls whose work differs by platform.
 /// </summary>
 public interface IPlatformMethods
 {
+    string StampSystemVersion(string appVersion);
+    void Debug_Windows(string message);
+    void EnableProxySupport();
+    bool ValidateProxySettings();
+    bool ProxyAutoConfigUrlDetectionEnabled();
+    Uri? GetProxyAutoConfigUrl();
 }
