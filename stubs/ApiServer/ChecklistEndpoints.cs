@@ -3,7 +3,6 @@
 // photos and drawings are kept in memory ("ChecklistUploads"); reports are PDFs written from the answers.
 namespace ApiServer
 {
-    using System.Globalization;
     using System.Text;
     using Newtonsoft.Json.Linq;
 
@@ -13,13 +12,12 @@ namespace ApiServer
         {
             ChecklistData.Seed(store);
             // The actions answering a bool answer false when refused (the model the app reads).
-            void Post(string action, Func<HttpContext, JObject, JObject, object> handler, object refusedModel = null) => Handlers.Map(app, store, "POST", "/api/Checklist/" + action, handler, refusedModel);
-            string BaseUrl(HttpContext ctx) => $"{ctx.Request.Scheme}://{ctx.Request.Host}";
+            void Post(string action, Func<HttpContext, JObject, JObject, object> handler, object refusedModel = null) => MapAction(app, store, "POST", "/api/Checklist/" + action, handler, refusedModel);
 
             Post("GeneralChecklistModel", (ctx, me, body) =>
             {
                 var date = DateText.Parse(body["CurrentDate"]) ?? throw new RequestRefused("Invalid date.");
-                var depots = store.List("Depots").Children<JObject>().Select(d => ChecklistData.Phrase((int)d["Id"], (string)d["Name"])).ToList();
+                var depots = store.List("Depots").Children<JObject>().Select(d => Phrase((int)d["Id"], (string)d["Name"])).ToList();
                 var depotId = depots.Count == 1 ? (int?)depots[0]["Id"] : null;
                 return new JObject
                 {
@@ -53,7 +51,7 @@ namespace ApiServer
                     ["Status"] = "InProgress",
                     ["CreatedByEmployeeId"] = me["EmployeeId"],
                     ["CreatedDateTime"] = start,
-                    ["StartDateTime"] = DateText.Stamp(start),
+                    ["StartDateTime"] = DateText.Text(start),
                 };
                 store.List("Checklists").Add(checklist);
                 ChecklistData.AddSections(store, checklist, start);
@@ -81,7 +79,7 @@ namespace ApiServer
                 if (missing.Count > 0)
                     throw new RequestRefused((string)checklist["SubmitError"]);
                 checklist["Status"] = "Submitted";
-                checklist["FinishDateTime"] = DateText.Stamp(DateText.Parse(body["FinishDateTime"]) ?? DateTime.Now);
+                checklist["FinishDateTime"] = DateText.Text(DateText.Parse(body["FinishDateTime"]) ?? DateTime.Now);
                 foreach (var key in new[] { "Latitude", "Longitude", "Address" })
                     checklist[key] = body[key];
                 return true;
@@ -139,19 +137,11 @@ namespace ApiServer
             });
             Post("DownloadChecklistDocument", (ctx, me, body) => ChecklistData.Report(store, ChecklistData.Find(store, (int?)body["DocumentRecord"]?["Id"])));
 
-            // The addresses the models carry (question images and documents, uploads, reports) answer too.
+            // The addresses the app loads images from answer too: a question's description image and uploaded photos.
             app.MapGet("/files/checklist-{name}", async ctx =>
             {
-                var name = (string)ctx.Request.RouteValues["name"];
-                byte[] bytes = null;
-                lock (store)
-                {
-                    if (name.StartsWith("report-") && int.TryParse(Path.GetFileNameWithoutExtension(name).Substring(7), out var id))
-                        bytes = ChecklistData.Checklists(store).Where(c => (int)c["ChecklistId"] == id && ChecklistData.Submitted(c)).Select(c => ChecklistData.Report(store, c)).FirstOrDefault();
-                    else if (File.Exists(store.FilePath("checklist-" + name)))
-                        bytes = File.ReadAllBytes(store.FilePath("checklist-" + name));
-                }
-                await ChecklistData.Send(ctx, name, bytes);
+                var path = store.FilePath("checklist-" + ctx.Request.RouteValues["name"]);
+                await ChecklistData.Send(ctx, path, File.Exists(path) ? File.ReadAllBytes(path) : null);
             });
             app.MapGet("/files/uploads/{name}", async ctx =>
             {
@@ -163,76 +153,6 @@ namespace ApiServer
         }
     }
 
-    /// <summary>A request the server turns down: the app shows the message (ScriptException.Message).</summary>
-    public class RequestRefused : Exception
-    {
-        public RequestRefused(string message) : base(message) { }
-    }
-
-    public static class Handlers
-    {
-        /// <summary>
-        /// Maps one action: reads the JSON body (a multipart form stays on the request), computes the reply under
-        /// the store's lock and answers in the envelope; a RequestRefused becomes a refusal (with refusedModel as its
-        /// model: an answer type that is not nullable, a bool, is read as false).
-        /// </summary>
-        public static void Map(WebApplication app, Store store, string verb, string route, Func<HttpContext, JObject, JObject, object> handler, object refusedModel = null)
-        {
-            app.MapMethods(route, new[] { verb }, async ctx =>
-            {
-                var body = new JObject();
-                if (ctx.Request.HasFormContentType)
-                    await ctx.Request.ReadFormAsync();
-                else if (verb == "POST")
-                    body = await Server.Body(ctx);
-                object model = null;
-                string refusal = null;
-                lock (store)
-                {
-                    try { model = handler(ctx, store.EmployeeFor(ctx), body); }
-                    catch (RequestRefused ex) { refusal = ex.Message; }
-                }
-                await (refusal == null ? Server.Ok(ctx, model) : Server.Fail(ctx, refusal, refusedModel));
-            });
-        }
-    }
-
-    /// <summary>
-    /// Dates as the app writes and reads them (its Constants formats: day first, as en-AU shows them); read leniently.
-    /// </summary>
-    public static class DateText
-    {
-        public const string DateFormat = "dd/MM/yyyy", TimeFormat = "HH:mm", DateTimeFormat = "dd/MM/yyyy HH:mm";
-        static readonly string[] Formats =
-        {
-            "dd/MM/yyyy HH:mm:ss", "dd/MM/yyyy HH:mm", "dd/MM/yyyy h:mm tt", "dd/MM/yyyy hh:mm tt", "dd/MM/yyyy", "d/M/yyyy H:mm", "d/M/yyyy",
-            "yyyy-MM-ddTHH:mm:ss", "yyyy-MM-ddTHH:mm:ss.FFFFFFFK", "yyyy-MM-dd HH:mm:ss", "yyyy-MM-dd HH:mm", "yyyy-MM-dd", "dd-MM-yyyy", "dd MMM yyyy", "dd MMM yyyy HH:mm",
-        };
-
-        public static DateTime? Parse(JToken token)
-        {
-            if (token?.Type == JTokenType.Date)
-                return (DateTime)token;
-            var text = ((string)token)?.Trim();
-            if (string.IsNullOrEmpty(text))
-                return null;
-            if (System.DateTime.TryParseExact(text, Formats, CultureInfo.InvariantCulture, DateTimeStyles.None, out var date))
-                return date;
-            foreach (var culture in new[] { CultureInfo.GetCultureInfo("en-AU"), CultureInfo.InvariantCulture })
-                if (System.DateTime.TryParse(text, culture, DateTimeStyles.None, out date))
-                    return date;
-            return null;
-        }
-
-        public static string Date(DateTime date) => date.ToString(DateFormat, CultureInfo.InvariantCulture);
-
-        public static string Stamp(DateTime date) => date.ToString(DateTimeFormat, CultureInfo.InvariantCulture);
-
-        /// <summary>A date in the data given as days from today and a time of day ("07:30").</summary>
-        public static DateTime FromOffset(JToken dayOffset, JToken time) =>
-            System.DateTime.Today.AddDays((int?)dayOffset ?? 0).Add(TimeSpan.Parse((string)time ?? "00:00", CultureInfo.InvariantCulture));
-    }
-
     public static class ChecklistData
     {
         // The app's answer types (RennoNia.Models.Enums.DataTypes).
@@ -242,13 +162,13 @@ namespace ApiServer
 
         public static IEnumerable<JObject> Templates(Store store) => store.List("ChecklistTemplates").Children<JObject>();
 
-        public static JObject Template(Store store, int? id) => Templates(store).FirstOrDefault(t => (int)t["ChecklistTemplateId"] == id);
+        public static JObject Template(Store store, int? id) => store.Row("ChecklistTemplates", "ChecklistTemplateId", id);
 
         public static IEnumerable<JObject> Questions(Store store) => Templates(store).SelectMany(t => t.SelectTokens("Sections[*].Questions[*]")).Cast<JObject>();
 
         public static JObject Question(Store store, int? id) => Questions(store).FirstOrDefault(q => (int)q["ChecklistQuestionId"] == id);
 
-        public static JObject Find(Store store, int? id) => Checklists(store).FirstOrDefault(c => (int)c["ChecklistId"] == id) ?? throw new RequestRefused("Checklist not found.");
+        public static JObject Find(Store store, int? id) => store.Row("Checklists", "ChecklistId", id) ?? throw new RequestRefused("Checklist not found.");
 
         public static bool Submitted(JObject checklist) => (string)checklist["Status"] == "Submitted";
 
@@ -260,12 +180,10 @@ namespace ApiServer
 
         public static bool AppliesTo(JObject template, int? depotId) => template["DepotIds"] is not JArray depots || !depots.Any() || depots.Any(d => (int)d == depotId);
 
-        public static JObject Phrase(int id, string text) => new() { ["Id"] = id, ["Text"] = text, ["FormattedText"] = text, ["Value"] = id.ToString(), ["Selected"] = false };
-
         /// <summary>Non-shift templates for a depot (all depots when none is given); Selected marks those a shift can take too.</summary>
         public static JArray GeneralTemplates(Store store, int? depotId) => new(Templates(store)
             .Where(t => (bool?)t["GeneralTemplate"] == true && (depotId == null || AppliesTo(t, depotId)))
-            .Select(t => { var item = Phrase((int)t["ChecklistTemplateId"], (string)t["Title"]); item["Selected"] = (bool?)t["ShiftTemplate"] == true; return item; }));
+            .Select(t => { var item = Server.Phrase((int)t["ChecklistTemplateId"], (string)t["Title"]); item["Selected"] = (bool?)t["ShiftTemplate"] == true; return item; }));
 
         /// <summary>The employee's non-shift checklists started on the date, and those still in progress.</summary>
         public static IEnumerable<JObject> GeneralItems(Store store, JObject employee, DateTime date) => Checklists(store)
@@ -273,16 +191,17 @@ namespace ApiServer
                 && (!Submitted(c) || ((DateTime)c["CreatedDateTime"]).Date == date.Date))
             .OrderByDescending(c => (DateTime)c["CreatedDateTime"]).ThenByDescending(c => (int)c["ChecklistId"]);
 
-        static string EmployeeName(Store store, JToken id) => (string)store.Employees.FirstOrDefault(e => (int)e["EmployeeId"] == (int?)id)?["EmployeeName"];
-
-        /// <summary>A ChecklistItemModel row for a checklist record.</summary>
+        /// <summary>
+        /// A ChecklistItemModel row for a checklist record. The app takes only the report's file name from its URL (it
+        /// downloads the report by the checklist's record): a shift checklist's is Checklist-{id}.pdf.
+        /// </summary>
         public static JObject Item(Store store, JObject checklist, int employeeId, string baseUrl)
         {
-            var submitted = Submitted(checklist);
-            var report = submitted && (bool?)checklist["ReportPending"] != true;
+            var report = Submitted(checklist) && (bool?)checklist["ReportPending"] != true;
+            var reportName = $"{(checklist["ShiftId"]?.Type == JTokenType.Integer ? "Checklist-" : "checklist-report-")}{checklist["ChecklistId"]}.pdf";
             return new JObject
             {
-                ["Checklist"] = new JObject { ["Id"] = checklist["ChecklistId"], ["Name"] = checklist["Name"], ["Entity"] = "Checklist", ["Signature"] = null },
+                ["Checklist"] = Server.Item(checklist["ChecklistId"], (string)checklist["Name"], "Checklist"),
                 ["ChecklistId"] = checklist["ChecklistId"],
                 ["ChecklistTemplateId"] = checklist["TemplateId"],
                 ["ChecklistTemplateTitle"] = checklist["Name"],
@@ -291,10 +210,10 @@ namespace ApiServer
                 ["FinishDateTime"] = checklist["FinishDateTime"],
                 ["Remarks"] = checklist["Remarks"],
                 ["ChecklistReportFileName"] = report ? $"{checklist["Name"]} {checklist["ChecklistId"]}.pdf" : null,
-                ["ChecklistReportURL"] = report ? $"{baseUrl}/files/checklist-report-{checklist["ChecklistId"]}.pdf" : null,
+                ["ChecklistReportURL"] = report ? $"{baseUrl}/files/{reportName}" : null,
                 ["HasTCEditableSections"] = checklist["Sections"].Any(s => (bool?)s["EditableByTC"] == true),
                 ["CreatedByEmployeeId"] = checklist["CreatedByEmployeeId"],
-                ["CreatedByEmployeeName"] = EmployeeName(store, checklist["CreatedByEmployeeId"]),
+                ["CreatedByEmployeeName"] = store.EmployeeName(checklist["CreatedByEmployeeId"]),
                 ["CreatedByMe"] = (int?)checklist["CreatedByEmployeeId"] == employeeId,
                 ["ApprovalRequired"] = (bool?)Template(store, (int?)checklist["TemplateId"])?["ApprovalRequired"] ?? false,
                 ["Approved"] = (bool?)checklist["Approved"] ?? false,
@@ -323,7 +242,7 @@ namespace ApiServer
                 ["ChecklistTemplateTitle"] = checklist["Name"],
                 ["StartDateTime"] = checklist["StartDateTime"],
                 ["CreatedByEmployeeID"] = checklist["CreatedByEmployeeId"],
-                ["CreatedByEmployeeName"] = EmployeeName(store, checklist["CreatedByEmployeeId"]),
+                ["CreatedByEmployeeName"] = store.EmployeeName(checklist["CreatedByEmployeeId"]),
                 ["CheckListSections"] = sections,
                 ["ChecklistSubmitErrorMessage"] = checklist["SubmitError"],
             };
@@ -338,9 +257,9 @@ namespace ApiServer
             {
                 var start = DateText.FromOffset(checklist["DayOffset"], checklist["Time"]);
                 checklist["CreatedDateTime"] = start;
-                checklist["StartDateTime"] = DateText.Stamp(start);
+                checklist["StartDateTime"] = DateText.Text(start);
                 if (Submitted(checklist))
-                    checklist["FinishDateTime"] = DateText.Stamp(start.AddMinutes(30));
+                    checklist["FinishDateTime"] = DateText.Text(start.AddMinutes(30));
                 AddSections(store, checklist, start);
                 foreach (var answer in checklist.SelectTokens("Sections[*].Answers[*]"))
                 {
@@ -396,7 +315,7 @@ namespace ApiServer
                         ["SortOrder"] = answers.Count + 1,
                         ["DrawingStorageUrl"] = null,
                         ["ChecklistTemplateSectionId"] = templateSection["ChecklistTemplateSectionId"],
-                        ["ChecklistQuestion"] = new JObject { ["Id"] = question["ChecklistQuestionId"], ["Name"] = question["QuestionText"], ["Entity"] = "ChecklistQuestion", ["Signature"] = null },
+                        ["ChecklistQuestion"] = Server.Item(question["ChecklistQuestionId"], (string)question["QuestionText"], "ChecklistQuestion"),
                         ["IsRequired"] = false, ["IsRangeRequired"] = false, ["AllowDecimal"] = false, ["AllowPhotos"] = false, ["AllowChecklistCameraRoll"] = false,
                     };
                     foreach (var property in question.Properties().Where(p => p.Name is not ("Choices" or "QuestionDrawingFile" or "DescriptionImageFile")))
@@ -412,8 +331,8 @@ namespace ApiServer
                         answer["Answer"] = $"{checklist["ChecklistId"]:D5}-{answerId:D5}";
                     else if (!string.IsNullOrEmpty(defaultValue))
                     {
-                        if (type == Date) answer["Answer"] = DateText.Date(start);
-                        else if (type == Time) answer["Answer"] = start.ToString(DateText.TimeFormat, CultureInfo.InvariantCulture);
+                        if (type == Date) answer["Answer"] = DateText.Text(start, DateText.DateFormat);
+                        else if (type == Time) answer["Answer"] = DateText.Text(start, DateText.TimeFormat);
                         else if (type is OptionButtons or DropDownList) answer["ChecklistMultiChoiceAnswerId"] = int.TryParse(defaultValue, out var id) ? id : null;
                         else if (type == MultiSelect) answer["AnswerChoices"].Where(c => (string)c["Id"] == defaultValue).ToList().ForEach(c => c["Selected"] = true);
                         else answer["Answer"] = defaultValue;
@@ -541,7 +460,7 @@ namespace ApiServer
             if (error == null)
             {
                 store.List("ChecklistUploads").Where(u => (string)u["FileName"] == name).ToList().ForEach(u => u.Remove());
-                store.List("ChecklistUploads").Add(new JObject { ["FileName"] = name, ["ChecklistId"] = checklistId, ["Content"] = bytes, ["UploadedDateTime"] = DateText.Stamp(DateTime.Now) });
+                store.List("ChecklistUploads").Add(new JObject { ["FileName"] = name, ["ChecklistId"] = checklistId, ["Content"] = bytes, ["UploadedDateTime"] = DateText.Text(DateTime.Now) });
             }
             return new JObject
             {
@@ -571,12 +490,12 @@ namespace ApiServer
                 throw new RequestRefused($"The report of {checklist["Name"]} is made when it is submitted.");
             if ((bool?)checklist["ReportPending"] == true)
                 throw new RequestRefused($"The report of {checklist["Name"]} is not made yet; reload the checklists.");
-            var depot = store.List("Depots").FirstOrDefault(d => (int?)d["Id"] == (int?)checklist["DepotId"]);
+            var depot = store.Row("Depots", "Id", (int?)checklist["DepotId"]);
             var lines = new List<string>
             {
                 $"{checklist["Name"]} - checklist {checklist["ChecklistId"]}",
                 $"Depot: {depot?["Name"]}{(checklist["ShiftId"]?.Type == JTokenType.Integer ? $"   Shift: {checklist["ShiftId"]}" : "")}",
-                $"Created by: {EmployeeName(store, checklist["CreatedByEmployeeId"])}",
+                $"Created by: {store.EmployeeName(checklist["CreatedByEmployeeId"])}",
                 $"Started: {checklist["StartDateTime"]}   Submitted: {checklist["FinishDateTime"]}",
                 $"Location: {checklist["Address"]}",
             };

@@ -11,7 +11,7 @@ namespace ApiServer
         static void MapEmployee(WebApplication app, Store store)
         {
             EmployeeData.Seed(store);
-            void Map(string verb, string action, Func<HttpContext, JObject, JObject, object> handler, object refusedModel = null) => Handlers.Map(app, store, verb, "/api/Employee/" + action, handler, refusedModel);
+            void Map(string verb, string action, Func<HttpContext, JObject, JObject, object> handler, object refusedModel = null) => MapAction(app, store, verb, "/api/Employee/" + action, handler, refusedModel);
 
             Map("POST", "EmployeeLeaveEntryModel", (ctx, me, body) =>
             {
@@ -28,9 +28,9 @@ namespace ApiServer
                     ["FinishShiftTypeId"] = leave?["FinishShiftTypeId"],
                     ["Comments"] = leave?["Comments"],
                     ["LeaveStatus"] = EmployeeData.LeaveStatuses[(int?)leave?["LeaveStatus"] ?? 0],
-                    ["UnavailableReasons"] = new JArray(store.List("UnavailableReasons").Select(r => ChecklistData.Phrase((int)r["Id"], (string)r["Text"]))),
-                    ["ShiftTypes"] = new JArray(EmployeeData.ShiftTypes.Select(t => ChecklistData.Phrase(t.Key, t.Value))),
-                    ["UnavailableShiftTypes"] = new JArray(EmployeeData.UnavailableShiftTypes.Select(t => ChecklistData.Phrase(t.Key, t.Value))),
+                    ["UnavailableReasons"] = new JArray(store.List("UnavailableReasons").Select(r => Phrase((int)r["Id"], (string)r["Text"]))),
+                    ["ShiftTypes"] = new JArray(EmployeeData.ShiftTypes.Select(t => Phrase(t.Key, t.Value))),
+                    ["UnavailableShiftTypes"] = new JArray(EmployeeData.UnavailableShiftTypes.Select(t => Phrase(t.Key, t.Value))),
                 };
             });
             Map("POST", "EmployeeLeaveItems", (ctx, me, body) =>
@@ -39,7 +39,7 @@ namespace ApiServer
                     throw new RequestRefused("Invalid Employee.");
                 return EmployeeData.Leaves(store, me).OrderByDescending(l => (DateTime)l["StartDate"]).Select(l => new JObject
                 {
-                    ["EmployeeUnavailableItem"] = new JObject { ["Id"] = l["EmployeeUnavailableId"], ["Name"] = EmployeeData.Reason(store, l), ["Entity"] = "EmployeeUnavailable", ["Signature"] = EmployeeData.Sign("EmployeeUnavailable", (int)l["EmployeeUnavailableId"]) },
+                    ["EmployeeUnavailableItem"] = Item(l["EmployeeUnavailableId"], EmployeeData.Reason(store, l), "EmployeeUnavailable", EmployeeData.Sign("EmployeeUnavailable", (int)l["EmployeeUnavailableId"])),
                     ["EmployeeUnavailableId"] = l["EmployeeUnavailableId"],
                     ["EmployeeId"] = l["EmployeeId"],
                     ["UnavailableReason"] = EmployeeData.Reason(store, l),
@@ -79,7 +79,7 @@ namespace ApiServer
                 var overlap = EmployeeData.Leaves(store, me).FirstOrDefault(l => l != leave && (int?)l["LeaveStatus"] != 2
                     && ((DateTime)l["StartDate"]).Date <= finish.Date && ((DateTime)l["FinishDate"]).Date >= start.Date);
                 if (overlap != null)
-                    throw new RequestRefused($"This leave overlaps your leave from {DateText.Date((DateTime)overlap["StartDate"])} to {DateText.Date((DateTime)overlap["FinishDate"])}.");
+                    throw new RequestRefused($"This leave overlaps your leave from {DateText.Text((DateTime)overlap["StartDate"], DateText.DateFormat)} to {DateText.Text((DateTime)overlap["FinishDate"], DateText.DateFormat)}.");
                 if (leave == null)
                 {
                     leave = new JObject { ["EmployeeUnavailableId"] = store.NextId("EmployeeLeaves", "EmployeeUnavailableId"), ["EmployeeId"] = me["EmployeeId"] };
@@ -119,7 +119,7 @@ namespace ApiServer
                 {
                     ["Documents"] = new JArray((folder["Folders"] ?? new JArray()).Select(f => new JObject
                     {
-                        ["Document"] = new JObject { ["Id"] = null, ["Name"] = f["Name"], ["Entity"] = "Folder", ["Signature"] = null },
+                        ["Document"] = Item(null, (string)f["Name"], "Folder"),
                         ["Name"] = f["Name"], ["DocumentUrl"] = null, ["FileSize"] = 0, ["UploadedDateTime"] = null, ["IsFolder"] = true,
                     }).Concat((folder["Files"] ?? new JArray()).Select(f => EmployeeData.Document(store, f, "GeneralDocument")))),
                 };
@@ -192,16 +192,16 @@ namespace ApiServer
         /// <summary>The signature the server issues with a linked item, so the app cannot name another record.</summary>
         public static string Sign(string entity, int id) => Convert.ToHexString(System.Security.Cryptography.HMACSHA256.HashData(SigningKey, System.Text.Encoding.UTF8.GetBytes($"{entity}:{id}")))[..16];
 
-        public static string Reason(Store store, JToken leave) => (string)store.List("UnavailableReasons").FirstOrDefault(r => (int)r["Id"] == (int)leave["UnavailableReasonId"])?["Text"];
+        public static string Reason(Store store, JToken leave) => (string)store.Row("UnavailableReasons", "Id", (int)leave["UnavailableReasonId"])?["Text"];
 
         /// <summary>A DocumentItem for a file in the data ({Id, Name, File, DayOffset}): its size is the real file's.</summary>
         public static JObject Document(Store store, JToken document, string entity) => new()
         {
-            ["Document"] = new JObject { ["Id"] = document["DocumentId"], ["Name"] = document["Name"], ["Entity"] = entity, ["Signature"] = null },
+            ["Document"] = Server.Item(document["DocumentId"], (string)document["Name"], entity),
             ["Name"] = document["Name"],
             ["DocumentUrl"] = null,
             ["FileSize"] = new FileInfo(store.FilePath((string)document["File"])).Length,
-            ["UploadedDateTime"] = DateText.Stamp(DateText.FromOffset(document["DayOffset"], "09:00")),
+            ["UploadedDateTime"] = DateText.Text(DateText.FromOffset(document["DayOffset"], "09:00")),
             ["IsFolder"] = false,
         };
 
@@ -233,16 +233,16 @@ namespace ApiServer
                 : minutes <= 0 ? "The break is longer than the work time." : null;
             return new JObject
             {
-                ["ShiftDocketEmployee"] = new JObject { ["Id"] = work["ShiftDocketEmployeeId"], ["Name"] = work["Client"], ["Entity"] = "ShiftDocketEmployee", ["Signature"] = null },
-                ["ShiftDate"] = DateText.Date(date),
+                ["ShiftDocketEmployee"] = Server.Item(work["ShiftDocketEmployeeId"], (string)work["Client"], "ShiftDocketEmployee"),
+                ["ShiftDate"] = DateText.Text(date, DateText.DateFormat),
                 ["ShiftType"] = work["ShiftType"],
                 ["Depot"] = work["Depot"],
                 ["Client"] = work["Client"],
                 ["Location"] = work["Location"],
                 ["WorkType"] = work["WorkType"],
-                ["StartDateTime"] = start == null ? null : DateText.Stamp(start.Value),
-                ["FinishDateTime"] = finish == null ? null : DateText.Stamp(finish.Value),
-                ["BreakStartDateTime"] = breakStart == null ? null : DateText.Stamp(breakStart.Value),
+                ["StartDateTime"] = DateText.Text(start),
+                ["FinishDateTime"] = DateText.Text(finish),
+                ["BreakStartDateTime"] = DateText.Text(breakStart),
                 ["BreakMinutes"] = breakMinutes,
                 ["WorkHours"] = error == null ? minutes / 60 : 0,
                 ["WorkMinutes"] = error == null ? minutes % 60 : 0,
@@ -263,10 +263,7 @@ namespace ApiServer
 
         public static string WeekDayName(int weekDay) => ((DayOfWeek)(weekDay % 7)).ToString();
 
-        public static JObject AvailabilityItem(JToken availability) => new()
-        {
-            ["Id"] = availability["EmployeeAvailabilityId"], ["Name"] = WeekDayName((int)availability["WeekDay"]), ["Entity"] = "EmployeeAvailability", ["Signature"] = null,
-        };
+        public static JObject AvailabilityItem(JToken availability) => Server.Item(availability["EmployeeAvailabilityId"], WeekDayName((int)availability["WeekDay"]), "EmployeeAvailability");
 
         /// <summary>Names the confirmed shifts from today on that fall on the row's weekday in a part of the day now marked unavailable.</summary>
         public static string AvailabilityWarning(Store store, JObject employee, JToken availability)
@@ -276,7 +273,7 @@ namespace ApiServer
                 .Where(s => s.Date >= DateTime.Today && ((int)s.Date.DayOfWeek + 6) % 7 + 1 == (int)availability["WeekDay"]
                     && store.List("ShiftEmployees").Any(e => (int?)e["ShiftId"] == (int)s.Shift["ShiftId"] && (int?)e["EmployeeId"] == (int)employee["EmployeeId"] && (bool?)e["Confirmed"] == true)
                     && !(bool)availability[s.Night ? "AvailableNight" : "AvailableDay"])
-                .OrderBy(s => s.Date).Select(s => $"{(s.Night ? "night" : "day")} shift on {DateText.Date(s.Date)}").Distinct().ToList();
+                .OrderBy(s => s.Date).Select(s => $"{(s.Night ? "night" : "day")} shift on {DateText.Text(s.Date, DateText.DateFormat)}").Distinct().ToList();
             return clashes.Count == 0 ? null : $"You are confirmed for a {string.Join(", ", clashes)}. Those shifts still stand; please speak to your supervisor.";
         }
     }

@@ -1,6 +1,7 @@
 // Stands in for the company's API server, which is not here: an ASP.NET Core minimal API on a loopback
 // address that answers the app's endpoints from its own data (data.json beside this file), in the app's
-// APIResult envelope, changing that data in memory as requests come in.
+// APIResult envelope, changing that data in memory as requests come in. This file: the start, the account
+// endpoints (Token, Shift/GetApiUrl, Notification/RegisterToAzureNH, UI, User), the envelope and the store.
 using ApiServer;
 
 var app = Server.Create(args);
@@ -8,6 +9,7 @@ app.Run();
 
 namespace ApiServer
 {
+    using System.Globalization;
     using Newtonsoft.Json;
     using Newtonsoft.Json.Linq;
 
@@ -48,12 +50,7 @@ namespace ApiServer
 
         static void MapAccount(WebApplication app, Store store)
         {
-            app.MapPost("/api/Shift/GetApiUrl", async ctx =>
-            {
-                var request = await Body(ctx);
-                var company = store.Company((string)request["Company"]);
-                await Ok(ctx, new { APIUrl = company == null ? string.Empty : $"{ctx.Request.Scheme}://{ctx.Request.Host}" });
-            });
+            MapAction(app, store, "POST", "/api/Shift/GetApiUrl", (ctx, me, body) => new { APIUrl = store.Company((string)body["Company"]) == null ? string.Empty : BaseUrl(ctx) });
             app.MapPost("/Token", async ctx =>
             {
                 var form = await ctx.Request.ReadFormAsync();
@@ -68,30 +65,23 @@ namespace ApiServer
                 lock (store) store.Tokens[token] = (int)employee["EmployeeId"];
                 await Json(ctx, new { access_token = token, token_type = "bearer", expires_in = 86400, refresh_token = Guid.NewGuid().ToString("N"), employee_id = ((int)employee["EmployeeId"]).ToString() });
             });
-            app.MapPost("/api/Notification/RegisterToAzureNH", async ctx =>
+            // The app reads the answer as a bool: a refusal carries false.
+            MapAction(app, store, "POST", "/api/Notification/RegisterToAzureNH", (ctx, me, installation) =>
             {
-                var installation = await Body(ctx);
                 if (string.IsNullOrEmpty((string)installation["InstallationId"]) || string.IsNullOrEmpty((string)installation["PushChannel"]))
-                {
-                    await Fail(ctx, "Installation id and push channel are required.");
-                    return;
-                }
-                lock (store) store.Installations[(string)installation["InstallationId"]] = installation;
-                await Ok(ctx, true);
-            });
-            app.MapPost("/api/UI/AppSetupModel", async ctx => await Ok(ctx, store.CompanyOf(store.EmployeeFor(ctx))["AppSetup"]));
-            app.MapGet("/api/UI/GetTCAppSetupLastUpdatedDateTime", async ctx => await Ok(ctx, (string)store.CompanyOf(store.EmployeeFor(ctx))["AppSetupLastUpdated"]));
-            app.MapPost("/api/User/GetUserProfile", async ctx =>
+                    throw new RequestRefused("Installation id and push channel are required.");
+                store.Installations[(string)installation["InstallationId"]] = installation;
+                return true;
+            }, false);
+            MapAction(app, store, "POST", "/api/UI/AppSetupModel", (ctx, me, body) => store.CompanyOf(me)["AppSetup"]);
+            MapAction(app, store, "GET", "/api/UI/GetTCAppSetupLastUpdatedDateTime", (ctx, me, body) => (string)store.CompanyOf(me)["AppSetupLastUpdated"]);
+            MapAction(app, store, "POST", "/api/User/GetUserProfile", (ctx, me, body) => new
             {
-                var employee = store.EmployeeFor(ctx);
-                await Ok(ctx, new
-                {
-                    UserName = (string)employee["UserName"],
-                    EmployeeId = (int)employee["EmployeeId"],
-                    EmployeeName = (string)employee["EmployeeName"],
-                    APIVersion = typeof(Server).Assembly.GetName().Version.ToString(),
-                    ShowAppLeaveRequest = (bool)store.CompanyOf(employee)["AppSetup"]["ShowAppLeaveRequest"]
-                });
+                UserName = (string)me["UserName"],
+                EmployeeId = (int)me["EmployeeId"],
+                EmployeeName = (string)me["EmployeeName"],
+                APIVersion = typeof(Server).Assembly.GetName().Version.ToString(),
+                ShowAppLeaveRequest = (bool)store.CompanyOf(me)["AppSetup"]["ShowAppLeaveRequest"]
             });
         }
 
@@ -116,7 +106,86 @@ namespace ApiServer
         /// <summary>The app's envelope for a refused call: the app shows the message. model is the answer type's default where it is not nullable (a bool's false).</summary>
         public static Task Fail(HttpContext ctx, string message, object model = null) => Json(ctx, new { IsSuccess = false, Model = model, ScriptException = new { Message = message, UnAuthorizedAccess = false } });
 
+        /// <summary>This server's own address, for the URLs its answers carry.</summary>
+        public static string BaseUrl(HttpContext ctx) => $"{ctx.Request.Scheme}://{ctx.Request.Host}";
+
+        /// <summary>
+        /// Maps one action: reads the JSON body (a multipart form stays on the request), computes the reply under
+        /// the store's lock and answers in the envelope; a RequestRefused becomes a refusal (with refusedModel as its
+        /// model: an answer type that is not nullable, a bool, is read as false).
+        /// </summary>
+        public static void MapAction(WebApplication app, Store store, string verb, string route, Func<HttpContext, JObject, JObject, object> handler, object refusedModel = null)
+        {
+            app.MapMethods(route, new[] { verb }, async ctx =>
+            {
+                var body = new JObject();
+                if (ctx.Request.HasFormContentType)
+                    await ctx.Request.ReadFormAsync();
+                else if (verb == "POST")
+                    body = await Body(ctx);
+                object model = null;
+                string refusal = null;
+                lock (store)
+                {
+                    try { model = handler(ctx, store.EmployeeFor(ctx), body); }
+                    catch (RequestRefused ex) { refusal = ex.Message; }
+                }
+                await (refusal == null ? Ok(ctx, model) : Fail(ctx, refusal, refusedModel));
+            });
+        }
+
+        /// <summary>The app's LinkedItem: a record named by id, name and entity.</summary>
+        public static JObject Item(JToken id, string name, string entity, string signature = null) => new() { ["Id"] = id, ["Name"] = name, ["Entity"] = entity, ["Signature"] = signature };
+
+        /// <summary>The app's PhraseItemModel: a choice of a list.</summary>
+        public static JObject Phrase(int id, string text) => new() { ["Id"] = id, ["Text"] = text, ["FormattedText"] = text, ["Value"] = id.ToString(), ["Selected"] = false };
+
         #endregion
+    }
+
+    /// <summary>A request the server turns down: the app shows the message (ScriptException.Message).</summary>
+    public class RequestRefused : Exception
+    {
+        public RequestRefused(string message) : base(message) { }
+    }
+
+    /// <summary>
+    /// Dates as the app writes and reads them (its Constants formats: day first, as en-AU shows them); read leniently.
+    /// DateTime members travel as ISO; a UTC one is read as local time.
+    /// </summary>
+    public static class DateText
+    {
+        public const string DateFormat = "dd/MM/yyyy", TimeFormat = "HH:mm", DateTimeFormat = "dd/MM/yyyy HH:mm";
+        static readonly string[] Formats =
+        {
+            "dd/MM/yyyy HH:mm:ss", "dd/MM/yyyy HH:mm", "dd/MM/yyyy h:mm tt", "dd/MM/yyyy hh:mm tt", "dd/MM/yyyy", "d/M/yyyy H:mm", "d/M/yyyy",
+            "yyyy-MM-ddTHH:mm:ss", "yyyy-MM-ddTHH:mm:ss.FFFFFFFK", "yyyy-MM-dd HH:mm:ss", "yyyy-MM-dd HH:mm", "yyyy-MM-dd", "dd-MM-yyyy", "dd MMM yyyy", "dd MMM yyyy HH:mm",
+        };
+
+        public static DateTime? Parse(JToken token)
+        {
+            if (token?.Type == JTokenType.Date)
+            {
+                var date = (DateTime)token;
+                return date.Kind == DateTimeKind.Utc ? date.ToLocalTime() : date;
+            }
+            var text = ((string)token)?.Trim();
+            if (string.IsNullOrEmpty(text))
+                return null;
+            if (DateTime.TryParseExact(text, Formats, CultureInfo.InvariantCulture, DateTimeStyles.None, out var exact))
+                return exact;
+            foreach (var culture in new[] { CultureInfo.GetCultureInfo("en-AU"), CultureInfo.InvariantCulture })
+                if (DateTime.TryParse(text, culture, DateTimeStyles.None, out var parsed))
+                    return parsed;
+            return null;
+        }
+
+        /// <summary>A date as text in one of the app's formats (date and time unless given); null stays null.</summary>
+        public static string Text(DateTime? value, string format = DateTimeFormat) => value?.ToString(format, CultureInfo.InvariantCulture);
+
+        /// <summary>A date in the data given as days from today and a time of day ("07:30").</summary>
+        public static DateTime FromOffset(JToken dayOffset, JToken time) =>
+            DateTime.Today.AddDays((int?)dayOffset ?? 0).Add(TimeSpan.Parse((string)time ?? "00:00", CultureInfo.InvariantCulture));
     }
 
     /// <summary>
@@ -139,6 +208,15 @@ namespace ApiServer
 
         public JArray List(string name) => (JArray)(Data[name] ??= new JArray());
 
+        /// <summary>The records of a list whose id field holds the id (none for a null id).</summary>
+        public IEnumerable<JObject> Rows(string list, string field, int? id) => List(list).Children<JObject>().Where(x => id != null && (int?)x[field] == id);
+
+        public JObject Row(string list, string field, int? id) => Rows(list, field, id).FirstOrDefault();
+
+        public JObject Employee(JToken id) => Row("Employees", "EmployeeId", (int?)id);
+
+        public string EmployeeName(JToken id) => (string)Employee(id)?["EmployeeName"];
+
         public JObject Company(string name) => Data["Companies"].Children<JObject>().FirstOrDefault(c => string.Equals((string)c["Name"], name?.Trim(), StringComparison.OrdinalIgnoreCase));
 
         public JObject CompanyOf(JObject employee) => Company((string)employee["Company"]);
@@ -150,8 +228,7 @@ namespace ApiServer
             if (header == null || !header.StartsWith("Bearer ", StringComparison.OrdinalIgnoreCase)) return null;
             lock (this)
             {
-                if (!Tokens.TryGetValue(header.Substring(7).Trim(), out var id)) return null;
-                return Employees.FirstOrDefault(e => (int)e["EmployeeId"] == id);
+                return Tokens.TryGetValue(header.Substring(7).Trim(), out var id) ? Employee(id) : null;
             }
         }
 

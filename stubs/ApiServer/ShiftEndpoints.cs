@@ -4,25 +4,16 @@
 namespace ApiServer
 {
     using System.Globalization;
-    using System.Text;
     using Newtonsoft.Json.Linq;
+    using static ApiServer.DateText;
 
     public static partial class Server
     {
         static void MapShift(WebApplication app, Store store)
         {
             var api = new ShiftApi(store);
-            // Each action runs under the store's lock; a ShiftApi.Refused becomes the envelope's failure message, with
-            // the model a refusal carries (false for the actions the app reads as a bool).
-            void Post(string path, Func<JObject, JObject, string, object> action, object refusal = null) => app.MapPost(path, async ctx =>
-            {
-                var request = await Body(ctx);
-                var me = store.EmployeeFor(ctx);
-                object model;
-                try { lock (store) model = action(request, me, $"{ctx.Request.Scheme}://{ctx.Request.Host}"); }
-                catch (ShiftApi.Refused refused) { await Fail(ctx, refused.Message, refused.Model ?? refusal); return; }
-                await Ok(ctx, model);
-            });
+            // A refusal of an action the app reads as a bool carries false.
+            void Post(string path, Func<JObject, JObject, string, object> action, object refusal = null) => MapAction(app, store, "POST", path, (ctx, me, r) => action(r, me, BaseUrl(ctx)), refusal);
             Post("/api/Shift/GetShifts", (r, me, _) => api.GetShifts(r, me));
             Post("/api/Shift/GetLinkedShiftList", (r, me, _) => api.GetLinkedShiftList(r, me));
             Post("/api/Shift/PastShiftList", (r, me, _) => api.PastShiftList(r, me));
@@ -38,7 +29,7 @@ namespace ApiServer
             Post("/api/Shift/CreateShiftAndEmployeeDocket", (r, me, _) => api.CreateShiftAndEmployeeDocket(r, me));
             Post("/api/Shift/GetShiftDocket", (r, me, _) => api.GetShiftDocket(r, me));
             Post("/api/Shift/SaveShiftDocket", (r, me, _) => api.SaveShiftDocket(r, me));
-            Post("/api/Shift/ApproveShiftDocket", (r, me, _) => api.ApproveShiftDocket(r, me));
+            Post("/api/Shift/ApproveShiftDocket", (r, me, _) => api.ApproveShiftDocket(r, me), false);
             Post("/api/SMS/GetEmployeeSMSes", (r, me, _) => api.GetEmployeeSMSes(r, me));
             Post("/api/SMS/AcknowledgeSMS", (r, me, _) => api.AcknowledgeSMS(r, me));
         }
@@ -50,75 +41,50 @@ namespace ApiServer
     /// </summary>
     public class ShiftApi
     {
-        public class Refused(string message, object model = null) : Exception(message) { public object Model => model; }
-
-        public const string DateFormat = "dd/MM/yyyy", DateTimeFormat = "dd/MM/yyyy HH:mm", TimeFormat = "HH:mm";
-        static readonly string[] Formats = { DateTimeFormat, DateFormat, "dd/MM/yyyy HH:mm:ss", "d/M/yyyy H:mm", "d/M/yyyy", "yyyy-MM-dd", "yyyy-MM-dd HH:mm", "yyyy-MM-dd HH:mm:ss", "yyyy-MM-ddTHH:mm:ss", "yyyyMMdd" };
-        static readonly CultureInfo[] Cultures = new[] { "en-AU", "" }.Select(name => { try { return CultureInfo.GetCultureInfo(name); } catch (CultureNotFoundException) { return CultureInfo.InvariantCulture; } }).ToArray();
-
         readonly Store store;
         public ShiftApi(Store store) => this.store = store;
 
         #region Lookups
 
-        JArray L(string name) => store.List(name);
-        IEnumerable<JObject> Rows(string list, string field, int? id) => L(list).Children<JObject>().Where(x => id != null && (int?)x[field] == id);
-        JObject Row(string list, string field, int? id) => Rows(list, field, id).FirstOrDefault();
         JObject Settings => (JObject)store.Data["ShiftSettings"];
-        JObject Shift(JObject staff) => Row("Shifts", "ShiftId", (int?)staff["ShiftId"]);
-        JObject Job(JObject shift) => Row("Jobs", "JobId", (int?)shift["JobId"]);
-        IEnumerable<JObject> Staff(JObject shift) => Rows("ShiftEmployees", "ShiftId", (int?)shift["ShiftId"]);
-        JObject Docket(JObject shift) => Row("Dockets", "ShiftId", (int?)shift["ShiftId"]);
+        JObject Shift(JObject staff) => store.Row("Shifts", "ShiftId", (int?)staff["ShiftId"]);
+        JObject Job(JObject shift) => store.Row("Jobs", "JobId", (int?)shift["JobId"]);
+        IEnumerable<JObject> Staff(JObject shift) => store.Rows("ShiftEmployees", "ShiftId", (int?)shift["ShiftId"]);
+        JObject Docket(JObject shift) => store.Row("Dockets", "ShiftId", (int?)shift["ShiftId"]);
         static int Id(JObject employee) => (int)employee["EmployeeId"];
         static bool Is(JToken flag) => (bool?)flag ?? false;
         static bool Cancelled(JObject shift, JObject staff) => Is(shift["Cancelled"]) || Is(staff["Cancelled"]);
         static bool Linked(JObject shift) => Is(shift["LinkedShift"]);
-        static JObject Item(JToken id, string name, string entity) => new() { ["Id"] = id, ["Name"] = name, ["Entity"] = entity };
 
-        string EmployeeName(int? employeeId) => (string)store.Employees.FirstOrDefault(e => (int?)e["EmployeeId"] == employeeId)?["EmployeeName"];
-        string Name(JObject staff) => EmployeeName((int?)staff["EmployeeId"]) ?? (string)staff["EmployeeName"];
-        string Mobile(JObject staff) => (string)store.Employees.FirstOrDefault(e => (int?)e["EmployeeId"] == (int?)staff["EmployeeId"])?["Mobile"] ?? (string)staff["Mobile"];
-        IEnumerable<JObject> MyStaff(JObject me) => Rows("ShiftEmployees", "EmployeeId", Id(me));
+        string Name(JObject staff) => store.EmployeeName(staff["EmployeeId"]) ?? (string)staff["EmployeeName"];
+        string Mobile(JObject staff) => (string)store.Employee(staff["EmployeeId"])?["Mobile"] ?? (string)staff["Mobile"];
+        IEnumerable<JObject> MyStaff(JObject me) => store.Rows("ShiftEmployees", "EmployeeId", Id(me));
         JObject MyStaffOn(JObject me, JObject shift) => Staff(shift).FirstOrDefault(s => (int?)s["EmployeeId"] == Id(me));
         bool Works(JObject shift, int? employeeId) => employeeId != null && Staff(shift).Any(s => (int?)s["EmployeeId"] == employeeId);
 
         /// <summary>The employee's own shift employee record; another employee's is refused.</summary>
         JObject Mine(JObject me, int? shiftEmployeeId) => MyStaff(me).FirstOrDefault(s => (int?)s["ShiftEmployeeId"] == shiftEmployeeId)
-            ?? throw new Refused("Shift not found. It is not one of your shifts.");
+            ?? throw new RequestRefused("Shift not found. It is not one of your shifts.");
 
         /// <summary>A shift the employee works on.</summary>
         public JObject MyShift(JObject me, int? shiftId)
         {
-            var shift = Row("Shifts", "ShiftId", shiftId);
-            return shift != null && MyStaffOn(me, shift) != null ? shift : throw new Refused("Shift not found. It is not one of your shifts.");
+            var shift = store.Row("Shifts", "ShiftId", shiftId);
+            return shift != null && MyStaffOn(me, shift) != null ? shift : throw new RequestRefused("Shift not found. It is not one of your shifts.");
         }
 
         /// <summary>The shifts of the same job; the one not flagged LinkedShift is the primary.</summary>
-        IEnumerable<JObject> JobShifts(JObject shift) => Rows("Shifts", "JobId", (int?)shift["JobId"]).OrderBy(s => Linked(s)).ThenBy(s => (int)s["ShiftId"]);
+        IEnumerable<JObject> JobShifts(JObject shift) => store.Rows("Shifts", "JobId", (int?)shift["JobId"]).OrderBy(s => Linked(s)).ThenBy(s => (int)s["ShiftId"]);
 
         /// <summary>A linked shift with its own team: staff on it who are not on the primary shift.</summary>
         bool OwnTeam(JObject shift) => Linked(shift) && Staff(shift).Any(s => !Works(JobShifts(shift).First(), (int?)s["EmployeeId"]));
 
-        JObject Phrase(JObject p) => new() { ["Id"] = p["Id"], ["Text"] = p["Text"], ["FormattedText"] = p["Text"], ["Value"] = ((int)p["Id"]).ToString() };
-        string Phrase(string list, int? id) => (string)Row(list, "Id", id)?["Text"];
+        string Phrase(string list, int? id) => (string)store.Row(list, "Id", id)?["Text"];
 
         #endregion
 
         #region Dates
 
-        public static DateTime? ParseDate(JToken t)
-        {
-            if (t == null || t.Type == JTokenType.Null) return null;
-            if (t.Type == JTokenType.Date) { var d = (DateTime)t; return d.Kind == DateTimeKind.Utc ? d.ToLocalTime() : d; }
-            var text = ((string)t)?.Trim();
-            if (string.IsNullOrEmpty(text)) return null;
-            if (DateTime.TryParseExact(text, Formats, CultureInfo.InvariantCulture, DateTimeStyles.None, out var exact)) return exact;
-            foreach (var culture in Cultures)
-                if (DateTime.TryParse(text, culture, DateTimeStyles.None, out var parsed)) return parsed;
-            return null;
-        }
-
-        static string Text(DateTime? value, string format = DateTimeFormat) => value?.ToString(format, CultureInfo.InvariantCulture);
         /// <summary>Today without a kind, so DateTime members go out as plain local ISO text.</summary>
         static DateTime Today => DateTime.SpecifyKind(DateTime.Today, DateTimeKind.Unspecified);
         static DateTime ShiftDate(JObject shift) => Today.AddDays((int)shift["DayOffset"]);
@@ -171,7 +137,7 @@ namespace ApiServer
             {
                 ["ShiftEmployeeID"] = staff["ShiftEmployeeId"],
                 ["ShiftID"] = shift["ShiftId"],
-                ["Shift"] = Item(shift["ShiftId"], (string)job["JobTitle"], "Shift"),
+                ["Shift"] = Server.Item(shift["ShiftId"], (string)job["JobTitle"], "Shift"),
                 ["EmployeeId"] = staff["EmployeeId"],
                 ["EmployeeName"] = Is(staff["Hire"]) ? $"{Name(staff)} ({staff["HireCompany"]})" : Name(staff),
                 ["ShiftDate"] = Text(ShiftDate(shift), DateFormat),
@@ -179,7 +145,7 @@ namespace ApiServer
                 ["Client"] = job["Client"],
                 ["JobTitle"] = job["JobTitle"],
                 ["Location"] = job["Location"],
-                ["DepotName"] = Row("Depots", "Id", (int?)job["DepotId"])?["Name"],
+                ["DepotName"] = store.Row("Depots", "Id", (int?)job["DepotId"])?["Name"],
                 ["MeetAtSite"] = meetAtSite,
                 ["MeetAtSiteText"] = MeetAtText(shift, staff),
                 ["MeetingDateText"] = Text(meetAtSite ? site : depot, DateFormat),
@@ -209,11 +175,11 @@ namespace ApiServer
 
         string MeetAtText(JObject shift, JObject staff) => Is(staff["MeetAtSite"])
             ? $"Meet at site {Text(SiteStart(shift, staff), TimeFormat)}"
-            : $"Meet at {Row("Depots", "Id", (int?)Job(shift)["DepotId"])?["Name"] ?? "depot"} {Text(DepotStart(shift, staff), TimeFormat)}";
+            : $"Meet at {store.Row("Depots", "Id", (int?)Job(shift)["DepotId"])?["Name"] ?? "depot"} {Text(DepotStart(shift, staff), TimeFormat)}";
 
         public object GetShifts(JObject r, JObject me)
         {
-            var date = ParseDate(r["RequestedDate"])?.Date ?? throw new Refused("Invalid requested date.");
+            var date = DateText.Parse(r["RequestedDate"])?.Date ?? throw new RequestRefused("Invalid requested date.");
             var future = Is(r["IncludeFutureShifts"]);
             return MyStaff(me).Select(staff => (staff, shift: Shift(staff)))
                 .Where(x => ShiftDate(x.shift) == date || future && ShiftDate(x.shift) > date)
@@ -250,8 +216,8 @@ namespace ApiServer
 
         public object PastShiftList(JObject r, JObject me)
         {
-            var date = ParseDate(r["ShiftDate"])?.Date;
-            if (date == null || date >= DateTime.Today) throw new Refused("Invalid shift date. Please select a valid shift date in past.");
+            var date = DateText.Parse(r["ShiftDate"])?.Date;
+            if (date == null || date >= DateTime.Today) throw new RequestRefused("Invalid shift date. Please select a valid shift date in past.");
             var items = MyStaff(me).Select(staff => (staff, shift: Shift(staff))).Where(x => ShiftDate(x.shift) == date).OrderBy(x => SiteStart(x.shift, x.staff)).Select(x =>
             {
                 var model = ShiftEmployeeModel(x.staff);
@@ -259,7 +225,7 @@ namespace ApiServer
                 return new JObject
                 {
                     ["Shift"] = model["Shift"],
-                    ["ShiftEmployee"] = Item(x.staff["ShiftEmployeeId"], Name(x.staff), "ShiftEmployee"),
+                    ["ShiftEmployee"] = Server.Item(x.staff["ShiftEmployeeId"], Name(x.staff), "ShiftEmployee"),
                     ["ShiftDate"] = model["ShiftDate"],
                     ["Client"] = model["Client"],
                     ["Location"] = model["Location"],
@@ -280,7 +246,7 @@ namespace ApiServer
         public object ConfirmShiftEmployee(JObject r, JObject me, bool confirm)
         {
             var staff = Mine(me, (int?)r["ShiftEmployeeId"]);
-            if (Cancelled(Shift(staff), staff)) throw new Refused("This shift has been cancelled.");
+            if (Cancelled(Shift(staff), staff)) throw new RequestRefused("This shift has been cancelled.");
             staff["Confirmed"] = confirm;
             staff["Declined"] = !confirm;
             staff["Acknowledged"] = true;
@@ -297,7 +263,7 @@ namespace ApiServer
         {
             var staff = Mine(me, (int?)r["ShiftEmployeeId"]);
             var shift = Shift(staff);
-            if ((int?)r["ShiftId"] != (int)shift["ShiftId"]) throw new Refused("Shift not found. It is not one of your shifts.");
+            if ((int?)r["ShiftId"] != (int)shift["ShiftId"]) throw new RequestRefused("Shift not found. It is not one of your shifts.");
             var job = Job(shift);
             var settings = Settings;
             var docket = Docket(shift);
@@ -308,10 +274,10 @@ namespace ApiServer
             {
                 ["ShiftModel"] = new JObject
                 {
-                    ["Shift"] = Item(shift["ShiftId"], (string)job["JobTitle"], "Shift"),
+                    ["Shift"] = Server.Item(shift["ShiftId"], (string)job["JobTitle"], "Shift"),
                     ["ShiftID"] = shift["ShiftId"],
                     ["DepotID"] = job["DepotId"],
-                    ["DepotName"] = Row("Depots", "Id", (int?)job["DepotId"])?["Name"],
+                    ["DepotName"] = store.Row("Depots", "Id", (int?)job["DepotId"])?["Name"],
                     ["ClientName"] = job["Client"],
                     ["JobTitle"] = job["JobTitle"],
                     ["Location"] = job["Location"],
@@ -345,7 +311,7 @@ namespace ApiServer
                 ["SiteStartDateTime"] = SiteStart(shift, staff),
                 ["ChecklistTemplateItems"] = new JArray(Templates(shift).Select(t => new JObject
                 {
-                    ["ChecklistTemplate"] = Item(t["TemplateId"], (string)t["Name"], "ChecklistTemplate"),
+                    ["ChecklistTemplate"] = Server.Item(t["TemplateId"], (string)t["Name"], "ChecklistTemplate"),
                     ["FormattedChecklistTemplateTitle"] = t["FormattedTitle"],
                     ["RequiredWithDocket"] = Is(t["RequiredWithDocket"]),
                     ["RequiredForDriver"] = Is(t["RequiredForDriver"]),
@@ -353,14 +319,14 @@ namespace ApiServer
                 ["SupervisorShiftEmployee"] = (string)staff["Role"] == "Supervisor",
                 ["TeamLeaderShiftEmployee"] = (string)staff["Role"] == "TeamLeader",
                 ["DocketCreatedByMe"] = creator == Id(me),
-                ["DocketCreatedByEmployeeName"] = EmployeeName(creator) ?? (creator == null ? null : Staff(shift).Where(s => (int?)s["EmployeeId"] == creator).Select(Name).FirstOrDefault()),
+                ["DocketCreatedByEmployeeName"] = store.EmployeeName(creator) ?? (creator == null ? null : Staff(shift).Where(s => (int?)s["EmployeeId"] == creator).Select(Name).FirstOrDefault()),
                 ["DocketCreatedByLinkedSupervisor"] = docket != null && creator != Id(me) && Linked(shift)
                     && Staff(primary).Any(p => (int?)p["EmployeeId"] == creator && (string)p["Role"] == "Supervisor"),
                 ["ShiftEmployees"] = new JArray(Staff(shift).Select(ShiftEmployeeModel)),
-                ["ShiftVehicles"] = new JArray(Rows("ShiftVehicles", "ShiftId", (int)shift["ShiftId"]).Select(v => ShiftVehicle(v, docket))),
-                ["ShiftArrowBoards"] = new JArray(Rows("ShiftArrowBoards", "ShiftId", (int)shift["ShiftId"]).Select(b =>
+                ["ShiftVehicles"] = new JArray(store.Rows("ShiftVehicles", "ShiftId", (int)shift["ShiftId"]).Select(v => ShiftVehicle(v, docket))),
+                ["ShiftArrowBoards"] = new JArray(store.Rows("ShiftArrowBoards", "ShiftId", (int)shift["ShiftId"]).Select(b =>
                 {
-                    var board = Row("ArrowBoards", "ArrowBoardId", (int?)b["ArrowBoardId"]);
+                    var board = store.Row("ArrowBoards", "ArrowBoardId", (int?)b["ArrowBoardId"]);
                     return new JObject { ["ShiftArrowBoardId"] = b["ShiftArrowBoardId"], ["ArrowBoard"] = $"{board["Type"]} - {board["Rego"]}" };
                 })),
                 ["CheckListItems"] = new JArray(ChecklistItems(shift, me, baseUrl)),
@@ -369,29 +335,28 @@ namespace ApiServer
 
         JObject ShiftVehicle(JObject shiftVehicle, JObject docket)
         {
-            var vehicle = Row("Vehicles", "VehicleId", (int?)shiftVehicle["VehicleId"]);
-            var driver = Row("ShiftEmployees", "ShiftEmployeeId", (int?)shiftVehicle["DriverShiftEmployeeId"]);
+            var vehicle = store.Row("Vehicles", "VehicleId", (int?)shiftVehicle["VehicleId"]);
+            var driver = store.Row("ShiftEmployees", "ShiftEmployeeId", (int?)shiftVehicle["DriverShiftEmployeeId"]);
             var docketDriver = docket?["Employees"]?.Children<JObject>().FirstOrDefault(e => (int?)e["ShiftEmployeeId"] == (int?)driver?["ShiftEmployeeId"]);
             return new JObject
             {
                 ["ShiftVehicleId"] = shiftVehicle["ShiftVehicleId"],
-                ["Vehicle"] = Item(vehicle["VehicleId"], (string)vehicle["Rego"], "Vehicle"),
+                ["Vehicle"] = Server.Item(vehicle["VehicleId"], (string)vehicle["Rego"], "Vehicle"),
                 ["Type"] = vehicle["Type"],
                 ["Rego"] = vehicle["Rego"],
                 ["RoofMountedArrowBoard"] = Is(vehicle["RoofMountedArrowBoard"]),
                 ["DriverShiftEmployeeId"] = driver?["ShiftEmployeeId"],
-                ["DriverEmployee"] = driver == null ? null : Item(driver["EmployeeId"], Name(driver), "Employee"),
+                ["DriverEmployee"] = driver == null ? null : Server.Item(driver["EmployeeId"], Name(driver), "Employee"),
                 ["DriverEmployeeConfirmed"] = Is(driver?["Confirmed"]),
                 ["DriverEmployeeNoShow"] = Is(docketDriver?["NoShow"]),
             };
         }
 
-        /// <summary>The shift's checklist templates, named from "ChecklistTemplates" where the checklist data holds them.</summary>
+        /// <summary>The shift's checklist templates, named from "ChecklistTemplates".</summary>
         IEnumerable<JObject> Templates(JObject shift) => (shift["ChecklistTemplates"] ?? new JArray()).Children<JObject>().Select(t =>
         {
             var id = (int)t["TemplateId"];
-            var stored = L("ChecklistTemplates").Children<JObject>().FirstOrDefault(x => ((int?)x["TemplateId"] ?? (int?)x["Id"] ?? (int?)x["ChecklistTemplateId"]) == id);
-            var name = (string)stored?["Name"] ?? (string)stored?["Title"] ?? (string)t["Name"];
+            var name = (string)ChecklistData.Template(store, id)["Title"];
             var required = Is(t["RequiredWithDocket"]) ? " (Required)" : Is(t["RequiredForDriver"]) ? " (Required for drivers)" : string.Empty;
             return new JObject { ["TemplateId"] = id, ["Name"] = name, ["FormattedTitle"] = name + required, ["RequiredWithDocket"] = t["RequiredWithDocket"], ["RequiredForDriver"] = t["RequiredForDriver"] };
         });
@@ -400,11 +365,11 @@ namespace ApiServer
         {
             var shift = MyShift(me, (int?)r["ShiftId"]);
             var name = (string)Settings["ShiftPermitName"] ?? "permit";
-            if (!((bool?)Job(shift)["EnableShiftPermit"] ?? Is(Settings["EnableShiftPermit"]))) throw new Refused($"This shift has no {name}.");
+            if (!((bool?)Job(shift)["EnableShiftPermit"] ?? Is(Settings["EnableShiftPermit"]))) throw new RequestRefused($"This shift has no {name}.");
             var active = shift["PermitActivatedDateTime"]?.Type is JTokenType.String && shift["PermitDeactivatedDateTime"]?.Type is not JTokenType.String;
-            if (activate && active) throw new Refused($"The {name} is already active.");
-            if (!activate && !active) throw new Refused($"The {name} is not active.");
-            var when = Text(ParseDate(r["ActionDateTime"]) ?? DateTime.Now);
+            if (activate && active) throw new RequestRefused($"The {name} is already active.");
+            if (!activate && !active) throw new RequestRefused($"The {name} is not active.");
+            var when = Text(DateText.Parse(r["ActionDateTime"]) ?? DateTime.Now);
             if (activate)
             {
                 shift["PermitActivatedDateTime"] = when;
@@ -418,106 +383,38 @@ namespace ApiServer
             return true;
         }
 
-        IEnumerable<JObject> Documents(JObject shift) => L("ShiftDocuments").Children<JObject>()
+        IEnumerable<JObject> Documents(JObject shift) => store.List("ShiftDocuments").Children<JObject>()
             .Where(d => (int?)d["JobId"] == (int?)shift["JobId"] || (int?)d["ShiftId"] == (int?)shift["ShiftId"]);
 
         public object ShiftDocuments(JObject r, JObject me, string baseUrl) => Documents(MyShift(me, (int?)r["Shift"]?["Id"])).Select(d => new JObject
         {
-            ["Document"] = Item(d["DocumentId"], (string)d["Name"], "JobDocument"),
+            ["Document"] = Server.Item(d["DocumentId"], (string)d["Name"], "JobDocument"),
             ["FileName"] = d["FileName"],
             ["DocumentUrl"] = $"{baseUrl}/documents/{d["DocumentId"]}/{d["FileName"]}",
         }).ToList();
 
         public object DownloadShiftDocument(JObject r, JObject me)
         {
-            var record = r["DocumentRecord"] as JObject ?? throw new Refused("Invalid document.");
+            var record = r["DocumentRecord"] as JObject ?? throw new RequestRefused("Invalid document.");
             var id = (int?)record["Id"];
             if ((string)record["Entity"] == "Checklist")
             {
-                var checklist = Row("Checklists", "ChecklistId", id) ?? throw new Refused("Checklist not found.");
+                var checklist = store.Row("Checklists", "ChecklistId", id) ?? throw new RequestRefused("Checklist not found.");
                 if (checklist["ShiftId"]?.Type is JTokenType.Integer) MyShift(me, (int?)checklist["ShiftId"]);
-                else if ((int?)checklist["CreatedByEmployeeId"] != Id(me)) throw new Refused("Checklist not found.");
-                return ChecklistReport(checklist);
+                else if ((int?)checklist["CreatedByEmployeeId"] != Id(me)) throw new RequestRefused("Checklist not found.");
+                return ChecklistData.Report(store, checklist);
             }
-            var document = Row("ShiftDocuments", "DocumentId", id) ?? throw new Refused("Document not found.");
-            if (!MyStaff(me).Any(s => Documents(Shift(s)).Contains(document))) throw new Refused("Document not found.");
+            var document = store.Row("ShiftDocuments", "DocumentId", id) ?? throw new RequestRefused("Document not found.");
+            if (!MyStaff(me).Any(s => Documents(Shift(s)).Contains(document))) throw new RequestRefused("Document not found.");
             var path = store.FilePath((string)document["FileName"]);
-            return File.Exists(path) ? File.ReadAllBytes(path) : throw new Refused("Invalid document. Document does not exist.");
+            return File.Exists(path) ? File.ReadAllBytes(path) : throw new RequestRefused("Invalid document. Document does not exist.");
         }
 
-        /// <summary>The checklist's stored report file, or a one-page PDF made from its record.</summary>
-        byte[] ChecklistReport(JObject checklist)
-        {
-            var stored = (string)checklist["ReportFileName"];
-            if (stored != null && File.Exists(store.FilePath(stored))) return File.ReadAllBytes(store.FilePath(stored));
-            var lines = new List<string>
-            {
-                $"Checklist report: {checklist["Name"]}",
-                $"Checklist {checklist["ChecklistId"]}, status {checklist["Status"]}",
-                $"Created by {EmployeeName((int?)checklist["CreatedByEmployeeId"])} on {Text(ParseDate(checklist["CreatedDateTime"]))}",
-            };
-            if (Row("Shifts", "ShiftId", (int?)checklist["ShiftId"]) is JObject shift)
-                lines.Add($"Shift {shift["ShiftId"]}: {Job(shift)["Client"]}, {Job(shift)["Location"]}, {Text(ShiftDate(shift), DateFormat)}");
-            if (Text(ParseDate(checklist["FinishDateTime"] ?? checklist["SubmittedDateTime"])) is string finished) lines.Add($"Submitted {finished}");
-            return Pdf(lines);
-        }
+        IEnumerable<JObject> Checklists(JObject shift) => store.Rows("Checklists", "ShiftId", (int)shift["ShiftId"]);
 
-        /// <summary>A minimal one-page PDF showing the lines in Helvetica.</summary>
-        static byte[] Pdf(IEnumerable<string> lines)
-        {
-            var content = "BT /F1 12 Tf 72 760 Td 16 TL " + string.Join(" ", lines.Select(l => $"({l.Replace("\\", "\\\\").Replace("(", "\\(").Replace(")", "\\)")}) '")) + " ET";
-            var objects = new[]
-            {
-                "<< /Type /Catalog /Pages 2 0 R >>",
-                "<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
-                "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 612 792] /Resources << /Font << /F1 5 0 R >> >> /Contents 4 0 R >>",
-                $"<< /Length {Encoding.Latin1.GetByteCount(content)} >>\nstream\n{content}\nendstream",
-                "<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica >>",
-            };
-            var pdf = new StringBuilder("%PDF-1.4\n");
-            var offsets = new List<int>();
-            for (var i = 0; i < objects.Length; i++)
-            {
-                offsets.Add(Encoding.Latin1.GetByteCount(pdf.ToString()));
-                pdf.Append($"{i + 1} 0 obj\n{objects[i]}\nendobj\n");
-            }
-            var xref = Encoding.Latin1.GetByteCount(pdf.ToString());
-            pdf.Append($"xref\n0 {objects.Length + 1}\n0000000000 65535 f \n");
-            offsets.ForEach(o => pdf.Append($"{o:D10} 00000 n \n"));
-            pdf.Append($"trailer\n<< /Size {objects.Length + 1} /Root 1 0 R >>\nstartxref\n{xref}\n%%EOF\n");
-            return Encoding.Latin1.GetBytes(pdf.ToString());
-        }
-
-        IEnumerable<JObject> Checklists(JObject shift) => Rows("Checklists", "ShiftId", (int)shift["ShiftId"]);
-        static bool Submitted(JObject checklist) => (string)checklist["Status"] == "Submitted";
-
-        /// <summary>The shift's checklists as list rows (the checklist data's records in "Checklists").</summary>
-        public List<JObject> ChecklistItems(JObject shift, JObject me, string baseUrl) => Checklists(shift).Select(c =>
-        {
-            var id = (int)c["ChecklistId"];
-            var started = ParseDate(c["CreatedDateTime"] ?? c["StartDateTime"]);
-            var finished = Submitted(c) ? ParseDate(c["FinishDateTime"] ?? c["SubmittedDateTime"]) ?? started : null;
-            var creator = (int?)c["CreatedByEmployeeId"];
-            return new JObject
-            {
-                ["Checklist"] = Item(id, (string)c["Name"], "Checklist"),
-                ["ChecklistId"] = id,
-                ["ChecklistTemplateId"] = (int?)c["TemplateId"] ?? 0,
-                ["ChecklistTemplateTitle"] = c["Name"],
-                ["ShiftId"] = c["ShiftId"],
-                ["StartDateTime"] = Text(started),
-                ["FinishDateTime"] = Text(finished),
-                ["Remarks"] = c["Remarks"],
-                ["ChecklistReportFileName"] = Submitted(c) ? $"Checklist-{id}.pdf" : null,
-                ["ChecklistReportURL"] = Submitted(c) ? $"{baseUrl}/checklists/{id}/Checklist-{id}.pdf" : null,
-                ["HasTCEditableSections"] = Is(c["HasTCEditableSections"]),
-                ["CreatedByEmployeeId"] = creator,
-                ["CreatedByEmployeeName"] = EmployeeName(creator) ?? Staff(shift).Where(s => (int?)s["EmployeeId"] == creator).Select(Name).FirstOrDefault(),
-                ["CreatedByMe"] = creator == Id(me),
-                ["ApprovalRequired"] = Is(c["ApprovalRequired"]),
-                ["Approved"] = Is(c["Approved"]),
-            };
-        }).OrderBy(c => ParseDate(c["StartDateTime"])).ToList();
+        /// <summary>The shift's checklists as list rows, oldest first.</summary>
+        public List<JObject> ChecklistItems(JObject shift, JObject me, string baseUrl) =>
+            Checklists(shift).OrderBy(c => (DateTime)c["CreatedDateTime"]).Select(c => ChecklistData.Item(store, c, Id(me), baseUrl)).ToList();
 
         #endregion
 
@@ -525,21 +422,21 @@ namespace ApiServer
 
         JObject DocketById(JObject me, int? shiftDocketId, out JObject shift, out JObject myStaff)
         {
-            var docket = Row("Dockets", "ShiftDocketId", shiftDocketId) ?? throw new Refused("Docket not found.");
-            shift = Row("Shifts", "ShiftId", (int?)docket["ShiftId"]);
-            myStaff = MyStaffOn(me, shift) ?? throw new Refused("Docket not found. It is not on one of your shifts.");
+            var docket = store.Row("Dockets", "ShiftDocketId", shiftDocketId) ?? throw new RequestRefused("Docket not found.");
+            shift = store.Row("Shifts", "ShiftId", (int?)docket["ShiftId"]);
+            myStaff = MyStaffOn(me, shift) ?? throw new RequestRefused("Docket not found. It is not on one of your shifts.");
             return docket;
         }
 
         /// <summary>The docket as the docket screens read it, with its shift's header, checklist state and settings.</summary>
         JObject DocketModel(JObject docket)
         {
-            var shift = Row("Shifts", "ShiftId", (int?)docket["ShiftId"]);
+            var shift = store.Row("Shifts", "ShiftId", (int?)docket["ShiftId"]);
             var job = Job(shift);
             var checklists = Checklists(shift).ToList();
             var templates = Templates(shift).ToList();
-            var drivers = Rows("ShiftVehicles", "ShiftId", (int)shift["ShiftId"])
-                .Select(v => Row("ShiftEmployees", "ShiftEmployeeId", (int?)v["DriverShiftEmployeeId"]))
+            var drivers = store.Rows("ShiftVehicles", "ShiftId", (int)shift["ShiftId"])
+                .Select(v => store.Row("ShiftEmployees", "ShiftEmployeeId", (int?)v["DriverShiftEmployeeId"]))
                 .Where(d => d != null && Is(d["Confirmed"]) && !Cancelled(shift, d)).ToList();
             var active = shift["PermitActivatedDateTime"]?.Type is JTokenType.String && shift["PermitDeactivatedDateTime"]?.Type is not JTokenType.String;
             var vehicles = docket["Vehicles"].Children<JObject>().ToList();
@@ -561,7 +458,7 @@ namespace ApiServer
                 ["SupervisorEmail"] = docket["SupervisorEmail"] ?? job["SupervisorEmail"],
                 ["PurchaseOrderNumber"] = docket["PurchaseOrderNumber"],
                 ["Comment"] = docket["Comment"],
-                ["HasIncompleteChecklists"] = checklists.Any(c => !Submitted(c)),
+                ["HasIncompleteChecklists"] = checklists.Any(c => !ChecklistData.Submitted(c)),
                 ["MissingRequiredChecklists"] = new JArray(templates.Where(t => Is(t["RequiredWithDocket"]) && !Is(t["RequiredForDriver"]))
                     .Where(t => checklists.All(c => (int?)c["TemplateId"] != (int)t["TemplateId"])).Select(t => (string)t["FormattedTitle"])),
                 ["MissingRequiredDriverChecklists"] = new JArray(templates.Where(t => Is(t["RequiredForDriver"])).SelectMany(t => drivers
@@ -573,11 +470,11 @@ namespace ApiServer
                         ["ChecklistTemplateId"] = t["TemplateId"],
                         ["FormattedDriverChecklistTemplateName"] = $"{t["Name"]} (Driver: {Name(d)})",
                     }))),
-                ["PendingApprovalChecklists"] = new JArray(checklists.Where(c => Submitted(c) && Is(c["ApprovalRequired"]) && !Is(c["Approved"])).Select(c => (string)c["Name"])),
+                ["PendingApprovalChecklists"] = new JArray(checklists.Where(c => ChecklistData.Submitted(c) && Is(ChecklistData.Template(store, (int?)c["TemplateId"])["ApprovalRequired"]) && !Is(c["Approved"])).Select(c => (string)c["Name"])),
                 ["ShiftPermitName"] = Settings["ShiftPermitName"],
                 ["ShiftPermitDeactivationPending"] = active,
-                ["WorkTypes"] = new JArray(L("WorkTypes").Children<JObject>().Select(Phrase)),
-                ["Equipments"] = new JArray(L("Equipments").Children<JObject>().Select(Phrase)),
+                ["WorkTypes"] = new JArray(store.List("WorkTypes").Children<JObject>().Select(p => Server.Phrase((int)p["Id"], (string)p["Text"]))),
+                ["Equipments"] = new JArray(store.List("Equipments").Children<JObject>().Select(p => Server.Phrase((int)p["Id"], (string)p["Text"]))),
                 ["Approved"] = Is(docket["Approved"]),
                 ["ApprovedBy"] = docket["ApprovedBy"],
                 ["ApprovedDate"] = Clock(shift, docket["ApprovedMinutes"]),
@@ -588,7 +485,7 @@ namespace ApiServer
                 ["Employees"] = new JArray(docket["Employees"].Children<JObject>().Select(e => DocketEmployee(e, shift))),
                 ["Vehicles"] = new JArray(vehicles.Select(v =>
                 {
-                    var shiftVehicle = ShiftVehicle(Row("ShiftVehicles", "ShiftVehicleId", (int?)v["ShiftVehicleId"]), docket);
+                    var shiftVehicle = ShiftVehicle(store.Row("ShiftVehicles", "ShiftVehicleId", (int?)v["ShiftVehicleId"]), docket);
                     return new JObject
                     {
                         ["ShiftDocketVehicleId"] = v["ShiftDocketVehicleId"],
@@ -602,7 +499,7 @@ namespace ApiServer
                 })),
                 ["Boards"] = new JArray(docket["Boards"].Children<JObject>().Select(b =>
                 {
-                    var board = Row("ArrowBoards", "ArrowBoardId", (int?)Row("ShiftArrowBoards", "ShiftArrowBoardId", (int?)b["ShiftArrowBoardId"])["ArrowBoardId"]);
+                    var board = store.Row("ArrowBoards", "ArrowBoardId", (int?)store.Row("ShiftArrowBoards", "ShiftArrowBoardId", (int?)b["ShiftArrowBoardId"])["ArrowBoardId"]);
                     return new JObject { ["ShiftDocketArrowBoardId"] = b["ShiftDocketArrowBoardId"], ["Type"] = board["Type"], ["Rego"] = board["Rego"], ["RowVersion"] = Version(b) };
                 })),
                 ["AfterCares"] = new JArray(docket["AfterCares"].Children<JObject>().Select(a => new JObject
@@ -611,7 +508,7 @@ namespace ApiServer
                     ["ShiftDocketArrowBoardId"] = a["ShiftDocketArrowBoardId"],
                     ["ShiftDocketVehicleId"] = a["ShiftDocketVehicleId"],
                     ["ShiftDocketVehicleRego"] = vehicles.Where(v => (int?)v["ShiftDocketVehicleId"] == (int?)a["ShiftDocketVehicleId"])
-                        .Select(v => Row("Vehicles", "VehicleId", (int?)Row("ShiftVehicles", "ShiftVehicleId", (int?)v["ShiftVehicleId"])["VehicleId"])["Rego"]).FirstOrDefault(),
+                        .Select(v => store.Row("Vehicles", "VehicleId", (int?)store.Row("ShiftVehicles", "ShiftVehicleId", (int?)v["ShiftVehicleId"])["VehicleId"])["Rego"]).FirstOrDefault(),
                     ["Equipment"] = a["Equipment"],
                     ["EquipmentId"] = a["EquipmentId"],
                     ["PickupDate"] = (int?)a["PickupDayOffset"] is int days ? Text(ShiftDate(shift).AddDays(days), DateFormat) : null,
@@ -628,7 +525,7 @@ namespace ApiServer
 
         JObject DocketEmployee(JObject e, JObject shift)
         {
-            var staff = Row("ShiftEmployees", "ShiftEmployeeId", (int?)e["ShiftEmployeeId"]);
+            var staff = store.Row("ShiftEmployees", "ShiftEmployeeId", (int?)e["ShiftEmployeeId"]);
             var hire = Is(staff["Hire"]);
             var scheduled = SiteStart(shift, staff);
             var start = Clock(shift, e["StartMinutes"]);
@@ -659,7 +556,7 @@ namespace ApiServer
             };
         }
 
-        int NextChildId(string list, string idField) => L("Dockets").Children<JObject>()
+        int NextChildId(string list, string idField) => store.List("Dockets").Children<JObject>()
             .SelectMany(d => (d[list] ?? new JArray()).Children<JObject>()).Select(x => (int?)x[idField] ?? 0).DefaultIfEmpty(0).Max() + 1;
 
         /// <summary>Whether the employee may change the docket, as the shift screen decides; a creator change says so.</summary>
@@ -675,15 +572,15 @@ namespace ApiServer
         {
             var shift = MyShift(me, (int?)r["ShiftId"]);
             var myStaff = MyStaffOn(me, shift);
-            if (Cancelled(shift, myStaff)) throw new Refused("This shift has been cancelled.");
-            if (Docket(shift) != null) throw new Refused("A docket has already been created for this shift.");
-            if (Is(Settings["PreventDocketBeforeShiftStart"]) && SiteStart(shift, myStaff) > DateTime.Now) throw new Refused("The docket can't be created before the shift starts.");
+            if (Cancelled(shift, myStaff)) throw new RequestRefused("This shift has been cancelled.");
+            if (Docket(shift) != null) throw new RequestRefused("A docket has already been created for this shift.");
+            if (Is(Settings["PreventDocketBeforeShiftStart"]) && SiteStart(shift, myStaff) > DateTime.Now) throw new RequestRefused("The docket can't be created before the shift starts.");
             var role = (string)myStaff["Role"];
             var allowed = Linked(shift)
                 ? OwnTeam(shift)
                 : role == "Supervisor" || role == "TeamLeader" && Staff(shift).All(s => (string)s["Role"] != "Supervisor")
                   || Is(Settings["DocketPerEmployee"]) || Is(Settings["CanCreateDocket"]) || Is(Settings["CreateOwnDocket"]);
-            if (!allowed) throw new Refused("You are not allowed to create the docket for this shift.");
+            if (!allowed) throw new RequestRefused("You are not allowed to create the docket for this shift.");
 
             int employeeId = NextChildId("Employees", "ShiftDocketEmployeeId"), vehicleId = NextChildId("Vehicles", "ShiftDocketVehicleId"), boardId = NextChildId("Boards", "ShiftDocketArrowBoardId");
             var docket = new JObject
@@ -697,17 +594,17 @@ namespace ApiServer
                 {
                     ["ShiftDocketEmployeeId"] = employeeId++, ["ShiftEmployeeId"] = s["ShiftEmployeeId"], ["WorkTypeId"] = s["WorkTypeId"], ["Version"] = 1,
                 })),
-                ["Vehicles"] = new JArray(Rows("ShiftVehicles", "ShiftId", (int)shift["ShiftId"]).Select(v => new JObject
+                ["Vehicles"] = new JArray(store.Rows("ShiftVehicles", "ShiftId", (int)shift["ShiftId"]).Select(v => new JObject
                 {
                     ["ShiftDocketVehicleId"] = vehicleId++, ["ShiftVehicleId"] = v["ShiftVehicleId"], ["Version"] = 1,
                 })),
-                ["Boards"] = new JArray(Rows("ShiftArrowBoards", "ShiftId", (int)shift["ShiftId"]).Select(b => new JObject
+                ["Boards"] = new JArray(store.Rows("ShiftArrowBoards", "ShiftId", (int)shift["ShiftId"]).Select(b => new JObject
                 {
                     ["ShiftDocketArrowBoardId"] = boardId++, ["ShiftArrowBoardId"] = b["ShiftArrowBoardId"], ["Version"] = 1,
                 })),
                 ["AfterCares"] = new JArray(),
             };
-            L("Dockets").Add(docket);
+            store.List("Dockets").Add(docket);
             return DocketModel(docket);
         }
 
@@ -722,7 +619,7 @@ namespace ApiServer
             };
             if (Is(docket["Approved"])) return Answer("This docket has already been approved and can't be changed.");
             var (allowed, creatorChanged) = EditRight(docket, shift, me, myStaff);
-            if (creatorChanged) return Answer($"This docket is now edited by {EmployeeName((int?)docket["CreatedByEmployeeId"])}. Your changes were not saved.", creatorChanged: true);
+            if (creatorChanged) return Answer($"This docket is now edited by {store.EmployeeName(docket["CreatedByEmployeeId"])}. Your changes were not saved.", creatorChanged: true);
             if (!allowed) return Answer("You are not allowed to edit this docket.");
             if ((string)r["RowVersion"] != Version(docket)) return Answer("This docket has been changed by another user. It will be reloaded with their changes.", concurrency: true);
 
@@ -735,11 +632,11 @@ namespace ApiServer
                 e["NoShow"] = noShow;
                 e["WorkTypeId"] = noShow ? null : sent["WorkTypeId"];
                 e["BreakMinutes"] = noShow ? null : sent["BreakMinutes"];
-                e["StartMinutes"] = noShow ? null : MinutesOf(shift, ParseDate(sent["StartDateTime"]));
-                e["FinishMinutes"] = noShow ? null : MinutesOf(shift, ParseDate(sent["FinishDateTime"]));
-                e["BreakStartMinutes"] = noShow ? null : MinutesOf(shift, ParseDate(sent["BreakStartDateTime"]));
+                e["StartMinutes"] = noShow ? null : MinutesOf(shift, DateText.Parse(sent["StartDateTime"]));
+                e["FinishMinutes"] = noShow ? null : MinutesOf(shift, DateText.Parse(sent["FinishDateTime"]));
+                e["BreakStartMinutes"] = noShow ? null : MinutesOf(shift, DateText.Parse(sent["BreakStartDateTime"]));
                 var hireName = ((string)sent["EmployeeName"])?.Trim();
-                if (Is(Row("ShiftEmployees", "ShiftEmployeeId", (int?)e["ShiftEmployeeId"])["Hire"]) && !string.IsNullOrEmpty(hireName))
+                if (Is(store.Row("ShiftEmployees", "ShiftEmployeeId", (int?)e["ShiftEmployeeId"])["Hire"]) && !string.IsNullOrEmpty(hireName))
                     e["EmployeeName"] = hireName.Contains(" (") ? hireName[..hireName.LastIndexOf(" (")] : hireName;
                 Bump(e);
             }
@@ -760,7 +657,7 @@ namespace ApiServer
                 }
                 foreach (var field in new[] { "ShiftDocketArrowBoardId", "ShiftDocketVehicleId", "EquipmentId", "Quantity", "Replacement", "EnableQuantity" }) a[field] = sent[field];
                 a["Equipment"] = Phrase("Equipments", (int?)sent["EquipmentId"]) ?? sent["Equipment"];
-                a["PickupDayOffset"] = ParseDate(sent["PickupDate"]) is DateTime pickup ? (int)(pickup.Date - ShiftDate(shift)).TotalDays : null;
+                a["PickupDayOffset"] = DateText.Parse(sent["PickupDate"]) is DateTime pickup ? (int)(pickup.Date - ShiftDate(shift)).TotalDays : null;
                 Bump(a);
             }
             Bump(docket);
@@ -772,20 +669,20 @@ namespace ApiServer
         {
             var docket = DocketById(me, (int?)r["ShiftDocketId"], out var shift, out _);
             var settings = (JObject)store.Data["DocketSettings"];
-            if (Is(docket["Approved"])) throw new Refused("This docket has already been approved.", false);
+            if (Is(docket["Approved"])) throw new RequestRefused("This docket has already been approved.");
             var notAvailable = Is(r["SupervisorNotAvailable"]);
-            if (!notAvailable && string.IsNullOrWhiteSpace((string)r["ApprovedBy"])) throw new Refused("Approved By is required.", false);
-            if (!notAvailable && !Is(r["VerbalApproval"]) && string.IsNullOrEmpty((string)r["Signature"])) throw new Refused("The supervisor's signature is required.", false);
-            if (!notAvailable && Is(r["VerbalApproval"]) && string.IsNullOrWhiteSpace((string)r["SignatureNotAvailableReason"])) throw new Refused("Signature not available reason is required.", false);
+            if (!notAvailable && string.IsNullOrWhiteSpace((string)r["ApprovedBy"])) throw new RequestRefused("Approved By is required.");
+            if (!notAvailable && !Is(r["VerbalApproval"]) && string.IsNullOrEmpty((string)r["Signature"])) throw new RequestRefused("The supervisor's signature is required.");
+            if (!notAvailable && Is(r["VerbalApproval"]) && string.IsNullOrWhiteSpace((string)r["SignatureNotAvailableReason"])) throw new RequestRefused("Signature not available reason is required.");
             if (notAvailable && Is(settings["DocketSupervisorNotAvailableReasonCode"])
                 && (string.IsNullOrWhiteSpace((string)r["ApprovalCode"]) || string.IsNullOrWhiteSpace((string)r["NotAvailableReason"])))
-                throw new Refused("Approval code and not available reason are required.", false);
-            if ((int?)r["Rating"] is int rating && (rating < 1 || rating > (int)settings["ShiftDocketMaxRating"])) throw new Refused("Invalid rating.", false);
+                throw new RequestRefused("Approval code and not available reason are required.");
+            if ((int?)r["Rating"] is int rating && (rating < 1 || rating > (int)settings["ShiftDocketMaxRating"])) throw new RequestRefused("Invalid rating.");
 
             docket["Approved"] = true;
             docket["SupervisorNotAvailable"] = notAvailable;
             docket["ApprovedBy"] = notAvailable ? null : r["ApprovedBy"];
-            docket["ApprovedMinutes"] = MinutesOf(shift, ParseDate(r["ApprovedDateTime"]) ?? DateTime.Now);
+            docket["ApprovedMinutes"] = MinutesOf(shift, DateText.Parse(r["ApprovedDateTime"]) ?? DateTime.Now);
             docket["ApprovedByEmployeeId"] = Id(me);
             foreach (var field in new[] { "SupervisorEmail", "VerbalApproval", "SignatureNotAvailableReason", "Signature", "Rating", "RatingComments", "ApprovalCode", "NotAvailableReason", "Latitude", "Longitude", "Address" })
                 if (r[field] != null && r[field].Type != JTokenType.Null) docket[field] = r[field];
@@ -796,10 +693,10 @@ namespace ApiServer
         public object TakeOverLinkedShiftDocket(JObject r, JObject me)
         {
             JObject Answer(string error) => new() { ["TakenOver"] = error == null, ["ErrorMessage"] = error };
-            var docket = Row("Dockets", "ShiftDocketId", (int?)r["Id"]);
+            var docket = store.Row("Dockets", "ShiftDocketId", (int?)r["Id"]);
             if (docket == null) return Answer("The linked shift has no docket to take over.");
-            var shift = Row("Shifts", "ShiftId", (int?)docket["ShiftId"]);
-            var myStaff = MyStaffOn(me, shift) ?? throw new Refused("Docket not found. It is not on one of your shifts.");
+            var shift = store.Row("Shifts", "ShiftId", (int?)docket["ShiftId"]);
+            var myStaff = MyStaffOn(me, shift) ?? throw new RequestRefused("Docket not found. It is not on one of your shifts.");
             if (!Linked(shift)) return Answer("Only the docket of a linked shift can be taken over.");
             if ((string)myStaff["Role"] != "Supervisor") return Answer("Only the shift's supervisor can take over the docket.");
             if (Is(docket["Approved"])) return Answer("The docket has already been approved.");
@@ -825,30 +722,30 @@ namespace ApiServer
             ["Acknowledged"] = Is(sms["Acknowledged"]),
             ["AcknowledgedDateTime"] = Is(sms["Acknowledged"]) ? Sent(sms).AddMinutes((double?)sms["AcknowledgedAfterMinutes"] ?? 0) : null,
             ["ShiftEmployeeId"] = sms["ShiftEmployeeId"],
-            ["ShiftId"] = Row("ShiftEmployees", "ShiftEmployeeId", (int?)sms["ShiftEmployeeId"])?["ShiftId"],
+            ["ShiftId"] = store.Row("ShiftEmployees", "ShiftEmployeeId", (int?)sms["ShiftEmployeeId"])?["ShiftId"],
         };
 
         public object GetEmployeeSMSes(JObject r, JObject me)
         {
-            var from = ParseDate(r["FromDate"]);
+            var from = DateText.Parse(r["FromDate"]);
             return new JObject
             {
                 ["EmployeeId"] = Id(me),
                 ["EmployeeName"] = me["EmployeeName"],
-                ["SMSes"] = new JArray(Rows("SMSMessages", "EmployeeId", Id(me)).Where(s => from == null || Sent(s) >= from).OrderByDescending(Sent).Select(SMSModel)),
+                ["SMSes"] = new JArray(store.Rows("SMSMessages", "EmployeeId", Id(me)).Where(s => from == null || Sent(s) >= from).OrderByDescending(Sent).Select(SMSModel)),
             };
         }
 
         public object AcknowledgeSMS(JObject r, JObject me)
         {
-            var sms = Rows("SMSMessages", "EmployeeId", Id(me)).FirstOrDefault(s => (int?)s["SMSId"] == ((int?)r["SMSId"] ?? (int?)r["Id"]))
-                ?? throw new Refused("Message not found.");
+            var sms = store.Rows("SMSMessages", "EmployeeId", Id(me)).FirstOrDefault(s => (int?)s["SMSId"] == ((int?)r["SMSId"] ?? (int?)r["Id"]))
+                ?? throw new RequestRefused("Message not found.");
             JObject Answer(string error) => new() { ["SMSId"] = sms["SMSId"], ["Acknowledged"] = error == null, ["AcknowledgedDateTime"] = SMSModel(sms)["AcknowledgedDateTime"], ["ErrorMessage"] = error };
             if (Is(sms["Acknowledged"])) return Answer("This message has already been acknowledged.");
             if (!Is(sms["RequiresAcknowledgement"])) return Answer("This message does not need to be acknowledged.");
             sms["Acknowledged"] = true;
             sms["AcknowledgedAfterMinutes"] = (int)(DateTime.Now - Sent(sms)).TotalMinutes;
-            if (Row("ShiftEmployees", "ShiftEmployeeId", (int?)sms["ShiftEmployeeId"]) is JObject staff) staff["Acknowledged"] = true;
+            if (store.Row("ShiftEmployees", "ShiftEmployeeId", (int?)sms["ShiftEmployeeId"]) is JObject staff) staff["Acknowledged"] = true;
             return Answer(null);
         }
 
