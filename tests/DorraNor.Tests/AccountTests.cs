@@ -37,14 +37,10 @@ public class AccountTests(AppFixture app)
     [Fact]
     public async Task AFlyoutItemTheSetupTurnsOffIsHidden()
     {
-        var setup = app.Store.Data["Companies"][0]["AppSetup"];
-        setup["PastShifts"] = false;
-        try
-        {
-            var phone = await app.LogIn();
-            Assert.Contains("flyout: Shifts | Messages | Non-Shift Checklists | Work Time History", phone.Screen);
-        }
-        finally { setup["PastShifts"] = true; }
+        using var kept = app.Keep("Companies");
+        app.Change(() => app.Store.Data["Companies"][0]["AppSetup"]["PastShifts"] = false);
+        var phone = await app.LogIn();
+        Assert.Contains("flyout: Shifts | Messages | Non-Shift Checklists | Work Time History", phone.Screen);
     }
 
     [Fact]

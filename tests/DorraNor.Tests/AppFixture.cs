@@ -2,6 +2,7 @@ using ApiServer;
 using DeviceHost;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
+using Newtonsoft.Json.Linq;
 
 namespace DorraNor.Tests;
 
@@ -25,6 +26,10 @@ public sealed class AppFixture : IAsyncLifetime
 
     public async Task InitializeAsync()
     {
+        // The data is relative to today: a run that would cross midnight starts after it instead.
+        var untilMidnight = DateTime.Today.AddDays(1) - DateTime.Now;
+        if (untilMidnight < TimeSpan.FromMinutes(10))
+            await Task.Delay(untilMidnight + TimeSpan.FromSeconds(1));
         server = Server.Create(["--urls", "http://127.0.0.1:0"]);
         await server.StartAsync();
         ServerUrl = server.Urls.First();
@@ -53,7 +58,6 @@ public sealed class AppFixture : IAsyncLifetime
         return Phone;
     }
 
-    /// <summary>Runs the phone's typed commands in order.</summary>
     public async Task Do(params string[] commands)
     {
         foreach (var command in commands)
@@ -62,4 +66,26 @@ public sealed class AppFixture : IAsyncLifetime
 
     /// <summary>Taps the first usable element whose screen line holds text.</summary>
     public Task Tap(string text) => Phone.Execute($"tap {Phone.Find(text)}");
+
+    /// <summary>The number of the nth usable element holding text below the line holding row.</summary>
+    public int Below(string row, string text, int nth = 0)
+    {
+        var screen = Phone.Screen;
+        var at = screen.IndexOf(row, StringComparison.Ordinal);
+        Assert.True(at >= 0, $"'{row}' is not on the screen:\n{screen}");
+        return screen[at..].Split('\n').Select(l => l.Trim().Split(". ", 2))
+            .Where(p => p.Length == 2 && int.TryParse(p[0], out _) && p[1].Contains(text)).Select(p => int.Parse(p[0])).ElementAt(nth);
+    }
+
+    public void Change(Action change) { lock (Store) change(); }
+
+    /// <summary>Puts the server's data back as it is now when the test ends: the server is shared by all tests.</summary>
+    public IDisposable Keep(params string[] keys)
+    {
+        JToken[] copies;
+        lock (Store) copies = keys.Select(k => Store.Data[k].DeepClone()).ToArray();
+        return new Undo(() => Change(() => { for (int i = 0; i < keys.Length; i++) Store.Data[keys[i]] = copies[i]; }));
+    }
+
+    sealed class Undo(Action undo) : IDisposable { public void Dispose() => undo(); }
 }

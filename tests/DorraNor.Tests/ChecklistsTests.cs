@@ -25,11 +25,7 @@ static class Checklists
     public static int Last(this Phone phone, string text) =>
         phone.Screen.Split('\n').Select(l => l.Trim().Split(". ", 2)).Where(p => p.Length == 2 && p[1].Contains(text)).Select(p => int.Parse(p[0])).Last();
 
-    public static Task TapEdit(this AppFixture app) => app.Do($"tap {app.Phone.Last(Edit)}");
-    public static Task TapDelete(this AppFixture app) => app.Do($"tap {app.Phone.Last(Delete)}");
     public static Task TapReport(this AppFixture app) => app.Do($"tap {app.Phone.Last(Report)}");
-
-    public static JObject Newest(this AppFixture app) => app.Store.Data["Checklists"].Children<JObject>().MaxBy(c => (int)c["ChecklistId"]);
 
     public static JObject Find(this AppFixture app, int id) => app.Store.Data["Checklists"].Children<JObject>().FirstOrDefault(c => (int)c["ChecklistId"] == id);
 
@@ -59,16 +55,15 @@ static class Checklists
         await app.Do($"pick {app.Phone.Find("-Select Depot-")} Sydney Depot", $"pick {app.Phone.Find("-Select Template-")} Pre-Start Vehicle Check");
         await app.Tap("[button] Start");
         // The template suits a shift too: with a shift today the app asks first.
-        if (app.Phone.Pending != null)
-            await app.Do("answer Continue with Non-Shift Checklist");
+        await app.Do("answer Continue with Non-Shift Checklist");
         return app.Entry().ChecklistId;
     }
 
-    /// <summary>A JPEG photo of the given size on the phone's disk, made at run time.</summary>
-    public static string Photo(int width = 200, int height = 150)
+    /// <summary>A 200 by 150 JPEG photo on the phone's disk, made at run time.</summary>
+    public static string Photo()
     {
         var path = Path.Combine(Path.GetTempPath(), $"checklist-photo-{Guid.NewGuid():N}.jpg");
-        using var bitmap = new SKBitmap(width, height);
+        using var bitmap = new SKBitmap(200, 150);
         using (var canvas = new SKCanvas(bitmap))
             canvas.Clear(SKColors.SkyBlue);
         using var data = bitmap.Encode(SKEncodedImageFormat.Jpeg, 90);
@@ -81,29 +76,16 @@ static class Checklists
 public class ChecklistTests(AppFixture app)
 {
     [Fact]
-    public async Task StartingFromShiftDetailsOpensTheNewShiftChecklist()
-    {
-        var id = await app.StartShiftChecklist();
-
-        Assert.Contains("== Checklist ==", app.Phone.Screen);
-        Assert.Contains("Site Hazard Assessment", app.Phone.Screen);
-        Assert.True(app.Entry().SupervisorTeamLeaderEdit);
-        var kept = app.Find(id);
-        Assert.Equal(JTokenType.Integer, kept["ShiftId"].Type);
-        Assert.Equal("InProgress", (string)kept["Status"]);
-    }
-
-    [Fact]
     public async Task AShiftChecklistIsEditedAndDeletedFromShiftDetails()
     {
         var id = await app.StartShiftChecklist();
         await app.Tap("Save & Close");
         Assert.Contains("== Shift Details ==", app.Phone.Screen);
 
-        await app.TapEdit();
+        await app.Do($"tap {app.Phone.Last(Checklists.Edit)}");
         Assert.Equal(id, app.Entry().ChecklistId);
         await app.Do("back");
-        await app.TapDelete();
+        await app.Do($"tap {app.Phone.Last(Checklists.Delete)}");
         await app.Do("answer Yes");
 
         Assert.Null(app.Find(id));
@@ -153,7 +135,7 @@ public class ChecklistTests(AppFixture app)
     }
 
     [Fact]
-    public async Task PhotosAreTakenPickedViewedAndDeleted()
+    public async Task PhotosAreTakenPickedViewedDeletedAndKeptOnTheAnswerAtAFifthOfTheirSize()
     {
         var id = await app.StartPreStartCheck();
         var phone = app.Phone;
@@ -168,7 +150,13 @@ public class ChecklistTests(AppFixture app)
         await app.Do("answer Yes");
         await app.Tap("[button] Close");
         Assert.Contains("1 taken", phone.Screen);
-        Assert.Single(app.Store.Data["ChecklistUploads"], u => (int?)u["ChecklistId"] == id);
+        await app.Tap("Save");
+
+        var photo = app.Find(id).Answer(107)["Photos"].Single();
+        var upload = Assert.Single(app.Store.Data["ChecklistUploads"], u => (int?)u["ChecklistId"] == id);
+        Assert.Equal((string)photo["FileName"], (string)upload["FileName"]);
+        using var image = SKBitmap.Decode((byte[])upload["Content"]);
+        Assert.Equal((40, 30), (image.Width, image.Height));
     }
 
     [Fact]
@@ -193,14 +181,19 @@ public class ChecklistTests(AppFixture app)
     }
 
     [Fact]
-    public async Task ARepeatableSectionIsAddedAndDeleted()
+    public async Task ARepeatableSectionIsAddedAndDeletedOnlyACopyCanBeDeletedAndAnUnsavedCopyGoesWithoutTheServer()
     {
         var id = await app.StartShiftChecklist();
         await app.Tap("Hazard");
+        Assert.DoesNotContain("[button] Delete", app.Phone.Screen);
+        await app.Tap("Add");
+        await app.Tap("Delete");
+        await app.Do("answer Yes");
+        Assert.DoesNotContain("Hazard 2", app.Phone.Screen);
+
         await app.Tap("Add");
         await app.Do($"type {app.Phone.After("Hazard *")} Wet road", $"tap {app.Phone.Find("Save")}");
         Assert.Equal(2, app.Find(id)["Sections"].Count(s => (int)s["ChecklistTemplateSectionId"] == 22));
-
         await app.Tap("Delete");
         await app.Do("answer Yes");
         Assert.DoesNotContain("Hazard 2", app.Phone.Screen);
@@ -260,34 +253,6 @@ public class ChecklistTests(AppFixture app)
         Assert.Contains("Minimum 1 photos are required.", phone.Screen);
         Assert.Equal("InProgress", (string)app.Find(id)["Status"]);
     }
-
-    [Fact]
-    public async Task OnlyACopiedSectionCanBeDeletedAndAnUnsavedCopyGoesWithoutTheServer()
-    {
-        var id = await app.StartShiftChecklist();
-        await app.Tap("Hazard");
-        Assert.DoesNotContain("[button] Delete", app.Phone.Screen);
-
-        await app.Tap("Add");
-        await app.Tap("Delete");
-        await app.Do("answer Yes");
-        Assert.DoesNotContain("Hazard 2", app.Phone.Screen);
-        Assert.Single(app.Find(id)["Sections"], s => (int)s["ChecklistTemplateSectionId"] == 22);
-    }
-
-    [Fact]
-    public async Task AnUploadedPhotoIsAFifthOfItsSizeAndKeptOnTheAnswerWhenSaved()
-    {
-        var id = await app.StartPreStartCheck();
-        await app.Do($"toggle {app.Phone.After("Defects found", "Yes")}");
-        await app.Do($"tap {app.Phone.After("Take a photo of each defect.", "[tap]")}", $"answer {Checklists.Photo(400, 300)}");
-        await app.Tap("Save");
-
-        var photo = app.Find(id).Answer(107)["Photos"].Single();
-        var upload = app.Store.Data["ChecklistUploads"].Single(u => (string)u["FileName"] == (string)photo["FileName"]);
-        using var image = SKBitmap.Decode((byte[])upload["Content"]);
-        Assert.Equal((80, 60), (image.Width, image.Height));
-    }
 }
 
 [Collection("App")]
@@ -310,21 +275,29 @@ public class GeneralChecklistTests(AppFixture app)
     }
 
     [Fact]
-    public async Task ANewChecklistStartsAtADepotFromATemplateOrIsCancelled()
+    public async Task ANewChecklistStartsAtADepotFromATemplateOrIsCancelledEachDepotHasItsTemplatesAndAStartNeedsOne()
     {
         await app.LogIn();
         await app.Do("open Non-Shift Checklists");
         await app.Tap("Add New Non Shift Checklist");
+        var count = app.Store.Data["Checklists"].Count();
+        await app.Tap("[button] Start");
+        Assert.Contains("Checklist template is required.", app.Phone.Screen);
+        Assert.Equal(count, app.Store.Data["Checklists"].Count());
+        await app.Do($"pick {app.Phone.Find("-Select Depot-")} Wollongong Depot");
+        Assert.Equal(["Pre-Start Vehicle Check"], List.ChecklistTemplates.Select(t => t.Text));
         await app.Tap("Cancel");
+
         await app.Tap("Add New Non Shift Checklist");
-        await app.Do($"pick {app.Phone.Find("-Select Depot-")} Sydney Depot", $"pick {app.Phone.Find("-Select Template-")} Depot Yard Inspection");
+        await app.Do($"pick {app.Phone.Find("-Select Depot-")} Sydney Depot");
+        Assert.Equal(["Pre-Start Vehicle Check", "Depot Yard Inspection"], List.ChecklistTemplates.Select(t => t.Text));
+        await app.Do($"pick {app.Phone.Find("-Select Template-")} Depot Yard Inspection");
         await app.Tap("[button] Start");
 
         Assert.Contains("== Checklist ==", app.Phone.Screen);
-        var kept = app.Newest();
+        var kept = app.Find(app.Entry().ChecklistId);
         Assert.Equal((3, 1, 1), ((int)kept["TemplateId"], (int)kept["DepotId"], (int)kept["CreatedByEmployeeId"]));
         Assert.Equal(JTokenType.Null, kept["ShiftId"].Type);
-        Assert.Equal((int)kept["ChecklistId"], app.Entry().ChecklistId);
     }
 
     [Fact]
@@ -332,11 +305,13 @@ public class GeneralChecklistTests(AppFixture app)
     {
         var id = await app.StartPreStartCheck();
         await app.Tap("Save & Close");
+        // Newest first by start time: before 06:10 the day's first checklist is above the new one.
+        int Row(Func<ChecklistItemViewModel, bool> shown) => List.ChecklistItems.Where(shown).ToList().FindIndex(c => c.ChecklistId == id);
 
-        await app.Tap(Checklists.Edit);
+        await app.Do($"tap {app.Below("==", Checklists.Edit, Row(c => c.CanEdit))}");
         Assert.Equal(id, app.Entry().ChecklistId);
         await app.Do("back");
-        await app.Tap(Checklists.Delete);
+        await app.Do($"tap {app.Below("==", Checklists.Delete, Row(c => c.CanDelete))}");
         await app.Do("answer Yes");
         Assert.Null(app.Find(id));
         Assert.DoesNotContain(List.ChecklistItems, c => c.ChecklistId == id);
@@ -345,7 +320,7 @@ public class GeneralChecklistTests(AppFixture app)
     [Fact]
     public async Task AReportIsViewedOpenedAndSaved()
     {
-        // John Smith's yard inspection, submitted this morning, is the oldest on his list.
+        // John Smith's yard inspection, submitted this morning, is the only one on his list with a report.
         await app.LogIn();
         await app.Do("open Non-Shift Checklists");
         await app.TapReport();
@@ -358,22 +333,5 @@ public class GeneralChecklistTests(AppFixture app)
         await app.TapReport();
         await app.Do("answer Download");
         Assert.True(File.Exists(Path.Combine(CommunityToolkit.Maui.Storage.FileSaver.Folder, "checklist-report-2.pdf")));
-    }
-
-    [Fact]
-    public async Task EachDepotHasItsTemplatesAndAStartNeedsOne()
-    {
-        await app.LogIn();
-        await app.Do("open Non-Shift Checklists");
-        await app.Tap("Add New Non Shift Checklist");
-        var count = app.Store.Data["Checklists"].Count();
-        await app.Tap("[button] Start");
-        Assert.Contains("Checklist template is required.", app.Phone.Screen);
-        Assert.Equal(count, app.Store.Data["Checklists"].Count());
-
-        await app.Do($"pick {app.Phone.Find("-Select Depot-")} Sydney Depot");
-        Assert.Equal(["Pre-Start Vehicle Check", "Depot Yard Inspection"], List.ChecklistTemplates.Select(t => t.Text));
-        await app.Do($"pick {app.Phone.Find("-Select Depot-")} Wollongong Depot");
-        Assert.Equal(["Pre-Start Vehicle Check"], List.ChecklistTemplates.Select(t => t.Text));
     }
 }

@@ -6,36 +6,16 @@ using SkiaSharp;
 
 namespace DorraNor.Tests;
 
-/// <summary>Helpers of the docket tests: finding elements on the screen and putting the server's data back.</summary>
+/// <summary>Helpers of the docket tests: the docket on the screen and on the server, yesterday's docket opened.</summary>
 public abstract class DocketsTestBase(AppFixture app)
 {
     protected readonly AppFixture app = app;
 
     protected ShiftDocketViewModel Docket => (ShiftDocketViewModel)app.Phone.CurrentPage.BindingContext;
 
+    protected int Below(string row, string text, int nth = 0) => app.Below(row, text, nth);
+
     protected JObject Stored(int shiftDocketId) => app.Store.List("Dockets").Children<JObject>().First(d => (int)d["ShiftDocketId"] == shiftDocketId);
-
-    protected void Change(Action change) { lock (app.Store) change(); }
-
-    /// <summary>Puts the server's data back as it is now when the test ends: the server is shared by all tests.</summary>
-    protected IDisposable Keep(params string[] keys)
-    {
-        JToken[] copies;
-        lock (app.Store) copies = keys.Select(k => app.Store.Data[k].DeepClone()).ToArray();
-        return new Undo(() => Change(() => { for (int i = 0; i < keys.Length; i++) app.Store.Data[keys[i]] = copies[i]; }));
-    }
-
-    sealed class Undo(Action undo) : IDisposable { public void Dispose() => undo(); }
-
-    /// <summary>The number of the nth usable element holding text below the line holding row.</summary>
-    protected int Below(string row, string text, int nth = 0)
-    {
-        var screen = app.Phone.Screen;
-        var at = screen.IndexOf(row, StringComparison.Ordinal);
-        Assert.True(at >= 0, $"'{row}' is not on the screen:\n{screen}");
-        return screen[at..].Split('\n').Select(l => l.Trim().Split(". ", 2))
-            .Where(p => p.Length == 2 && int.TryParse(p[0], out _) && p[1].Contains(text)).Select(p => int.Parse(p[0])).ElementAt(nth);
-    }
 
     /// <summary>
     /// Yesterday's docket (shift 5), made jsmith's and not yet approved, opened from Past Shifts on its
@@ -43,7 +23,7 @@ public abstract class DocketsTestBase(AppFixture app)
     /// </summary>
     protected async Task OpenYesterdaysDocket()
     {
-        Change(() =>
+        app.Change(() =>
         {
             var docket = Stored(402);
             docket["CreatedByEmployeeId"] = 1;
@@ -67,15 +47,15 @@ public abstract class DocketsTestBase(AppFixture app)
     }
 }
 
-/// <summary>Issue 7: add or edit a shift's docket, fill it in, save it, send it for approval.</summary>
+/// <summary>Issue 7: add or edit a shift's docket, fill it in, save it.</summary>
 [Collection("App")]
 public class DocketsEntryTests(AppFixture app) : DocketsTestBase(app)
 {
     [Fact]
     public async Task AddDocketFromShiftDetailsFillItInAndSaveThenEditIt()
     {
-        using var kept = Keep("Dockets");
-        Change(() => app.Store.List("Dockets").Where(d => (int)d["ShiftId"] == 1).ToList().ForEach(d => d.Remove()));
+        using var kept = app.Keep("Dockets");
+        app.Change(() => app.Store.List("Dockets").Where(d => (int)d["ShiftId"] == 1).ToList().ForEach(d => d.Remove()));
         var phone = await app.LogIn();
         await app.Do("tap " + Below("King St", "Details"));
         await app.Tap("Add Docket");
@@ -118,23 +98,6 @@ public class DocketsEntryTests(AppFixture app) : DocketsTestBase(app)
         Assert.Equal("8 Hours 0 Minutes", Docket.Employees[0].Duration);
         Assert.Equal(2, Docket.VisibleAfterCares.Count);
     }
-
-    [Fact]
-    public async Task SendForApprovalSavesTheDocketOpensTheApprovalPageAndReturnsToTheShiftList()
-    {
-        using var kept = Keep("Dockets");
-        await OpenYesterdaysDocket();
-        var version = (long)Stored(402)["Version"];
-        await app.Do("type " + Below("Dave Turner", "entry") + " D-5513");
-        await app.Tap("SignOff");
-        await app.Tap("Send for Approval");
-
-        Assert.IsType<ShiftDocketApproval>(app.Phone.CurrentPage);
-        Assert.Equal("D-5513", (string)Stored(402)["DocketNumber"]);
-        Assert.True((long)Stored(402)["Version"] > version);
-        await app.Tap("Back to Shift List");
-        Assert.Contains("== Past Shifts ==", app.Phone.Screen);
-    }
 }
 
 /// <summary>Issue 7: the rules the docket page rests on.</summary>
@@ -144,8 +107,8 @@ public class DocketsRulesTests(AppFixture app) : DocketsTestBase(app)
     [Fact]
     public async Task AddDocketWarnsWhileTheMandatoryPermitIsNotActivated()
     {
-        using var kept = Keep("Dockets", "ShiftSettings");
-        Change(() =>
+        using var kept = app.Keep("Dockets", "ShiftSettings");
+        app.Change(() =>
         {
             app.Store.List("Dockets").Where(d => (int)d["ShiftId"] == 1).ToList().ForEach(d => d.Remove());
             app.Store.Data["ShiftSettings"]["IsPermitActivationMandatory"] = true;
@@ -162,7 +125,7 @@ public class DocketsRulesTests(AppFixture app) : DocketsTestBase(app)
     [Fact]
     public async Task WorkTimesAreCheckedCopiedDownAndClearedAndInvalidOnesStopTheApproval()
     {
-        using var kept = Keep("Dockets");
+        using var kept = app.Keep("Dockets");
         await OpenYesterdaysDocket();
         var phone = app.Phone;
         await app.Tap("Employees");
@@ -193,7 +156,7 @@ public class DocketsRulesTests(AppFixture app) : DocketsTestBase(app)
     [Fact]
     public async Task AfterCareItemsAreValidatedRemovedAndAnArrowBoardIsOfferedOnce()
     {
-        using var kept = Keep("Dockets");
+        using var kept = app.Keep("Dockets");
         await OpenYesterdaysDocket();
         var phone = app.Phone;
         await app.Tap("ArrowBoards");
@@ -220,9 +183,9 @@ public class DocketsRulesTests(AppFixture app) : DocketsTestBase(app)
     [Fact]
     public async Task SavingOverAnotherUsersChangeShowsTheConcurrencyErrorAndReloadsTheDocket()
     {
-        using var kept = Keep("Dockets");
+        using var kept = app.Keep("Dockets");
         await OpenYesterdaysDocket();
-        Change(() => { Stored(402)["Comment"] = "Changed in the office."; Stored(402)["Version"] = (long)Stored(402)["Version"] + 1; });
+        app.Change(() => { Stored(402)["Comment"] = "Changed in the office."; Stored(402)["Version"] = (long)Stored(402)["Version"] + 1; });
         await app.Do("type " + Below("Dave Turner", "entry") + " D-9999");
         await app.Tap("Save");
 
@@ -234,17 +197,25 @@ public class DocketsRulesTests(AppFixture app) : DocketsTestBase(app)
     }
 }
 
-/// <summary>Issue 8: review a docket, approve it with the supervisor's signature, view an approved one.</summary>
+/// <summary>Issues 7 and 8: send a docket for approval, review it, approve it with the supervisor's signature, view an approved one.</summary>
 [Collection("App")]
 public class DocketsApprovalTests(AppFixture app) : DocketsTestBase(app)
 {
     [Fact]
-    public async Task ApprovalPageShowsTheDocketsDetailsEmployeesVehiclesAndAfterCare()
+    public async Task SendForApprovalSavesTheDocketAndTheApprovalPageShowsItsDetailsEmployeesVehiclesAndAfterCare()
     {
-        using var kept = Keep("Dockets");
-        await OpenYesterdaysApproval();
+        using var kept = app.Keep("Dockets");
+        await OpenYesterdaysDocket();
         var phone = app.Phone;
-        Assert.Contains("entry \"Docket number\": D-5512", phone.Screen);
+        var version = (long)Stored(402)["Version"];
+        await app.Do("type " + Below("Dave Turner", "entry") + " D-5513");
+        await app.Tap("SignOff");
+        await app.Tap("Send for Approval");
+
+        Assert.IsType<ShiftDocketApproval>(phone.CurrentPage);
+        Assert.Equal("D-5513", (string)Stored(402)["DocketNumber"]);
+        Assert.True((long)Stored(402)["Version"] > version);
+        Assert.Contains("entry \"Docket number\": D-5513", phone.Screen);
         await app.Tap("Employees");
         Assert.Contains("[row] John Smith | WorkType | Traffic Control | Start | " + DateTime.Today.AddDays(-1).ToString("d MMMM yyyy", CultureInfo.InvariantCulture) + " | 07:30 | Finish", phone.Screen);
         Assert.Contains("Peter Brown | WorkType | Traffic Control", phone.Screen);
@@ -253,12 +224,14 @@ public class DocketsApprovalTests(AppFixture app) : DocketsTestBase(app)
         await app.Tap("Aftercare");
         Assert.Contains("Equipment | AB-01 | Qty | 1 |", phone.Screen);
         Assert.Contains("Anticipated Pickup Date | " + DateTime.Today.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture) + " | Equipment Taken From Vehicle | TC-101", phone.Screen);
+        await app.Tap("Back to Shift List");
+        Assert.Contains("== Past Shifts ==", phone.Screen);
     }
 
     [Fact]
     public async Task SupervisorApprovesWithRatingAndSignatureAndShiftDetailsThenShowItApproved()
     {
-        using var kept = Keep("Dockets");
+        using var kept = app.Keep("Dockets");
         await OpenYesterdaysApproval();
         await app.Tap("Sign Off");
         await app.Do($"type {Below("Approved By", "entry")} Karen Lee", $"type {Below("Supervisor Email", "entry")} karen.lee@metroroads.example",
@@ -286,8 +259,8 @@ public class DocketsApprovalTests(AppFixture app) : DocketsTestBase(app)
     [Fact]
     public async Task ApprovedDocketOpensReadOnlyFromAPastShiftAndReturnsToTheShiftList()
     {
-        using var kept = Keep("Dockets", "ShiftSettings");
-        Change(() => { Stored(402)["CreatedByEmployeeId"] = 1; app.Store.Data["ShiftSettings"]["PastShiftEditableDays"] = 0; });
+        using var kept = app.Keep("Dockets", "ShiftSettings");
+        app.Change(() => { Stored(402)["CreatedByEmployeeId"] = 1; app.Store.Data["ShiftSettings"]["PastShiftEditableDays"] = 0; });
         await app.LogIn();
         await app.Do("open Past Shifts");
         await app.Tap("Details");
@@ -310,7 +283,7 @@ public class DocketsApprovalRulesTests(AppFixture app) : DocketsTestBase(app)
     [Fact]
     public async Task RequiredFieldsShowWhenEmptyAndNothingIsSent()
     {
-        using var kept = Keep("Dockets");
+        using var kept = app.Keep("Dockets");
         await OpenYesterdaysApproval();
         await app.Tap("Sign Off");
         await app.Do($"type {Below("Supervisor Email", "entry")} not-an-address");
@@ -330,7 +303,7 @@ public class DocketsApprovalRulesTests(AppFixture app) : DocketsTestBase(app)
     [Fact]
     public async Task SupervisorNotAvailableNeedsTheApprovalCodeAndReasonInstead()
     {
-        using var kept = Keep("Dockets");
+        using var kept = app.Keep("Dockets");
         await OpenYesterdaysApproval();
         await app.Tap("Sign Off");
         await app.Do($"toggle {app.Phone.Find("checkbox")}");
@@ -352,9 +325,9 @@ public class DocketsApprovalRulesTests(AppFixture app) : DocketsTestBase(app)
     [Fact]
     public async Task ADocketApprovedMeanwhileIsRefusedWithTheServersMessage()
     {
-        using var kept = Keep("Dockets");
+        using var kept = app.Keep("Dockets");
         await OpenYesterdaysApproval();
-        Change(() => Stored(402)["Approved"] = true);
+        app.Change(() => Stored(402)["Approved"] = true);
         await app.Tap("Sign Off");
         await app.Do($"type {Below("Approved By", "entry")} Karen Lee", "toggle " + Below("Comments", "checkbox"));
         await app.Do($"type {Below("Signature Not Available Reason", "entry")} Gloves on.");

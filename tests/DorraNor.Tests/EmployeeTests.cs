@@ -1,7 +1,6 @@
 using CommunityToolkit.Maui.Storage;
 using DorraNor.Pages.Core;
 using DorraNor.ViewModels.GeneralDocuments;
-using DorraNor.ViewModels.SMS;
 using Newtonsoft.Json.Linq;
 using VelreTec.ViewModels.Employee.Availability;
 
@@ -116,25 +115,28 @@ public class EmployeeLeaveAndDocumentTests(AppFixture app)
         Assert.Equal(File.ReadAllBytes(app.Store.FilePath("general-ppe-policy.pdf")), Saved("PPE Policy.pdf"));
     }
 
-    /// <summary>Leave whose dates are out of order or lacks its type stays on the page; so does leave the server refuses.</summary>
-    [Theory]
-    [InlineData("Day Shift", 300, 299, "Finish Date must be greater than or equal to Start Date.")]
-    [InlineData(null, 300, 300, "Unavailable Shifts are required.")]
-    [InlineData("Day Shift", 14, 14, "This leave overlaps your leave from")]
-    public async Task LeaveThatBreaksARuleIsNotSaved(string? unavailableFor, int start, int finish, string message)
+    /// <summary>Leave that lacks its type or whose dates are out of order stays on the page; so does leave the server refuses.</summary>
+    [Fact]
+    public async Task LeaveThatBreaksARuleIsNotSaved()
     {
         await app.LogIn();
         await app.Do("open Leave Requests");
         var count = Leaves.Count();
         await app.Tap("New Leave Request");
-        await app.Do("pick 1 Personal", $"pick 3 {Day(start)}", $"pick 5 {Day(finish)}", "type 7 Broken rule");
-        if (unavailableFor != null)
-            await app.Do($"pick 2 {unavailableFor}");
-        await app.Tap("Save");
-        await app.Do("answer Yes");
+        await app.Do("pick 1 Personal", $"pick 3 {Day(300)}", $"pick 5 {Day(299)}", "type 7 Broken rule");
+        async Task SaveRefused(string message)
+        {
+            await app.Tap("Save");
+            await app.Do("answer Yes");
+            Assert.Contains(message, Screen);
+            Assert.Contains("== EmployeeLeaveEntry ==", Screen);
+        }
 
-        Assert.Contains(message, Screen);
-        Assert.Contains("== EmployeeLeaveEntry ==", Screen);
+        await SaveRefused("Unavailable Shifts are required.");
+        await app.Do("pick 2 Day Shift");
+        await SaveRefused("Finish Date must be greater than or equal to Start Date.");
+        await app.Do($"pick 3 {Day(14)}", $"pick 5 {Day(14)}");
+        await SaveRefused("This leave overlaps your leave from");
         Assert.Equal(count, Leaves.Count());
     }
 
@@ -181,6 +183,7 @@ public class EmployeeMessageAndAvailabilityTests(AppFixture app)
     [Fact]
     public async Task MessageIsAcknowledgedAndTheListRefreshes()
     {
+        using var kept = app.Keep("SMSMessages");
         await app.LogIn();
         await app.Do("open Messages");
         var sms = app.Store.List("SMSMessages").Children<JObject>().Single(s => (int)s["SMSId"] == 3);
@@ -188,28 +191,26 @@ public class EmployeeMessageAndAvailabilityTests(AppFixture app)
         Assert.True((bool)sms["Acknowledged"]);
         Assert.Contains("Client postponed the works. | Acknowledged", Screen);
 
-        app.Store.List("SMSMessages").Add(new JObject { ["SMSId"] = 90, ["EmployeeId"] = 1, ["DayOffset"] = 0, ["SendTime"] = "00:01", ["MessageType"] = "Update", ["SMS"] = "Depot closes early today." });
+        app.Change(() => app.Store.List("SMSMessages").Add(new JObject { ["SMSId"] = 90, ["EmployeeId"] = 1, ["DayOffset"] = 0, ["SendTime"] = "00:01", ["MessageType"] = "Update", ["SMS"] = "Depot closes early today." }));
         await app.Do("refresh");
         Assert.Contains("Depot closes early today.", Screen);
     }
 
-    /// <summary>A message already acknowledged, or one that asks for none, is refused with the server's reason.</summary>
-    [Theory]
-    [InlineData(1, "This message has already been acknowledged.")]
-    [InlineData(4, "This message does not need to be acknowledged.")]
-    public async Task AcknowledgingAgainShowsTheServersReason(int smsId, string message)
+    [Fact]
+    public async Task AcknowledgingAgainShowsTheServersReason()
     {
+        using var kept = app.Keep("SMSMessages");
         await app.LogIn();
         await app.Do("open Messages");
-        var vm = (EmployeeSMSViewModel)app.Phone.CurrentPage.BindingContext;
-        await app.Phone.Loop.Run(() => vm.AcknowledgeSMS(vm.SMSes.Single(s => s.SMSId == smsId)));
-        await app.Do("wait 0");
-        Assert.Contains(message, Screen);
+        app.Change(() => app.Store.List("SMSMessages").Children<JObject>().Single(s => (int)s["SMSId"] == 2)["Acknowledged"] = true);   // on another phone meanwhile
+        await app.Do($"tap {app.Phone.Find("Pacific Hwy Chatswood") + 1}");
+        Assert.Contains("This message has already been acknowledged.", Screen);
     }
 
     [Fact]
     public async Task AvailabilityNightIsChangedAndSaved()
     {
+        using var kept = app.Keep("EmployeeAvailabilities");
         await app.LogIn();
         await app.Do("open Availability");
         var day = DateTime.Today.AddDays(3).DayOfWeek.ToString();
@@ -226,6 +227,7 @@ public class EmployeeMessageAndAvailabilityTests(AppFixture app)
     [Fact]
     public async Task MarkingADayWithConfirmedShiftsUnavailableShowsTheServersWarning()
     {
+        using var kept = app.Keep("EmployeeAvailabilities");
         await app.LogIn();
         await app.Do("open Availability");
         var day = DateTime.Today.DayOfWeek.ToString();

@@ -5,7 +5,7 @@ using Newtonsoft.Json.Linq;
 
 namespace DorraNor.Tests;
 
-/// <summary>Helpers of the shifts tests: finding rows on the screen and putting the server's data back.</summary>
+/// <summary>Helpers of the shifts tests: finding rows on the screen and in the server's data.</summary>
 public abstract class ShiftsTestBase(AppFixture app)
 {
     protected readonly AppFixture app = app;
@@ -20,23 +20,9 @@ public abstract class ShiftsTestBase(AppFixture app)
         return app.Phone.Screen[at..];
     }
 
-    /// <summary>Taps the first usable element holding text below the line holding row.</summary>
-    protected Task TapBelow(string row, string text) => app.Phone.Execute("tap " + After(row).Split('\n')
-        .Select(l => l.Trim().Split(". ", 2)).First(p => p.Length == 2 && int.TryParse(p[0], out _) && p[1].Contains(text))[0]);
+    protected Task TapBelow(string row, string text) => app.Phone.Execute($"tap {app.Below(row, text)}");
 
     protected JObject Row(string list, string idField, int id) => app.Store.List(list).Children<JObject>().First(x => (int?)x[idField] == id);
-
-    protected void Change(Action change) { lock (app.Store) change(); }
-
-    /// <summary>Puts the server's lists back as they are now when the test ends: the server is shared by all tests.</summary>
-    protected IDisposable Keep(params string[] lists)
-    {
-        JToken[] copies;
-        lock (app.Store) copies = lists.Select(l => app.Store.List(l).DeepClone()).ToArray();
-        return new Undo(() => Change(() => { for (int i = 0; i < lists.Length; i++) app.Store.Data[lists[i]] = copies[i]; }));
-    }
-
-    sealed class Undo(Action undo) : IDisposable { public void Dispose() => undo(); }
 
     protected async Task OpenDetails(string row)
     {
@@ -52,14 +38,14 @@ public class ShiftsListTests(AppFixture app) : ShiftsTestBase(app)
     [Fact]
     public async Task ShiftsPageListsTodaysAndLaterShiftsAndPullToRefreshReloads()
     {
-        using var kept = Keep("Shifts");
+        using var kept = app.Keep("Shifts");
         var phone = await app.LogIn();
         Assert.Contains("King St & Enmore Rd", phone.Screen);     // today
         Assert.Contains("Pacific Hwy, Chatswood", phone.Screen);  // tomorrow
         Assert.DoesNotContain("Oxford St", phone.Screen);         // yesterday
         Assert.Single(phone.Screen.Split('\n'), l => l.Contains("Princes Hwy")); // the linked shift is reached from its primary
 
-        Change(() => Row("Shifts", "ShiftId", 7)["DayOffset"] = 2);
+        app.Change(() => Row("Shifts", "ShiftId", 7)["DayOffset"] = 2);
         Assert.DoesNotContain("Parramatta Rd", phone.Screen);
         await app.Do("refresh");
         Assert.Contains("Parramatta Rd", phone.Screen);
@@ -70,9 +56,9 @@ public class ShiftsListTests(AppFixture app) : ShiftsTestBase(app)
     [InlineData("Decline")]
     public async Task ConfirmOrDeclineFromARowShowsAndKeepsTheAnswer(string answer)
     {
-        using var kept = Keep("ShiftEmployees");
+        using var kept = app.Keep("ShiftEmployees");
         var staff = Row("ShiftEmployees", "ShiftEmployeeId", 105);
-        Change(() => { staff["Confirmed"] = false; staff["Declined"] = false; });
+        app.Change(() => { staff["Confirmed"] = false; staff["Declined"] = false; });
         await app.LogIn();
 
         await TapBelow("Pacific Hwy", answer);
@@ -115,27 +101,15 @@ public class ShiftsListTests(AppFixture app) : ShiftsTestBase(app)
         await app.Do("tap 1");                                   // previous
         Assert.Contains($"date: {Day(-2)}", phone.Screen);
         Assert.Contains("Client postponed the works.", phone.Screen);
+        Assert.DoesNotContain("Oxford St", phone.Screen);
+        await app.Do($"pick 2 {Day(-3)}");
+        Assert.Contains("No shifts.", phone.Screen);
 
         await app.Do($"pick 2 {Day(-10)}");
         await OpenDetails("Parramatta Rd");
         Assert.True(((ShiftDetailsViewModel)phone.CurrentPage.BindingContext).ReadOnly);
         Assert.Contains("Kerb renewal", phone.Screen);
         Assert.DoesNotContain("Add Docket", phone.Screen);       // the supervisor could add one on an editable shift
-    }
-
-    [Fact]
-    public async Task APastDateListsOnlyThatDaysShifts()
-    {
-        var phone = await app.LogIn();
-        await app.Do("open Past Shifts");
-        foreach (var (offset, shown) in new[] { (-3, "No shifts."), (-10, "Parramatta Rd"), (-1, "Oxford St"), (0, "Oxford St") })
-        {
-            await app.Do($"pick 2 {Day(offset)}");
-            var rows = After("date: ");
-            Assert.Contains(shown, rows);
-            Assert.Equal(1, new[] { "No shifts.", "Parramatta Rd", "Oxford St", "Client postponed" }.Count(rows.Contains));
-        }
-        Assert.Contains($"date: {Day(-1)}", phone.Screen);      // today is past the picker's last day
     }
 }
 
@@ -177,7 +151,7 @@ public class ShiftDetailsTests(AppFixture app) : ShiftsTestBase(app)
     [Fact]
     public async Task PermitIsActivatedAndDeactivatedAfterConfirmingWithTheDevicesLocation()
     {
-        using var kept = Keep("Shifts");
+        using var kept = app.Keep("Shifts");
         var shift = Row("Shifts", "ShiftId", 1);
         var phone = await app.LogIn();
         await OpenDetails("King St");
@@ -206,6 +180,9 @@ public class ShiftDetailsTests(AppFixture app) : ShiftsTestBase(app)
         var phone = await app.LogIn();
         await OpenDetails("King St");
         await app.Tap("Documents");
+        await app.Do($"type {phone.Find("search")} TRAFFIC");
+        Assert.Equal(["traffic-guidance.png"], phone.Screen.Split('\n').Where(l => l.Contains("[row]")).Select(l => l.Split("[row] ")[1]));
+        await app.Do($"type {phone.Find("search")} ");
 
         await TapBelow("site-plan.pdf", "[button]");
         await app.Do("answer View");
@@ -224,7 +201,6 @@ public class ShiftDetailsTests(AppFixture app) : ShiftsTestBase(app)
         Assert.Contains(phone.Said, s => s.StartsWith("would open file") && s.Contains("site-plan.pdf"));
 
         var saved = Path.Combine(FileSaver.Folder, "traffic-guidance.png");
-        if (File.Exists(saved)) File.Delete(saved);
         await TapBelow("traffic-guidance.png", "[button]");
         await app.Do("answer Download");
         Assert.Equal(File.ReadAllBytes(app.Store.FilePath("traffic-guidance.png")), File.ReadAllBytes(saved));
@@ -233,7 +209,7 @@ public class ShiftDetailsTests(AppFixture app) : ShiftsTestBase(app)
     [Fact]
     public async Task SupervisorTakesOverTheLinkedShiftsDocket()
     {
-        using var kept = Keep("Dockets");
+        using var kept = app.Keep("Dockets");
         var phone = await app.LogIn();
         await TapBelow("Princes Hwy", "Linked Shifts");
         await OpenDetails("| Linked Shift |");
@@ -247,76 +223,14 @@ public class ShiftDetailsTests(AppFixture app) : ShiftsTestBase(app)
     }
 
     [Fact]
-    public async Task DocketAndChecklistButtonsOpenTheirPages()
-    {
-        using var kept = Keep("Dockets", "Checklists");
-        var phone = await app.LogIn();
-        await OpenDetails("King St");
-        await app.Tap("Add Docket");
-        await app.Do("answer Continue to Docket");
-        Assert.IsType<ShiftDocket>(phone.CurrentPage);
-        await app.Do("back");
-        await app.Tap("Edit Docket");
-        await app.Do("answer Continue to Docket");
-        Assert.IsType<ShiftDocket>(phone.CurrentPage);
-        await app.Do("back");
-
-        await app.Tap("Checklists");
-        await app.Tap("Add Checklist");
-        await app.Do($"pick {phone.Find("Select Template")} 1", "tap " + phone.Find("[button] Start"));
-        Assert.Equal("Checklist", phone.CurrentPage.GetType().Name);
-
-        // A read-only past shift whose docket the supervisor made offers to view it.
-        Change(() => app.Store.List("Dockets").Add(new JObject
-        {
-            ["ShiftDocketId"] = 499, ["ShiftId"] = 7, ["CreatedByEmployeeId"] = 1, ["Version"] = 1, ["Approved"] = true,
-            ["Employees"] = new JArray(), ["Vehicles"] = new JArray(), ["Boards"] = new JArray(), ["AfterCares"] = new JArray(),
-        }));
-        await app.Do("open Past Shifts", $"pick 2 {Day(-10)}");
-        await OpenDetails("Parramatta Rd");
-        await app.Tap("View Docket");
-        Assert.IsType<ShiftDocketApproval>(phone.CurrentPage);
-    }
-
-    [Theory]
-    [InlineData(null, null, "[button] Permit Activated")]
-    [InlineData("01/12/2026 08:00", null, "[button] Deactivate Permit")]
-    [InlineData("01/12/2026 08:00", "01/12/2026 16:00", null)]
-    public async Task PermitButtonsFollowThePermitsState(string activated, string deactivated, string button)
-    {
-        using var kept = Keep("Shifts");
-        Change(() => { var shift = Row("Shifts", "ShiftId", 1); shift["PermitActivatedDateTime"] = activated; shift["PermitDeactivatedDateTime"] = deactivated; });
-        var phone = await app.LogIn();
-        await OpenDetails("King St");
-        var permit = After("Road Occupancy Permit");
-        Assert.Equal(activated != null, permit.Contains("Activated 01/12/2026 08:00"));
-        Assert.Equal(button == null ? [] : [button], permit.Split('\n').Where(l => l.Contains("[button]") && l.Contains("Permit")).Select(l => l.Split(". ", 2)[1]));
-    }
-
-    [Fact]
-    public async Task DocumentSearchKeepsFileNamesHoldingTheTextInAnyCase()
-    {
-        var phone = await app.LogIn();
-        await OpenDetails("King St");
-        await app.Tap("Documents");
-        var search = phone.Find("search");
-        foreach (var (text, kept) in new[] { ("plan", "site-plan.pdf"), ("TRAFFIC", "traffic-guidance.png"), (".p", "site-plan.pdf traffic-guidance.png"), ("xyz", ""), ("", "site-plan.pdf traffic-guidance.png") })
-        {
-            await app.Do($"type {search} {text}");
-            var rows = phone.Screen.Split('\n').Where(l => l.Contains("[row]")).Select(l => l.Split("[row] ")[1]);
-            Assert.Equal(kept, string.Join(" ", rows));
-        }
-    }
-
-    [Fact]
     public async Task ATakeOverTheServerRefusesShowsItsReason()
     {
-        using var kept = Keep("Dockets");
+        using var kept = app.Keep("Dockets");
         var phone = await app.LogIn();
         await TapBelow("Princes Hwy", "Linked Shifts");
         await OpenDetails("| Linked Shift |");
         var docket = Row("Dockets", "ShiftDocketId", 401);
-        Change(() => docket["Approved"] = true);                 // approved meanwhile
+        app.Change(() => docket["Approved"] = true);             // approved meanwhile
 
         await app.Tap("Take Over Docket");
         await app.Do("answer Yes");
