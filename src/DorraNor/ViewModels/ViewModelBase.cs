@@ -441,6 +441,11 @@ namespace DorraNor.ViewModels
         protected void NotifyPropertyChanged([CallerMemberName] string propertyName = "") => OnPropertyChanged(propertyName);
 
         /// <summary>
+        /// The name the account view models raise PropertyChanged by.
+        /// </summary>
+        protected void UpdateProperty([CallerMemberName] string propertyName = "") => OnPropertyChanged(propertyName);
+
+        /// <summary>
         /// Stores the value and raises PropertyChanged only when it differs from the current one.
         /// </summary>
         protected void SetProperty<T>(ref T backingStore, T value, [CallerMemberName] string propertyName = "")

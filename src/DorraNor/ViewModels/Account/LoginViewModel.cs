@@ -41,15 +41,15 @@ namespace DorraNor.ViewModels.Account
         #region Properties
         readonly ApplicationContext applicationContext;
 
-        public string UserName { get => userName; set { if (string.Equals(userName, value, StringComparison.Ordinal)) return; userName = value; OnPropertyChanged(nameof(UserName)); } }
-        public string PassWord { get => passWord; set { if (string.Equals(passWord, value, StringComparison.Ordinal)) return; passWord = value; OnPropertyChanged(nameof(PassWord)); } }
-        public string CompanyName { get => companyName; set { if (string.Equals(companyName, value, StringComparison.Ordinal)) return; companyName = value; OnPropertyChanged(nameof(CompanyName)); } }
-        public bool CanLogin { get => canLogin; set { if (canLogin == value) return; canLogin = value; OnPropertyChanged(nameof(CanLogin)); } }
-        public bool ValidUserName { get => validUserName; set { if (validUserName == value) return; validUserName = value; OnPropertyChanged(nameof(ValidUserName)); } }
-        public bool ValidPassword { get => validPassword; set { if (validPassword == value) return; validPassword = value; OnPropertyChanged(nameof(ValidPassword)); } }
-        public bool ValidCompany { get => validCompany; set { if (validCompany == value) return; validCompany = value; OnPropertyChanged(nameof(ValidCompany)); } }
+        public string UserName { get => userName; set { if (string.Equals(userName, value, StringComparison.Ordinal)) return; userName = value; UpdateProperty(nameof(UserName)); } }
+        public string PassWord { get => passWord; set { if (string.Equals(passWord, value, StringComparison.Ordinal)) return; passWord = value; UpdateProperty(nameof(PassWord)); } }
+        public string CompanyName { get => companyName; set { if (string.Equals(companyName, value, StringComparison.Ordinal)) return; companyName = value; UpdateProperty(nameof(CompanyName)); } }
+        public bool CanLogin { get => canLogin; set { if (canLogin == value) return; canLogin = value; UpdateProperty(nameof(CanLogin)); } }
+        public bool ValidUserName { get => validUserName; set { if (validUserName == value) return; validUserName = value; UpdateProperty(nameof(ValidUserName)); } }
+        public bool ValidPassword { get => validPassword; set { if (validPassword == value) return; validPassword = value; UpdateProperty(nameof(ValidPassword)); } }
+        public bool ValidCompany { get => validCompany; set { if (validCompany == value) return; validCompany = value; UpdateProperty(nameof(ValidCompany)); } }
 
-        public ICommand LoginCommand { get => loginCommand; set { if (Equals(loginCommand, value)) return; loginCommand = value; OnPropertyChanged(nameof(LoginCommand)); } }
+        public ICommand LoginCommand { get => loginCommand; set { if (Equals(loginCommand, value)) return; loginCommand = value; UpdateProperty(nameof(LoginCommand)); } }
         #endregion
 
         #region Constructors

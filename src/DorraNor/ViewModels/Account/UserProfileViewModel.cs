@@ -62,23 +62,23 @@ namespace DorraNor.ViewModels.Account
 
         readonly ApplicationContext applicationContext;
 
-        public string UserName { get => userName; set { if (string.Equals(userName, value, StringComparison.Ordinal)) return; userName = value; OnPropertyChanged(nameof(UserName)); } }
-        public int EmployeeId { get => employeeId; set { if (employeeId == value) return; employeeId = value; OnPropertyChanged(nameof(EmployeeId)); } }
-        public string EmployeeName { get => employeeName; set { if (string.Equals(employeeName, value, StringComparison.Ordinal)) return; employeeName = value; OnPropertyChanged(nameof(EmployeeName)); } }
-        public string CompanyCode { get => companyCode; set { if (string.Equals(companyCode, value, StringComparison.Ordinal)) return; companyCode = value; OnPropertyChanged(nameof(CompanyCode)); } }
-        public string AppBuildVersion { get => appBuildVersion; set { if (string.Equals(appBuildVersion, value, StringComparison.Ordinal)) return; appBuildVersion = value; OnPropertyChanged(nameof(AppBuildVersion)); } }
-        public string APIVersion { get => apiVersion; set { if (string.Equals(apiVersion, value, StringComparison.Ordinal)) return; apiVersion = value; OnPropertyChanged(nameof(APIVersion)); } }
-        public string AppVersionNumber { get => appVersionNumber; set { if (string.Equals(appVersionNumber, value, StringComparison.Ordinal)) return; appVersionNumber = value; OnPropertyChanged(nameof(AppVersionNumber)); } }
-        public string DeviceManufacturer { get => deviceManufacturer; set { if (string.Equals(deviceManufacturer, value, StringComparison.Ordinal)) return; deviceManufacturer = value; OnPropertyChanged(nameof(DeviceManufacturer)); } }
-        public string DeviceOSVersion { get => deviceOSVersion; set { if (string.Equals(deviceOSVersion, value, StringComparison.Ordinal)) return; deviceOSVersion = value; OnPropertyChanged(nameof(DeviceOSVersion)); } }
-        public string DeviceModel { get => deviceModel; set { if (string.Equals(deviceModel, value, StringComparison.Ordinal)) return; deviceModel = value; OnPropertyChanged(nameof(DeviceModel)); } }
-        public string DeviceName { get => deviceName; set { if (string.Equals(deviceName, value, StringComparison.Ordinal)) return; deviceName = value; OnPropertyChanged(nameof(DeviceName)); } }
-        public bool ShowAppLeaveRequest { get => showAppLeaveRequest; set { if (showAppLeaveRequest == value) return; showAppLeaveRequest = value; OnPropertyChanged(nameof(ShowAppLeaveRequest)); } }
-        public string PushNotificationStatus { get => pushNotificationStatus; set { if (string.Equals(pushNotificationStatus, value, StringComparison.Ordinal)) return; pushNotificationStatus = value; OnPropertyChanged(nameof(PushNotificationStatus)); } }
-        public string PushNotificationError { get => pushNotificationError; set { if (string.Equals(pushNotificationError, value, StringComparison.Ordinal)) return; pushNotificationError = value; OnPropertyChanged(nameof(PushNotificationError)); } }
-        public bool CanRegisterPushNotifications { get => canRegisterPushNotifications; set { if (canRegisterPushNotifications == value) return; canRegisterPushNotifications = value; OnPropertyChanged(nameof(CanRegisterPushNotifications)); } }
-        public string PushNotificationDeviceToken { get => pushNotificationDeviceToken; set { if (string.Equals(pushNotificationDeviceToken, value, StringComparison.Ordinal)) return; pushNotificationDeviceToken = value; OnPropertyChanged(nameof(PushNotificationDeviceToken)); } }
-        public ICommand RegisterPushnotificationCommand { get => registerPushnotificationCommand; set { if (Equals(registerPushnotificationCommand, value)) return; registerPushnotificationCommand = value; OnPropertyChanged(nameof(RegisterPushnotificationCommand)); } }
+        public string UserName { get => userName; set { if (string.Equals(userName, value, StringComparison.Ordinal)) return; userName = value; UpdateProperty(nameof(UserName)); } }
+        public int EmployeeId { get => employeeId; set { if (employeeId == value) return; employeeId = value; UpdateProperty(nameof(EmployeeId)); } }
+        public string EmployeeName { get => employeeName; set { if (string.Equals(employeeName, value, StringComparison.Ordinal)) return; employeeName = value; UpdateProperty(nameof(EmployeeName)); } }
+        public string CompanyCode { get => companyCode; set { if (string.Equals(companyCode, value, StringComparison.Ordinal)) return; companyCode = value; UpdateProperty(nameof(CompanyCode)); } }
+        public string AppBuildVersion { get => appBuildVersion; set { if (string.Equals(appBuildVersion, value, StringComparison.Ordinal)) return; appBuildVersion = value; UpdateProperty(nameof(AppBuildVersion)); } }
+        public string APIVersion { get => apiVersion; set { if (string.Equals(apiVersion, value, StringComparison.Ordinal)) return; apiVersion = value; UpdateProperty(nameof(APIVersion)); } }
+        public string AppVersionNumber { get => appVersionNumber; set { if (string.Equals(appVersionNumber, value, StringComparison.Ordinal)) return; appVersionNumber = value; UpdateProperty(nameof(AppVersionNumber)); } }
+        public string DeviceManufacturer { get => deviceManufacturer; set { if (string.Equals(deviceManufacturer, value, StringComparison.Ordinal)) return; deviceManufacturer = value; UpdateProperty(nameof(DeviceManufacturer)); } }
+        public string DeviceOSVersion { get => deviceOSVersion; set { if (string.Equals(deviceOSVersion, value, StringComparison.Ordinal)) return; deviceOSVersion = value; UpdateProperty(nameof(DeviceOSVersion)); } }
+        public string DeviceModel { get => deviceModel; set { if (string.Equals(deviceModel, value, StringComparison.Ordinal)) return; deviceModel = value; UpdateProperty(nameof(DeviceModel)); } }
+        public string DeviceName { get => deviceName; set { if (string.Equals(deviceName, value, StringComparison.Ordinal)) return; deviceName = value; UpdateProperty(nameof(DeviceName)); } }
+        public bool ShowAppLeaveRequest { get => showAppLeaveRequest; set { if (showAppLeaveRequest == value) return; showAppLeaveRequest = value; UpdateProperty(nameof(ShowAppLeaveRequest)); } }
+        public string PushNotificationStatus { get => pushNotificationStatus; set { if (string.Equals(pushNotificationStatus, value, StringComparison.Ordinal)) return; pushNotificationStatus = value; UpdateProperty(nameof(PushNotificationStatus)); } }
+        public string PushNotificationError { get => pushNotificationError; set { if (string.Equals(pushNotificationError, value, StringComparison.Ordinal)) return; pushNotificationError = value; UpdateProperty(nameof(PushNotificationError)); } }
+        public bool CanRegisterPushNotifications { get => canRegisterPushNotifications; set { if (canRegisterPushNotifications == value) return; canRegisterPushNotifications = value; UpdateProperty(nameof(CanRegisterPushNotifications)); } }
+        public string PushNotificationDeviceToken { get => pushNotificationDeviceToken; set { if (string.Equals(pushNotificationDeviceToken, value, StringComparison.Ordinal)) return; pushNotificationDeviceToken = value; UpdateProperty(nameof(PushNotificationDeviceToken)); } }
+        public ICommand RegisterPushnotificationCommand { get => registerPushnotificationCommand; set { if (Equals(registerPushnotificationCommand, value)) return; registerPushnotificationCommand = value; UpdateProperty(nameof(RegisterPushnotificationCommand)); } }
         #endregion
 
         #region Constructors
