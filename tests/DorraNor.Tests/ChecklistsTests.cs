@@ -318,6 +318,20 @@ public class GeneralChecklistTests(AppFixture app)
     }
 
     [Fact]
+    public async Task ARefusedDeleteKeepsTheChecklistAndShowsTheServersReason()
+    {
+        using var kept = app.Keep("Checklists");
+        var id = await app.StartPreStartCheck();
+        await app.Tap("Save & Close");
+        // Submitted meanwhile on another phone: this list still offers Delete.
+        app.Change(() => app.Find(id)["Status"] = "Submitted");
+        var row = List.ChecklistItems.Where(c => c.CanDelete).ToList().FindIndex(c => c.ChecklistId == id);
+        await app.Do($"tap {app.Below("==", Checklists.Delete, row)}", "answer Yes");
+        Assert.Contains(List.ChecklistItems, c => c.ChecklistId == id);
+        Assert.Contains("Pre-Start Vehicle Check has been submitted and can no longer be changed.", app.Phone.Screen);
+    }
+
+    [Fact]
     public async Task AReportIsViewedOpenedAndSaved()
     {
         // John Smith's yard inspection, submitted this morning, is the only one on his list with a report.

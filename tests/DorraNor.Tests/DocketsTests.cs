@@ -181,6 +181,19 @@ public class DocketsRulesTests(AppFixture app) : DocketsTestBase(app)
     }
 
     [Fact]
+    public async Task AnAfterCareQuantityAbove255IsSaved()
+    {
+        using var kept = app.Keep("Dockets");
+        await OpenYesterdaysDocket();
+        await app.Tap("AfterCares");
+        await app.Tap("Add After Care");
+        await app.Do($"pick {Below("Equipment *", "picker")} Traffic cone", $"type {Below("Equipment *", "entry")} 300");
+        await app.Tap("Save");
+        Assert.Contains("== Past Shifts ==", app.Phone.Screen);
+        Assert.Equal(300, (int)Stored(402)["AfterCares"].Last["Quantity"]);
+    }
+
+    [Fact]
     public async Task SavingOverAnotherUsersChangeShowsTheConcurrencyErrorAndReloadsTheDocket()
     {
         using var kept = app.Keep("Dockets");

@@ -318,8 +318,7 @@ namespace DorraNor.ViewModels.Checklist
 					LinkedItem request = new LinkedItem { Id = checkListId };
 					var result = await this.applicationContext.checklistController.DeleteChecklist(request);
 					// Busy is cleared before the result is checked. The item is removed from the
-					// list on success and on failure alike, and no error message is shown on
-					// failure.
+					// list on success; a refusal keeps it and shows the server's reason.
 					Busy = false;
 					if (result.IsSuccess)
 					{
@@ -327,7 +326,7 @@ namespace DorraNor.ViewModels.Checklist
 					}
 					else
 					{
-						ChecklistItems.Remove(checklistItem);
+						this.HandleAPIError(result.ScriptException);
 					}
 				}
 			}

@@ -355,19 +355,18 @@ namespace DorraNor.ViewModels.Shift
             model.EnableQuantity = EnableQuantity;
             model.Deleted = Deleted;
 
-            // Convert.ToByte throws on non-numeric text or on values outside 0–255, so any
-            // quantity above 255 fails here even though the model field is short. For example,
-            // "300" throws an OverflowException.
-            byte? quantity = null;
+            // Convert.ToInt16 throws on non-numeric text; the quantity is converted to the
+            // model's short.
+            short? quantity = null;
             if (!string.IsNullOrEmpty(Quantity.Value))
             {
-                quantity = Convert.ToByte(Quantity.Value);
+                quantity = Convert.ToInt16(Quantity.Value);
             }
 
             if (SelectedEquipment.Value != null)
             {
-                // The equipment Id is also narrowed through a byte and throws for Ids above 255.
-                model.EquipmentId = Convert.ToByte(SelectedEquipment.Value.Id);
+                // The equipment Id is converted to the model's short as well.
+                model.EquipmentId = Convert.ToInt16(SelectedEquipment.Value.Id);
             }
 
             if (SelectedShiftDocketVehicle != null)
