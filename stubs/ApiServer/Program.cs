@@ -29,6 +29,17 @@ namespace ApiServer
             var app = builder.Build();
             app.Use(async (ctx, next) =>
             {
+                // Each company's API is its own, under the company's name (/demo/Token, /demo/api/...), the address
+                // GetApiUrl answers; the root is the bootstrap server the app asks for that address.
+                var parts = (ctx.Request.Path.Value ?? string.Empty).Split('/', 3);
+                JObject company = null;
+                if (parts.Length == 3)
+                    lock (store) company = store.Company(parts[1]);
+                if (company != null)
+                {
+                    ctx.Request.PathBase = "/" + parts[1];
+                    ctx.Request.Path = "/" + parts[2];
+                }
                 // Every api call but the company lookup and push registration carries a bearer token.
                 var path = ctx.Request.Path.Value ?? string.Empty;
                 if (path.StartsWith("/api/", StringComparison.OrdinalIgnoreCase)
@@ -41,6 +52,7 @@ namespace ApiServer
                 }
                 await next();
             });
+            app.UseRouting();
             MapAccount(app, store);
             MapShift(app, store);
             MapChecklist(app, store);
@@ -50,11 +62,15 @@ namespace ApiServer
 
         static void MapAccount(WebApplication app, Store store)
         {
-            MapAction(app, store, "POST", "/api/Shift/GetApiUrl", (ctx, me, body) => new { APIUrl = store.Company((string)body["Company"]) == null ? string.Empty : BaseUrl(ctx) });
+            MapAction(app, store, "POST", "/api/Shift/GetApiUrl", (ctx, me, body) => new
+            {
+                APIUrl = store.Company((string)body["Company"]) is JObject company ? $"{ctx.Request.Scheme}://{ctx.Request.Host}/{Uri.EscapeDataString((string)company["Name"])}" : string.Empty
+            });
+            // A user gets a token only from the API of their own company: anywhere else the user name is not known.
             app.MapPost("/Token", async ctx =>
             {
                 var form = await ctx.Request.ReadFormAsync();
-                var employee = store.Employees.FirstOrDefault(e => string.Equals((string)e["UserName"], form["username"], StringComparison.OrdinalIgnoreCase));
+                var employee = store.Employees.FirstOrDefault(e => string.Equals((string)e["UserName"], form["username"], StringComparison.OrdinalIgnoreCase) && store.OfCompanyAsked(e, ctx));
                 if ((string)form["grant_type"] != "password" || employee == null || (string)employee["Password"] != form["password"])
                 {
                     ctx.Response.StatusCode = 400;
@@ -106,8 +122,8 @@ namespace ApiServer
         /// <summary>The app's envelope for a refused call: the app shows the message. model is the answer type's default where it is not nullable (a bool's false).</summary>
         public static Task Fail(HttpContext ctx, string message, object model = null) => Json(ctx, new { IsSuccess = false, Model = model, ScriptException = new { Message = message, UnAuthorizedAccess = false } });
 
-        /// <summary>This server's own address, for the URLs its answers carry.</summary>
-        public static string BaseUrl(HttpContext ctx) => $"{ctx.Request.Scheme}://{ctx.Request.Host}";
+        /// <summary>The address of the company's API the request asks, for the URLs its answers carry.</summary>
+        public static string BaseUrl(HttpContext ctx) => $"{ctx.Request.Scheme}://{ctx.Request.Host}{ctx.Request.PathBase}";
 
         /// <summary>
         /// Maps one action: reads the JSON body (a multipart form stays on the request), computes the reply under
@@ -221,14 +237,17 @@ namespace ApiServer
 
         public JObject CompanyOf(JObject employee) => Company((string)employee["Company"]);
 
-        /// <summary>The employee whose bearer token the request carries, or null.</summary>
+        /// <summary>Whether the employee belongs to the company whose API the request asks (its path starts with the company's name).</summary>
+        public bool OfCompanyAsked(JObject employee, HttpContext ctx) => CompanyOf(employee) is JObject company && company == Company(ctx.Request.PathBase.Value?.TrimStart('/'));
+
+        /// <summary>The employee whose bearer token the request carries, to their own company's API, or null.</summary>
         public JObject EmployeeFor(HttpContext ctx)
         {
             var header = (string)ctx.Request.Headers.Authorization;
             if (header == null || !header.StartsWith("Bearer ", StringComparison.OrdinalIgnoreCase)) return null;
             lock (this)
             {
-                return Tokens.TryGetValue(header.Substring(7).Trim(), out var id) ? Employee(id) : null;
+                return Tokens.TryGetValue(header.Substring(7).Trim(), out var id) && Employee(id) is JObject employee && OfCompanyAsked(employee, ctx) ? employee : null;
             }
         }
 
