@@ -25,7 +25,8 @@ namespace ApiServer
             Post("/api/Shift/ShiftDocuments", api.ShiftDocuments);
             Post("/api/Shift/DownloadShiftDocument", (r, me, _) => api.DownloadShiftDocument(r, me));
             Post("/api/Shift/TakeOverLinkedShiftDocket", (r, me, _) => api.TakeOverLinkedShiftDocket(r, me));
-            Post("/api/Shift/ChecklistItems", (r, me, url) => api.ChecklistItems(api.MyShift(me, (int?)r["Id"]), me, url));
+            // A reload also makes the reports still pending of the checklists it lists, as Checklist/GeneralChecklistItems does.
+            Post("/api/Shift/ChecklistItems", (r, me, url) => api.ChecklistItems(api.MyShift(me, (int?)r["Id"]), me, url, true));
             Post("/api/Shift/CreateShiftAndEmployeeDocket", (r, me, _) => api.CreateShiftAndEmployeeDocket(r, me));
             Post("/api/Shift/GetShiftDocket", (r, me, _) => api.GetShiftDocket(r, me));
             Post("/api/Shift/SaveShiftDocket", (r, me, _) => api.SaveShiftDocket(r, me));
@@ -412,9 +413,9 @@ namespace ApiServer
 
         IEnumerable<JObject> Checklists(JObject shift) => store.Rows("Checklists", "ShiftId", (int)shift["ShiftId"]);
 
-        /// <summary>The shift's checklists as list rows, oldest first.</summary>
-        public List<JObject> ChecklistItems(JObject shift, JObject me, string baseUrl) =>
-            Checklists(shift).OrderBy(c => (DateTime)c["CreatedDateTime"]).Select(c => ChecklistData.Item(store, c, Id(me), baseUrl)).ToList();
+        /// <summary>The shift's checklists as list rows, oldest first; a reload first makes their pending reports.</summary>
+        public List<JObject> ChecklistItems(JObject shift, JObject me, string baseUrl, bool reload = false) =>
+            Checklists(shift).OrderBy(c => (DateTime)c["CreatedDateTime"]).Select(c => { if (reload) c.Remove("ReportPending"); return ChecklistData.Item(store, c, Id(me), baseUrl); }).ToList();
 
         #endregion
 
