@@ -75,7 +75,7 @@ public class Activity : ContextWrapper
     }
 
     /// <summary>
-    /// Answers at once, as if the user granted every permission the host has not denied.
+    /// Answers at once, as if the user granted every permission.
     /// </summary>
     public void RequestPermissions(string[] permissions, int requestCode) =>
         OnRequestPermissionsResult(requestCode, permissions, permissions.Select(CheckSelfPermission).ToArray());
@@ -134,19 +134,7 @@ public class NotificationManager
     {
     }
 
-    /// <summary>
-    /// As on Android from API 33, nothing is shown without the POST_NOTIFICATIONS grant.
-    /// </summary>
-    public void Notify(int id, Notification notification)
-    {
-        if (Build.VERSION.SdkInt >= BuildVersionCodes.Tiramisu && Context.DeniedPermissions.Contains(Manifest.Permission.PostNotifications))
-        {
-            Console.WriteLine($"[notification {id} not shown: notifications are not permitted]");
-            return;
-        }
-
-        Posted?.Invoke(id, notification);
-    }
+    public void Notify(int id, Notification notification) => Posted?.Invoke(id, notification);
 }
 
 [Flags]

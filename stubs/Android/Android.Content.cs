@@ -8,14 +8,12 @@ namespace Android.Content
     {
         public const string NotificationService = "notification";
 
-        /// <summary>
-        /// Permissions the device host has denied; every other permission is granted.
-        /// </summary>
-        public static ISet<string> DeniedPermissions { get; } = new HashSet<string>();
-
         public virtual object? GetSystemService(string name) => name == NotificationService ? Android.App.NotificationManager.Instance : null;
 
-        public virtual Permission CheckSelfPermission(string permission) => DeniedPermissions.Contains(permission) ? Permission.Denied : Permission.Granted;
+        /// <summary>
+        /// The device host grants every permission.
+        /// </summary>
+        public virtual Permission CheckSelfPermission(string permission) => Permission.Granted;
     }
 
     public class ContextWrapper : Context
@@ -44,7 +42,6 @@ namespace Android.Content.PM
 {
     public enum Permission
     {
-        Denied = -1,
         Granted = 0
     }
 

@@ -8,7 +8,6 @@ public sealed class Bundle
 public enum BuildVersionCodes
 {
     O = 26,
-    Tiramisu = 33,
     UpsideDownCake = 34
 }
 

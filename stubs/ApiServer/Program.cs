@@ -90,7 +90,6 @@ namespace ApiServer
                 return true;
             }, false);
             MapAction(app, store, "POST", "/api/UI/AppSetupModel", (ctx, me, body) => store.CompanyOf(me)["AppSetup"]);
-            MapAction(app, store, "GET", "/api/UI/GetTCAppSetupLastUpdatedDateTime", (ctx, me, body) => (string)store.CompanyOf(me)["AppSetupLastUpdated"]);
             MapAction(app, store, "POST", "/api/User/GetUserProfile", (ctx, me, body) => new
             {
                 UserName = (string)me["UserName"],

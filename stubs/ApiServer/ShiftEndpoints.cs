@@ -31,7 +31,7 @@ namespace ApiServer
             Post("/api/Shift/GetShiftDocket", (r, me, _) => api.GetShiftDocket(r, me));
             Post("/api/Shift/SaveShiftDocket", (r, me, _) => api.SaveShiftDocket(r, me));
             Post("/api/Shift/ApproveShiftDocket", (r, me, _) => api.ApproveShiftDocket(r, me), false);
-            Post("/api/SMS/GetEmployeeSMSes", (r, me, _) => api.GetEmployeeSMSes(r, me));
+            Post("/api/SMS/GetEmployeeSMSes", (r, me, _) => api.GetEmployeeSMSes(me));
             Post("/api/SMS/AcknowledgeSMS", (r, me, _) => api.AcknowledgeSMS(r, me));
         }
     }
@@ -252,7 +252,6 @@ namespace ApiServer
             staff["Declined"] = !confirm;
             staff["Acknowledged"] = true;
             staff[confirm ? "ConfirmedDateTime" : "DeclinedDateTime"] = Text(DateTime.Now);
-            if (!confirm) staff["DeclineReason"] = r["Reason"] ?? r["Comments"];
             return true;
         }
 
@@ -726,14 +725,13 @@ namespace ApiServer
             ["ShiftId"] = store.Row("ShiftEmployees", "ShiftEmployeeId", (int?)sms["ShiftEmployeeId"])?["ShiftId"],
         };
 
-        public object GetEmployeeSMSes(JObject r, JObject me)
+        public object GetEmployeeSMSes(JObject me)
         {
-            var from = DateText.Parse(r["FromDate"]);
             return new JObject
             {
                 ["EmployeeId"] = Id(me),
                 ["EmployeeName"] = me["EmployeeName"],
-                ["SMSes"] = new JArray(store.Rows("SMSMessages", "EmployeeId", Id(me)).Where(s => from == null || Sent(s) >= from).OrderByDescending(Sent).Select(SMSModel)),
+                ["SMSes"] = new JArray(store.Rows("SMSMessages", "EmployeeId", Id(me)).OrderByDescending(Sent).Select(SMSModel)),
             };
         }
 
