@@ -25,12 +25,13 @@ namespace ApiServer
             Post("/api/Shift/ShiftDocuments", api.ShiftDocuments);
             Post("/api/Shift/DownloadShiftDocument", (r, me, _) => api.DownloadShiftDocument(r, me));
             Post("/api/Shift/TakeOverLinkedShiftDocket", (r, me, _) => api.TakeOverLinkedShiftDocket(r, me));
-            Post("/api/Shift/ChecklistItems", (r, me, url) => api.ChecklistItems(api.MyShift(me, (int?)r["Id"]), me, url));
+            // A reload also makes the reports still pending of the checklists it lists, as Checklist/GeneralChecklistItems does.
+            Post("/api/Shift/ChecklistItems", (r, me, url) => api.ChecklistItems(api.MyShift(me, (int?)r["Id"]), me, url, true));
             Post("/api/Shift/CreateShiftAndEmployeeDocket", (r, me, _) => api.CreateShiftAndEmployeeDocket(r, me));
             Post("/api/Shift/GetShiftDocket", (r, me, _) => api.GetShiftDocket(r, me));
             Post("/api/Shift/SaveShiftDocket", (r, me, _) => api.SaveShiftDocket(r, me));
             Post("/api/Shift/ApproveShiftDocket", (r, me, _) => api.ApproveShiftDocket(r, me), false);
-            Post("/api/SMS/GetEmployeeSMSes", (r, me, _) => api.GetEmployeeSMSes(r, me));
+            Post("/api/SMS/GetEmployeeSMSes", (r, me, _) => api.GetEmployeeSMSes(me));
             Post("/api/SMS/AcknowledgeSMS", (r, me, _) => api.AcknowledgeSMS(r, me));
         }
     }
@@ -251,7 +252,6 @@ namespace ApiServer
             staff["Declined"] = !confirm;
             staff["Acknowledged"] = true;
             staff[confirm ? "ConfirmedDateTime" : "DeclinedDateTime"] = Text(DateTime.Now);
-            if (!confirm) staff["DeclineReason"] = r["Reason"] ?? r["Comments"];
             return true;
         }
 
@@ -412,9 +412,9 @@ namespace ApiServer
 
         IEnumerable<JObject> Checklists(JObject shift) => store.Rows("Checklists", "ShiftId", (int)shift["ShiftId"]);
 
-        /// <summary>The shift's checklists as list rows, oldest first.</summary>
-        public List<JObject> ChecklistItems(JObject shift, JObject me, string baseUrl) =>
-            Checklists(shift).OrderBy(c => (DateTime)c["CreatedDateTime"]).Select(c => ChecklistData.Item(store, c, Id(me), baseUrl)).ToList();
+        /// <summary>The shift's checklists as list rows, oldest first; a reload first makes their pending reports.</summary>
+        public List<JObject> ChecklistItems(JObject shift, JObject me, string baseUrl, bool reload = false) =>
+            Checklists(shift).OrderBy(c => (DateTime)c["CreatedDateTime"]).Select(c => { if (reload) c.Remove("ReportPending"); return ChecklistData.Item(store, c, Id(me), baseUrl); }).ToList();
 
         #endregion
 
@@ -725,14 +725,13 @@ namespace ApiServer
             ["ShiftId"] = store.Row("ShiftEmployees", "ShiftEmployeeId", (int?)sms["ShiftEmployeeId"])?["ShiftId"],
         };
 
-        public object GetEmployeeSMSes(JObject r, JObject me)
+        public object GetEmployeeSMSes(JObject me)
         {
-            var from = DateText.Parse(r["FromDate"]);
             return new JObject
             {
                 ["EmployeeId"] = Id(me),
                 ["EmployeeName"] = me["EmployeeName"],
-                ["SMSes"] = new JArray(store.Rows("SMSMessages", "EmployeeId", Id(me)).Where(s => from == null || Sent(s) >= from).OrderByDescending(Sent).Select(SMSModel)),
+                ["SMSes"] = new JArray(store.Rows("SMSMessages", "EmployeeId", Id(me)).OrderByDescending(Sent).Select(SMSModel)),
             };
         }
 
