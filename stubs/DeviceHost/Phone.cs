@@ -6,6 +6,7 @@ using System.Globalization;
 using System.Reflection;
 using System.Text;
 using CommunityToolkit.Maui.Views;
+using DorraNor.Bindings;
 using Microsoft.Maui.Controls.Internals;
 using Microsoft.Maui.Graphics;
 using SkiaSharp;
@@ -155,7 +156,8 @@ public class Phone
         ? shell.CurrentPage ?? ((IShellContentController)shell.CurrentItem?.CurrentItem?.CurrentItem)?.GetOrCreateContent() ?? shell
         : Window.Page;
 
-    /// <summary>The pages on screen are platform-enabled, as their handlers would make them (alerts wait for it).
+    /// <summary>The pages on screen are platform-enabled, as their handlers would make them (alerts wait for it);
+    /// what a page asked for before that (an alert) is delivered then, as a handler made at once would have let it.
     /// Alerts and action sheets go to the window's AlertManager subscription, which the platform provides
     /// (MAUI drops it when the window's page changes). True when something changed.</summary>
     bool EnablePages()
@@ -166,7 +168,12 @@ public class Phone
         if (subscription.GetValue(alertManager) is not AlertSubscription) subscription.SetValue(alertManager, AlertSubscription.Create(this));
         var property = typeof(VisualElement).GetProperty("IsPlatformEnabled", Any)!;
         for (Element e = Top(); e != null; e = e.Parent)
-            if (e is Page page && !(bool)property.GetValue(page)!) { property.SetValue(page, true); changed = true; }
+            if (e is Page page && !(bool)property.GetValue(page)!)
+            {
+                property.SetValue(page, true);
+                typeof(Page).GetMethod("FlushPendingActions", Any)!.Invoke(page, [page, EventArgs.Empty]);
+                changed = true;
+            }
         return changed;
     }
 
@@ -184,9 +191,10 @@ public class Phone
         EnablePages();
         targets.Clear();
         var page = Top();
-        var text = new StringBuilder($"== {page.Title ?? page.GetType().Name} ==\n");
+        var text = new StringBuilder($"== {page.Title ?? page.GetType().Name} ==");
         if (Window.Page is Shell shell)
-            text.AppendLine("flyout: " + string.Join(" | ", FlyoutItems(shell).Select(Title)));
+            text.AppendLine($" colour {ShellColour(page)}").AppendLine("flyout: " + string.Join(" | ", FlyoutItems(shell).Select(Title)));
+        else text.AppendLine();
         foreach (var item in page.ToolbarItems)
             text.AppendLine($"{Number(item)}. [toolbar] {item.Text}");
         Walk(page is ContentPage content ? content.Content : page, text, "", false);
@@ -234,8 +242,9 @@ public class Phone
                 IPicker items = picker;
                 var options = Enumerable.Range(0, items.GetCount()).Select(items.GetItem);
                 return ($"picker {picker.Title}: {(picker.SelectedIndex >= 0 ? items.GetItem(picker.SelectedIndex) : "")}  [{string.Join(" | ", options)}]", true, false);
-            case DatePicker date: return ($"date: {date.Date:yyyy-MM-dd}", true, false);
-            case TimePicker time: return ($"time: {time.Time:hh\\:mm}", true, false);
+            // The app's extended pickers' handlers show empty text while they hold no value.
+            case DatePicker date: return ($"date: {(date is ExtendedDatePicker { NullableDate: null } ? "" : $"{date.Date:yyyy-MM-dd}")}", true, false);
+            case TimePicker time: return ($"time: {(time is ExtendedTimePicker { NullableTime: null } ? "" : $"{time.Time:hh\\:mm}")}", true, false);
             case Switch toggle: return ($"switch: {(toggle.IsToggled ? "on" : "off")}", true, false);
             case CheckBox check: return ($"checkbox: [{(check.IsChecked ? "x" : " ")}]", true, false);
             case RadioButton radio: return ($"radio ({(radio.IsChecked ? "o" : " ")}) {radio.Content}", true, false);
@@ -298,6 +307,15 @@ public class Phone
     IEnumerable<Element> FlyoutItems(Shell shell) => ((IShellController)shell).GenerateFlyoutGrouping().SelectMany(g => g);
     static string Title(Element e) => e is BaseShellItem item ? item.Title : (e as MenuItem)?.Text;
 
+    /// <summary>The colour of the Shell's bars on this page (Shell.BackgroundColor), set on the page or the nearest item above it.</summary>
+    static string ShellColour(Element page)
+    {
+        var colour = Microsoft.Maui.Controls.Shell.BackgroundColorProperty;
+        for (Element e = page; e != null; e = e.Parent)
+            if (e.IsSet(colour)) return ((Color)e.GetValue(colour))?.ToArgbHex();
+        return null;
+    }
+
     #endregion
 
     #region Commands
@@ -321,7 +339,8 @@ public class Phone
             case "toggle": await Loop.Run(() => Toggle(Get(args[0]))); break;
             case "tap": await Loop.Run(() => Tap(Get(args[0]))); break;
             case "refresh": await Loop.Run(Refresh); break;
-            case "flyout": Say("flyout: " + await Loop.Run(() => string.Join(" | ", FlyoutItems(Shell()).Select((e, i) => $"{i + 1}) {Title(e)}")))); break;
+            case "flyout": Say(await Loop.Run(() => $"flyout [{string.Join(" ", Texts((Element)Shell().FlyoutHeader))}]: "
+                + string.Join(" | ", FlyoutItems(Shell()).Select((e, i) => $"{i + 1}) {Title(e)}")))); break;
             case "open": await Loop.Run(() => Open(rest)); break;
             case "draw": await Loop.Run(() => Draw(Get(args[0]), arg2)); break;
             case "push": await Task.Run(() => AppWiring.Push(rest)); break;
@@ -348,10 +367,18 @@ public class Phone
                 if (index < 0 && int.TryParse(value, out int n) && n >= 1 && n <= items.GetCount()) index = n - 1;
                 picker.SelectedIndex = index >= 0 ? index : throw new ArgumentException($"'{value}' is not in the picker");
                 break;
-            case DatePicker date: date.Date = DateTime.Parse(value, CultureInfo.InvariantCulture); break;
-            case TimePicker time: time.Time = TimeSpan.Parse(value, CultureInfo.InvariantCulture); break;
+            case DatePicker date: var day = DateTime.Parse(value, CultureInfo.InvariantCulture); Dialog(date, () => date.Date = day); break;
+            case TimePicker time: var hour = TimeSpan.Parse(value, CultureInfo.InvariantCulture); Dialog(time, () => time.Time = hour); break;
             default: throw new ArgumentException("not a picker");
         }
+    }
+
+    /// <summary>Android's date and time dialogs focus the picker and unfocus it when they close.</summary>
+    static void Dialog(IView picker, Action set)
+    {
+        picker.IsFocused = true;
+        set();
+        picker.IsFocused = false;
     }
 
     static void Toggle(Element e)

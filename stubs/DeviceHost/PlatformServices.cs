@@ -142,7 +142,8 @@ sealed class PlatformServices(Phone device) : IPreferences, ISecureStorage, IFil
     { device.Say($"would open the map at {placemark?.Thoroughfare} {placemark?.Locality} {placemark?.CountryName} {options?.Name}"); return Task.FromResult(true); }
 
     public bool IsSupported => true;
-    public void Open(string number) => device.Say($"would dial {number}");
+    // MAUI's dialer refuses a null or blank number.
+    public void Open(string number) => device.Say(string.IsNullOrWhiteSpace(number) ? throw new ArgumentNullException(nameof(number)) : $"would dial {number}");
 
     #endregion
 

@@ -92,6 +92,18 @@ public class AccountTests(AppFixture app)
         await app.Do("open Profile");
         Assert.StartsWith("== Login ==", phone.Screen);
     }
+
+    [Fact]
+    public async Task ARefusedAppSetupShowsItsErrorThenTheShellWhose401LeadsToLogin()
+    {
+        await app.LogIn();
+        lock (app.Store) app.Store.Tokens.Clear();
+        var phone = await app.Start(keepData: true);
+        Assert.StartsWith("ALERT App Setup Error", phone.Pending?.Text);
+
+        await app.Do("answer OK");
+        Assert.StartsWith("== Login ==", phone.Screen);
+    }
 }
 
 /// <summary>Push messages and device tokens as Firebase hands them to the app's messaging service.</summary>
