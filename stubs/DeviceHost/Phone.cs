@@ -195,8 +195,6 @@ public class Phone
         if (Window.Page is Shell shell)
             text.AppendLine($" colour {ShellColour(page)}").AppendLine("flyout: " + string.Join(" | ", FlyoutItems(shell).Select(Title)));
         else text.AppendLine();
-        foreach (var item in page.ToolbarItems)
-            text.AppendLine($"{Number(item)}. [toolbar] {item.Text}");
         Walk(page is ContentPage content ? content.Content : page, text, "", false);
         if (Pending is { } question)
             text.AppendLine($"?? {question.Text}" + (question.Options == null ? "" : "  answer: " + string.Join(" | ", question.Options.Select((o, i) => $"{i + 1}) {o}"))));
@@ -305,7 +303,7 @@ public class Phone
     }
 
     IEnumerable<Element> FlyoutItems(Shell shell) => ((IShellController)shell).GenerateFlyoutGrouping().SelectMany(g => g);
-    static string Title(Element e) => e is BaseShellItem item ? item.Title : (e as MenuItem)?.Text;
+    static string Title(Element e) => ((BaseShellItem)e).Title;
 
     /// <summary>The colour of the Shell's bars on this page (Shell.BackgroundColor), set on the page or the nearest item above it.</summary>
     static string ShellColour(Element page)
@@ -397,7 +395,6 @@ public class Phone
         if (e is VisualElement { IsEnabled: false }) throw new InvalidOperationException("that element is disabled");
         switch (e)
         {
-            case MenuItem item: ((IMenuItemController)item).Activate(); return;
             case IButton button: button.Pressed(); button.Released(); button.Clicked(); return;
             case Switch or CheckBox or RadioButton: Toggle(e); return;
         }

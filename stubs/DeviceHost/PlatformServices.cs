@@ -1,7 +1,7 @@
 // Stands in for the platform services that MAUI's Android build installs (Microsoft.Maui.Essentials on
-// Android): preferences and secure storage kept in files of the data folder, app folders, network state,
-// device and app info, location, and the launcher, map, dialer and pickers, which here print what they
-// would open or ask for a file path. Set through MAUI's internal setters by reflection, as a platform does.
+// Android): preferences kept in a file of the data folder, app folders, network state, device and app info,
+// location, and the launcher, map, dialer and media picker, which here print what they would open or ask
+// for a file path. Set through MAUI's internal setters by reflection, as a platform does.
 using System.Globalization;
 using System.Reflection;
 using System.Text.Json;
@@ -17,14 +17,14 @@ using Microsoft.Maui.Storage;
 
 namespace DeviceHost;
 
-sealed class PlatformServices(Phone device) : IPreferences, ISecureStorage, IFileSystem, IConnectivity, IDeviceInfo, IAppInfo,
-    ILauncher, IMap, IPhoneDialer, IMediaPicker, IFilePicker, IGeolocation, IGeocoding
+sealed class PlatformServices(Phone device) : IPreferences, IFileSystem, IConnectivity, IDeviceInfo, IAppInfo,
+    ILauncher, IMap, IPhoneDialer, IMediaPicker, IGeolocation, IGeocoding
 {
     public static void Install(Phone device)
     {
         var platform = new PlatformServices(device);
-        foreach (var type in new[] { typeof(Preferences), typeof(SecureStorage), typeof(FileSystem), typeof(Connectivity), typeof(DeviceInfo),
-            typeof(AppInfo), typeof(Launcher), typeof(Map), typeof(PhoneDialer), typeof(MediaPicker), typeof(FilePicker), typeof(Geolocation), typeof(Geocoding) })
+        foreach (var type in new[] { typeof(Preferences), typeof(FileSystem), typeof(Connectivity), typeof(DeviceInfo),
+            typeof(AppInfo), typeof(Launcher), typeof(Map), typeof(PhoneDialer), typeof(MediaPicker), typeof(Geolocation), typeof(Geocoding) })
         {
             var setter = type.GetMethods(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public)
                 .Single(m => m.Name is "SetDefault" or "SetCurrent" && m.GetParameters().Length == 1);
@@ -54,42 +54,36 @@ sealed class PlatformServices(Phone device) : IPreferences, ISecureStorage, IFil
 
     string Data(string name) => Path.Combine(device.DataFolder, name);
 
-    #region Preferences and SecureStorage: JSON files in the data folder
+    #region Preferences: a JSON file in the data folder
 
     readonly object sync = new();
 
-    Dictionary<string, Dictionary<string, JsonElement>> Load(string file) =>
-        File.Exists(Data(file)) ? JsonSerializer.Deserialize<Dictionary<string, Dictionary<string, JsonElement>>>(File.ReadAllText(Data(file))) : new();
+    Dictionary<string, Dictionary<string, JsonElement>> Load() =>
+        File.Exists(Data("preferences.json")) ? JsonSerializer.Deserialize<Dictionary<string, Dictionary<string, JsonElement>>>(File.ReadAllText(Data("preferences.json"))) : new();
 
-    void Change(string file, string shared, Action<Dictionary<string, JsonElement>> change)
+    void Change(string shared, Action<Dictionary<string, JsonElement>> change)
     {
         lock (sync)
         {
-            var all = Load(file);
+            var all = Load();
             if (!all.TryGetValue(shared ?? "", out var values)) all[shared ?? ""] = values = new();
             change(values);
-            File.WriteAllText(Data(file), JsonSerializer.Serialize(all, new JsonSerializerOptions { WriteIndented = true }));
+            File.WriteAllText(Data("preferences.json"), JsonSerializer.Serialize(all, new JsonSerializerOptions { WriteIndented = true }));
         }
     }
 
-    Dictionary<string, JsonElement> Values(string file, string shared)
+    Dictionary<string, JsonElement> Values(string shared)
     {
-        lock (sync) return Load(file).GetValueOrDefault(shared ?? "") ?? new();
+        lock (sync) return Load().GetValueOrDefault(shared ?? "") ?? new();
     }
 
-    public bool ContainsKey(string key, string sharedName = null) => Values("preferences.json", sharedName).ContainsKey(key);
-    public void Remove(string key, string sharedName = null) => Change("preferences.json", sharedName, v => v.Remove(key));
-    public void Clear(string sharedName = null) => Change("preferences.json", sharedName, v => v.Clear());
+    public bool ContainsKey(string key, string sharedName = null) => Values(sharedName).ContainsKey(key);
+    public void Remove(string key, string sharedName = null) => Change(sharedName, v => v.Remove(key));
+    public void Clear(string sharedName = null) => Change(sharedName, v => v.Clear());
     public void Set<T>(string key, T value, string sharedName = null) =>
-        Change("preferences.json", sharedName, v => { if (value is null) v.Remove(key); else v[key] = JsonSerializer.SerializeToElement(value); });
+        Change(sharedName, v => { if (value is null) v.Remove(key); else v[key] = JsonSerializer.SerializeToElement(value); });
     public T Get<T>(string key, T defaultValue, string sharedName = null) =>
-        Values("preferences.json", sharedName).TryGetValue(key, out var value) ? value.Deserialize<T>() : defaultValue;
-
-    Task<string> ISecureStorage.GetAsync(string key) =>
-        Task.FromResult(Values("securestorage.json", null).TryGetValue(key, out var value) ? value.GetString() : null);
-    Task ISecureStorage.SetAsync(string key, string value) { Change("securestorage.json", null, v => v[key] = JsonSerializer.SerializeToElement(value)); return Task.CompletedTask; }
-    bool ISecureStorage.Remove(string key) { bool had = false; Change("securestorage.json", null, v => had = v.Remove(key)); return had; }
-    void ISecureStorage.RemoveAll() => Change("securestorage.json", null, v => v.Clear());
+        Values(sharedName).TryGetValue(key, out var value) ? value.Deserialize<T>() : defaultValue;
 
     #endregion
 
@@ -147,7 +141,7 @@ sealed class PlatformServices(Phone device) : IPreferences, ISecureStorage, IFil
 
     #endregion
 
-    #region MediaPicker, FilePicker: the user types a file path
+    #region MediaPicker: the user types a file path
 
     async Task<FileResult> PickFile(string what)
     {
@@ -165,8 +159,6 @@ sealed class PlatformServices(Phone device) : IPreferences, ISecureStorage, IFil
     public Task<FileResult> PickVideoAsync(MediaPickerOptions options = null) => PickFile("pick a video");
     public Task<List<FileResult>> PickVideosAsync(MediaPickerOptions options = null) => PickFiles("pick videos");
     public Task<FileResult> CaptureVideoAsync(MediaPickerOptions options = null) => PickFile("record a video");
-    public Task<FileResult> PickAsync(PickOptions options = null) => PickFile(options?.PickerTitle ?? "pick a file");
-    public async Task<IEnumerable<FileResult>> PickMultipleAsync(PickOptions options = null) => await PickFiles(options?.PickerTitle ?? "pick files");
 
     #endregion
 
