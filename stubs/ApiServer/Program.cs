@@ -64,7 +64,7 @@ namespace ApiServer
         {
             MapAction(app, store, "POST", "/api/Shift/GetApiUrl", (ctx, me, body) => new
             {
-                APIUrl = store.Company((string)body["Company"]) is JObject company ? $"{ctx.Request.Scheme}://{ctx.Request.Host}/{Uri.EscapeDataString((string)company["Name"])}" : string.Empty
+                APIUrl = store.Company((string)body["Company"]) is JObject company ? $"{BaseUrl(ctx)}/{Uri.EscapeDataString((string)company["Name"])}" : string.Empty
             });
             // A user gets a token only from the API of their own company: anywhere else the user name is not known.
             app.MapPost("/Token", async ctx =>
