@@ -275,6 +275,25 @@ public class GeneralChecklistTests(AppFixture app)
     }
 
     [Fact]
+    public async Task ACompanyWithNoDepotsStartsAChecklistWithoutOne()
+    {
+        using var kept = app.Keep("Depots", "ChecklistTemplates", "Checklists");
+        app.Change(() =>
+        {
+            app.Store.Data["Depots"] = new JArray();
+            app.Store.Data["ChecklistTemplates"].First(t => (int)t["ChecklistTemplateId"] == 3)["DepotIds"] = new JArray();
+        });
+        await app.LogIn();
+        await app.Do("open Non-Shift Checklists");
+        await app.Tap("Add New Non Shift Checklist");
+        await app.Do($"pick {app.Phone.Find("-Select Template-")} Depot Yard Inspection");
+        await app.Tap("[button] Start");
+
+        Assert.Contains("== Checklist ==", app.Phone.Screen);
+        Assert.Equal(JTokenType.Null, app.Find(app.Entry().ChecklistId)["DepotId"].Type);
+    }
+
+    [Fact]
     public async Task ANewChecklistStartsAtADepotFromATemplateOrIsCancelledEachDepotHasItsTemplatesAndAStartNeedsOne()
     {
         await app.LogIn();

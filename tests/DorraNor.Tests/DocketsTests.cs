@@ -336,6 +336,24 @@ public class DocketsApprovalRulesTests(AppFixture app) : DocketsTestBase(app)
     }
 
     [Fact]
+    public async Task AChecklistAwaitingTheOfficeStopsTheApprovalThoughTheMissingDriverChecklistIsANoShows()
+    {
+        using var kept = app.Keep("Dockets", "Shifts", "Checklists");
+        app.Change(() =>
+        {
+            app.Store.List("Shifts").Children<JObject>().First(s => (int)s["ShiftId"] == 5)["ChecklistTemplates"] = new JArray(new JObject { ["TemplateId"] = 1, ["RequiredForDriver"] = true });
+            Stored(402)["Employees"].First(e => (int)e["ShiftEmployeeId"] == 114)["NoShow"] = true;
+            app.Find(2)["ShiftId"] = 5;   // a submitted yard inspection the office has not approved
+        });
+        await OpenYesterdaysDocket();
+        await app.Tap("SignOff");
+        await app.Tap("Send for Approval");
+        Assert.Contains("Depot Yard Inspection", app.Phone.Pending?.Text ?? "");
+        await app.Do("answer Ok");
+        Assert.IsType<ShiftDocket>(app.Phone.CurrentPage);
+    }
+
+    [Fact]
     public async Task ADocketApprovedMeanwhileIsRefusedWithTheServersMessage()
     {
         using var kept = app.Keep("Dockets");

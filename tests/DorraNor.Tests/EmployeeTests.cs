@@ -73,6 +73,13 @@ public class EmployeeLeaveAndDocumentTests(AppFixture app)
 
         await app.Do($"pick 2 {Day(-3)}");
         Assert.Contains("No work time history.", Screen);
+
+        // Two days forward before the first day's times came: the times are the last day's.
+        var times = (DorraNor.ViewModels.Employee.EmployeeWorkTimeViewModel)app.Phone.CurrentPage.BindingContext;
+        await app.Phone.Loop.Run(() => { times.NextShiftDateCommand.Execute(null); times.NextShiftDateCommand.Execute(null); });
+        await app.Do("wait 0");
+        Assert.Contains($"date: {Day(-1)}", Screen);
+        Assert.Contains("City Council", Screen);
     }
 
     [Fact]
@@ -113,6 +120,14 @@ public class EmployeeLeaveAndDocumentTests(AppFixture app)
 
         await DocumentAction("PPE Policy.pdf", "Download");
         Assert.Equal(File.ReadAllBytes(app.Store.FilePath("general-ppe-policy.pdf")), Saved("PPE Policy.pdf"));
+
+        // Another folder's file of the same name is its own document.
+        using var kept = app.Keep("GeneralDocuments");
+        app.Change(() => ((JArray)app.Store.Data["GeneralDocuments"]["Folders"][1]["Files"]).Add(new JObject { ["DocumentId"] = 22, ["Name"] = "PPE Policy.pdf", ["File"] = "general-leave-policy.pdf" }));
+        await app.Do("tap 1");
+        await app.Tap("Human Resources");
+        await DocumentAction("PPE Policy.pdf", "Download");
+        Assert.Equal(File.ReadAllBytes(app.Store.FilePath("general-leave-policy.pdf")), Saved("PPE Policy.pdf"));
     }
 
     /// <summary>Leave that lacks its type or whose dates are out of order stays on the page; so does leave the server refuses.</summary>
@@ -151,6 +166,15 @@ public class EmployeeLeaveAndDocumentTests(AppFixture app)
         Assert.Equal(Path.Join("Safety", "Forms"), vm.FolderPath);
         Assert.Contains("Incident Report Form.pdf", Screen);
         Assert.DoesNotContain("PPE Policy.pdf", Screen);
+
+        // Up fails while the server misses the folder: the listing and its path stay.
+        using (app.Keep("GeneralDocuments"))
+        {
+            app.Change(() => app.Store.Data["GeneralDocuments"]["Folders"][0]["Name"] = "Safety Old");
+            await app.Do("tap 1");
+            Assert.Contains("Folder Safety not found.", Screen);
+            Assert.Equal(Path.Join("Safety", "Forms"), vm.FolderPath);
+        }
 
         await app.Do("tap 1");
         Assert.Equal("Safety", vm.FolderPath);

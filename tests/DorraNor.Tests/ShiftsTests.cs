@@ -104,6 +104,12 @@ public class ShiftsListTests(AppFixture app) : ShiftsTestBase(app)
         Assert.DoesNotContain("Oxford St", phone.Screen);
         await app.Do($"pick 2 {Day(-3)}");
         Assert.Contains("No shifts.", phone.Screen);
+        // Two days forward before the first day's shifts came: the list is the last day's.
+        var past = (PastShiftListViewModel)phone.CurrentPage.BindingContext;
+        await phone.Loop.Run(() => { past.NextShiftDateCommand.Execute(null); past.NextShiftDateCommand.Execute(null); });
+        await app.Do("wait 0");
+        Assert.Contains($"date: {Day(-1)}", phone.Screen);
+        Assert.Contains("Oxford St", phone.Screen);
 
         await app.Do($"pick 2 {Day(-10)}");
         await OpenDetails("Parramatta Rd");
@@ -146,6 +152,26 @@ public class ShiftDetailsTests(AppFixture app) : ShiftsTestBase(app)
         Assert.Contains("Trailer Arrow Board - AB-01", phone.Screen);
         await app.Tap("Checklists");
         Assert.Contains("Add Checklist", phone.Screen);
+    }
+
+    [Fact]
+    public async Task ATeamLeaderMayAddTheDocketOnceAReloadShowsNoSupervisor()
+    {
+        using var kept = app.Keep("ShiftEmployees", "Checklists");
+        app.Change(() => Row("ShiftEmployees", "ShiftEmployeeId", 105)["Role"] = "Supervisor");
+        var phone = await app.LogIn("amiller", "field456");
+        await OpenDetails("Pacific Hwy");
+        Assert.DoesNotContain("Add Docket", phone.Screen);
+
+        // The supervisor leaves the shift; the page reloads when it shows again after a checklist.
+        app.Change(() => Row("ShiftEmployees", "ShiftEmployeeId", 105)["Role"] = "Controller");
+        await app.Tap("Checklists");
+        await app.Tap("Add Checklist");
+        await app.Do($"pick {phone.Find("-Select Template-")} 1");
+        await app.Tap("[button] Start");
+        await app.Do("back");
+        await app.Tap("[button] Details");
+        Assert.Contains("Add Docket", phone.Screen);
     }
 
     [Fact]

@@ -126,9 +126,8 @@ namespace DorraNor.ApplicationModule
                     try
                     {
                         System.Net.Http.HttpClient client = HTTPClientProvider.GetInstance();
-                        // Clearing shared headers removes any bearer token, so this request goes
+                        // No call sets headers on the shared client, so this request goes
                         // unauthenticated.
-                        client.DefaultRequestHeaders.Clear();
                         HttpResponseMessage response = await client.PostAsync(url, content);
                         if (response.IsSuccessStatusCode)
                         {
@@ -207,10 +206,9 @@ namespace DorraNor.ApplicationModule
                 }
 
                 System.Net.Http.HttpClient client = HTTPClientProvider.GetInstance();
-                // The HttpClient is shared, so headers are cleared and reset per call; concurrent
-                // calls on it can overwrite each other's header.
-                client.DefaultRequestHeaders.Clear();
-                client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", jwtAccessToken);
+                // The HttpClient is shared, so the bearer header goes on each request, never on
+                // the client, where concurrent calls would overwrite each other's header.
+                var authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", jwtAccessToken);
 
                 HttpResponseMessage response = null;
                 if (httpMethod == HttpMethod.Get)
@@ -220,11 +218,11 @@ namespace DorraNor.ApplicationModule
                     {
                         url = url + "?" + query;
                     }
-                    response = await client.GetAsync(url);
+                    response = await client.SendAsync(new HttpRequestMessage(HttpMethod.Get, url) { Headers = { Authorization = authorization } });
                 }
                 else
                 {
-                    response = await client.PostAsync(url, content);
+                    response = await client.SendAsync(new HttpRequestMessage(HttpMethod.Post, url) { Content = content, Headers = { Authorization = authorization } });
                 }
                 if (response.IsSuccessStatusCode)
                 {
@@ -232,10 +230,9 @@ namespace DorraNor.ApplicationModule
                 }
                 else
                 {
-                    // Every non-success status gets the same message; only UnAuthorizedAccess
-                    // tells 401 apart from others.
+                    // Only a 401 asks the user to log in again; any other status is named.
                     bool unAutorizedAccess = response.StatusCode == HttpStatusCode.Unauthorized;
-                    string error = "Authentication Failed. Please re-login.";
+                    string error = unAutorizedAccess ? "Authentication Failed. Please re-login." : "Request failed with status code: " + response.StatusCode.ToString();
                     return GetErrorResult<T>(error, unAutorizedAccess);
                 }
             }
@@ -290,10 +287,9 @@ namespace DorraNor.ApplicationModule
                 }
 
                 System.Net.Http.HttpClient client = HTTPClientProvider.GetInstance();
-                client.DefaultRequestHeaders.Clear();
-                client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", jwtAccessToken);
+                var authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", jwtAccessToken);
 
-                HttpResponseMessage response = await client.PostAsync(url, multiForm);
+                HttpResponseMessage response = await client.SendAsync(new HttpRequestMessage(HttpMethod.Post, url) { Content = multiForm, Headers = { Authorization = authorization } });
                 if (response.IsSuccessStatusCode)
                 {
                     return Newtonsoft.Json.JsonConvert.DeserializeObject<APIResult<T>>(await response.Content.ReadAsStringAsync());
@@ -301,7 +297,7 @@ namespace DorraNor.ApplicationModule
                 else
                 {
                     bool unAutorizedAccess = response.StatusCode == HttpStatusCode.Unauthorized;
-                    string error = "Authentication Failed. Please re-login.";
+                    string error = unAutorizedAccess ? "Authentication Failed. Please re-login." : "Request failed with status code: " + response.StatusCode.ToString();
                     return GetErrorResult<T>(error, unAutorizedAccess);
                 }
             }

@@ -42,18 +42,20 @@ namespace DorraNor.Handlers
                 // round(2.47) * 15 = 30, and minute 53 becomes round(3.53) * 15 = 60.
                 minute = (int)(Math.Round(minute / (float)this.TimePickerInterval) * TimePickerInterval);
 
-                // 60 wraps to 0. The hour is left as it is.
+                // 60 wraps to 0 of the next hour, and 23 wraps to 0.
                 if (minute == 60)
                 {
                     minute = 0;
+                    hourOfDay = (hourOfDay + 1) % 24;
                 }
 
                 _ignoreEvent = true;
 
-                // The Minute setter exists only from API 23. On older versions the minute is not
-                // snapped.
+                // The Hour and Minute setters exist only from API 23. On older versions the time
+                // is not snapped.
                 if(OperatingSystem.IsAndroidVersionAtLeast(23))
                 {
+                    view.Hour = hourOfDay;
                     view.Minute = minute;
                 }
 

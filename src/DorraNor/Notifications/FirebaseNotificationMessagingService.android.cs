@@ -82,9 +82,9 @@ public class FirebaseNotificationMessagingService : Firebase.Messaging.FirebaseM
         }
 
         var notificationManager = NotificationManager.FromContext(this);
-        // The millisecond part is only 0 to 999. Two notifications posted in the same millisecond
-        // share an id, and the later one replaces the earlier.
-        var notificationId = DateTime.Now.Millisecond;
+        // The time in milliseconds, which repeats only after about 24 days. Two notifications
+        // posted in the same millisecond share an id, and the later one replaces the earlier.
+        var notificationId = (int)(DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() % int.MaxValue);
 
         notificationManager?.Notify(notificationId, notificationBuilder.Build());
     }

@@ -31,12 +31,11 @@ namespace DorraNor.Services
         /// </summary>
         public static async Task ShowToast(string message)
         {
-            // The message parameter is not used; every toast shows the fixed saved-file text below
-            // with a short duration and 14-point font.
+            // Every toast shows the caller's message with a short duration and 14-point font.
             const ToastDuration duration = ToastDuration.Short;
             const double fontSize = 14;
 
-            var toast = Toast.Make("The file saved successfully.", duration, fontSize);
+            var toast = Toast.Make(message, duration, fontSize);
             await toast.Show();
         }
     }

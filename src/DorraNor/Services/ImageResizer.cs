@@ -41,6 +41,7 @@ namespace DorraNor.Services
                 var imageWidth = originalImage.Width * imageScale;
                 // The casts truncate, so a side under 5 pixels scales to 0.
                 var resizedImage = Bitmap.CreateScaledBitmap(originalImage, (int)imageWidth, (int)imageHeight, true);
+                var scaledImage = resizedImage;
 
                 Matrix matrix = new Matrix();
 
@@ -54,7 +55,7 @@ namespace DorraNor.Services
                         case "6":
                             matrix.PreRotate(90);
                             // CreateBitmap with a rotation matrix returns a new bitmap; the
-                            // earlier scaled one is replaced here without being recycled.
+                            // earlier scaled one is recycled with the others below.
                             resizedImage = Bitmap.CreateBitmap(resizedImage, 0, 0,
                             resizedImage.Width, resizedImage.Height, matrix,
                             true);
@@ -123,6 +124,11 @@ namespace DorraNor.Services
                 resizedImage.Recycle();
                 originalImage?.Dispose();
                 resizedImage?.Dispose();
+                if (scaledImage != resizedImage)
+                {
+                    scaledImage.Recycle();
+                    scaledImage.Dispose();
+                }
 
                 return buffer;
             }

@@ -37,7 +37,9 @@ public partial class Checklist : ContentPage
 		});
 		var stateGroup = new VisualStateGroup();
 		stateGroup.States.Add(disabledState);
-		// Only a Disabled state is declared, so the secondary colour shows while CanEdit is false.
+		// The Normal state takes the Disabled setter off again, so the secondary colour shows only
+		// while CanEdit is false.
+		stateGroup.States.Add(new VisualState { Name = "Normal" });
 		VisualStateManager.GetVisualStateGroups(picker).Add(stateGroup);
 		layout.Children.Add(picker);
 

@@ -282,12 +282,15 @@ namespace DorraNor.Pages.Checklist
                     if (temporaryDrawingPaths.ContainsKey(e.Id))
                     {
                         temporaryDrawingPaths.Remove(e.Id); // Remove the path.
+                        // A cancelled touch is no longer in contact, so the stroke is taken off
+                        // the screen and the snapshot here.
+                        (sender as SKCanvasView).InvalidateSurface();
                     }
                     break;
             }
 
-            // Repaints only while a finger is down. On release the path just moves lists, so the
-            // picture on screen does not change.
+            // Repaints while a finger is down, and after a cancelled stroke above. On release the
+            // path just moves lists, so the picture on screen does not change.
             if (e.InContact)
             {
                 (sender as SKCanvasView).InvalidateSurface();
@@ -303,7 +306,9 @@ namespace DorraNor.Pages.Checklist
             if (skImage != null && selectedAnswer != null)
             {
                 //if there isn't any existing url for this image, we need to generate a unique one.
-                SKData encodedData = skImage.Encode();
+                // Encoded as JPEG, the format of the .jpg names the drawings are stored under; the
+                // native data is disposed with the stream.
+                using SKData encodedData = skImage.Encode(SKEncodedImageFormat.Jpeg, 100);
 
                 using (Stream imageStream = encodedData.AsStream())
                 {

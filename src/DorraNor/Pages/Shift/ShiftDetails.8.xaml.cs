@@ -41,13 +41,19 @@ public partial class ShiftDetails : ContentPage
             var phoneNumber = new Label();
             phoneNumber.SetBinding(Label.TextProperty, static (ShiftEmployeeViewModel vm) => vm.PhoneNumber);
 
+            // The page's MakeCallCommand is found on the nearest ancestor whose BindingContext is the
+            // shift details view model, while the row's number stays the parameter.
+            var pageContext = new RelativeBindingSource(RelativeBindingSourceMode.FindAncestorBindingContext, typeof(ShiftDetailsViewModel));
+
             var phoneTap = new TapGestureRecognizer();
-            // The phone number travels as the command parameter, so whichever command is attached
-            // receives the number itself rather than the view model.
+            // The phone number travels as the command parameter, so the command receives the
+            // number itself rather than the view model.
+            phoneTap.SetBinding(TapGestureRecognizer.CommandProperty, static (ShiftDetailsViewModel vm) => vm.MakeCallCommand, source: pageContext);
             phoneTap.SetBinding(TapGestureRecognizer.CommandParameterProperty, static (ShiftEmployeeViewModel vm) => vm.PhoneNumber);
             phoneNumber.GestureRecognizers.Add(phoneTap);
 
             var callButton = new Button { Text = "Call" };
+            callButton.SetBinding(Button.CommandProperty, static (ShiftDetailsViewModel vm) => vm.MakeCallCommand, source: pageContext);
             callButton.SetBinding(Button.CommandParameterProperty, static (ShiftEmployeeViewModel vm) => vm.PhoneNumber);
 
             var messageButton = new Button { Text = "Message" };

@@ -29,8 +29,8 @@ public partial class ShiftDocket : ContentPage
 			var item = i.ToString().PadLeft(2, '0');
 			Hours.Add(item);
 		}
-		// Steps by 15 while i stays at or below 30, which yields "00", "15" and "30".
-		for (int i = 0; i <= 30; i += 15)
+		// Steps by 15 while i stays at or below 45, which yields "00", "15", "30" and "45".
+		for (int i = 0; i <= 45; i += 15)
 		{
 			var item = i.ToString().PadLeft(2, '0');
 			Minutes.Add(item);

@@ -1092,22 +1092,20 @@ public class ChecklistAnswerViewModel : ViewModelBase
             ClearMessage();
             if (IsConnected)
             {
-                if (MediaPicker.Default.IsCaptureSupported)
+                // Picking from the library needs no camera.
+                FileResult result = await MediaPicker.PickPhotoAsync();
+                if (result != null && !string.IsNullOrEmpty(result.FullPath))
                 {
-                    FileResult result = await MediaPicker.PickPhotoAsync();
-                    if (result != null && !string.IsNullOrEmpty(result.FullPath))
+                    var stream = await GetFileResultStream(result);
+                    if (stream != null)
                     {
-                        var stream = await GetFileResultStream(result);
-                        if (stream != null)
-                        {
-                            stream.Seek(0, SeekOrigin.Begin);
-                            await UploadChecklistPhoto(stream);
-                        }
+                        stream.Seek(0, SeekOrigin.Begin);
+                        await UploadChecklistPhoto(stream);
                     }
-                    else
-                    {
-                        SetMessage("Failed to capture photo.", true);
-                    }
+                }
+                else
+                {
+                    SetMessage("Failed to capture photo.", true);
                 }
             }
             else
@@ -1153,7 +1151,7 @@ public class ChecklistAnswerViewModel : ViewModelBase
     /// <summary>
     /// Uploads one photo under a random .jpg name, tagged with the checklist id. Only a confirmed
     /// upload adds a photo entry. The busy flag wraps the call, and the stream is disposed
-    /// afterwards. An exception thrown here skips both the Dispose and the SetBusy(false).
+    /// afterwards, also when the call or its handling throws.
     /// </summary>
     async Task UploadChecklistPhoto(Stream stream)
     {
@@ -1173,36 +1171,42 @@ public class ChecklistAnswerViewModel : ViewModelBase
                 { "ChecklistId", section.ChecklistId.ToString() }
             }
         };
-        var response = await applicationContext.checklistController.UploadChecklistPhoto(request);
-        if (response.IsSuccess)
+        try
         {
-            var result = response.Model;
-            if (result.Uploaded)
+            var response = await applicationContext.checklistController.UploadChecklistPhoto(request);
+            if (response.IsSuccess)
             {
-                var photoViewModel = new ChecklistAnswerPhotoViewModel();
-                photoViewModel.Update(new ChecklistAnswerPhotoModel
+                var result = response.Model;
+                if (result.Uploaded)
                 {
-                    ChecklistId = section.ChecklistId,
-                    ChecklistSectionId = ChecklistSectionId,
-                    ChecklistAnswerId = ChecklistAnswerId,
-                    FileName = result.FileName,
-                    AzureStorageLink = result.FileUrl,
-                    FileSize = Convert.ToInt32(result.FileSize),
-                    DateTimeUploaded = DateTime.Now.ToDateString(Constants.DefaultDateTimeFormat),
-                });
-                AnswerPhotos.Add(photoViewModel);
+                    var photoViewModel = new ChecklistAnswerPhotoViewModel();
+                    photoViewModel.Update(new ChecklistAnswerPhotoModel
+                    {
+                        ChecklistId = section.ChecklistId,
+                        ChecklistSectionId = ChecklistSectionId,
+                        ChecklistAnswerId = ChecklistAnswerId,
+                        FileName = result.FileName,
+                        AzureStorageLink = result.FileUrl,
+                        FileSize = Convert.ToInt32(result.FileSize),
+                        DateTimeUploaded = DateTime.Now.ToDateString(Constants.DefaultDateTimeFormat),
+                    });
+                    AnswerPhotos.Add(photoViewModel);
+                }
+                else
+                {
+                    SetMessage(result.UploadError, true);
+                }
             }
             else
             {
-                SetMessage(result.UploadError, true);
+                HandleAPIError(response.ScriptException);
             }
         }
-        else
+        finally
         {
-            HandleAPIError(response.ScriptException);
+            stream.Dispose();
+            section.SetBusy(false);
         }
-        stream.Dispose();
-        section.SetBusy(false);
     }
 
     /// <summary>
@@ -1239,6 +1243,8 @@ public class ChecklistAnswerViewModel : ViewModelBase
                 }
                 catch (Exception ex)
                 {
+                    // A partly written file is not left to be reused as the document.
+                    if (System.IO.File.Exists(filePath)) System.IO.File.Delete(filePath);
                     SetMessage($"Failed to save file. {ex.Message}", true);
                 }
             }

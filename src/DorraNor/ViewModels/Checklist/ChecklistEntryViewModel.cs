@@ -374,6 +374,10 @@ namespace DorraNor.ViewModels.Checklist
                         HandleAPIError(result.ScriptException);
                 }
             }
+            else
+            {
+                Busy = false;
+            }
         }
 
         public void SetBusy(bool busy)

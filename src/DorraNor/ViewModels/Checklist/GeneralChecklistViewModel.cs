@@ -349,7 +349,7 @@ namespace DorraNor.ViewModels.Checklist
 					Busy = true;
 					CreateChecklistRequest request = new CreateChecklistRequest
 					{
-						DepotId = SelectedDepot.Value.HasValue() ? SelectedDepot.Value.Id.GetValue<byte?>() : Depots[0].Id.GetValue<byte?>(),
+						DepotId = SelectedDepot.Value.HasValue() ? SelectedDepot.Value.Id.GetValue<byte?>() : Depots.FirstOrDefault()?.Id.GetValue<byte?>(),
 						ChecklistTemplateId = this.SelectedChecklistTemplateItem.Value.Id,
 						ChecklistTemplateTitle = this.SelectedChecklistTemplateItem.Value.Text,
 						StartDateTime = DateTime.Now.ToDateString(Constants.DefaultDateTimeFormat)
@@ -423,7 +423,8 @@ namespace DorraNor.ViewModels.Checklist
 			{
 				this.ClearMessage();
 				// Busy is checked after the template has been cleared. A depot change during a
-				// request therefore drops the template choice without reloading the list.
+				// request therefore drops the template choice without reloading the list, unless
+				// that request loads another depot's templates: it loads this depot's after it.
 				if (Busy)
 					return;
 
@@ -443,6 +444,8 @@ namespace DorraNor.ViewModels.Checklist
 					}
 
 					Busy = false;
+					if (SelectedDepot.Value != selectedDepot)
+						await this.HandleSelectedDepotChanged();
 				}
 				else
 				{
@@ -514,6 +517,8 @@ namespace DorraNor.ViewModels.Checklist
 					}
 					catch (Exception ex)
 					{
+						// A partly written file is not left to be reused as the document.
+						if (File.Exists(filePath)) File.Delete(filePath);
 						this.SetMessage("Failed to save file. " + ex.Message, true);
 					}
 				}
@@ -639,6 +644,8 @@ namespace DorraNor.ViewModels.Checklist
 			this.Depots.Clear();
 			this.Depots.ReplaceRange(depots);
 
+			// Resetting the depot empties the template list, so it comes before the restore below.
+			this.SelectedDepot.Value = null;
 			this.ChecklistTemplates.Clear();
 			// When the depot picker is shown, templates stay empty until a depot is chosen.
 			// Without the picker, the previous template list is restored.
@@ -647,7 +654,6 @@ namespace DorraNor.ViewModels.Checklist
 				this.ChecklistTemplates.ReplaceRange(templates);
 			}
 
-			this.SelectedDepot.Value = null;
 			this.SelectedChecklistTemplateItem.Value = null;
 		}
 		#endregion

@@ -196,6 +196,8 @@ namespace DorraNor.ViewModels.Employee
                     }
                     catch (System.Exception exception)
                     {
+                        // A partly written file is not left to be reused as the document.
+                        if (File.Exists(filePath)) File.Delete(filePath);
                         SetMessage("Failed to save file. "+ exception.Message, true);
                     }
                 }

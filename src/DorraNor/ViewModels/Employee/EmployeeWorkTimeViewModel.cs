@@ -121,6 +121,10 @@ namespace DorraNor.ViewModels.Employee
                         this.HandleAPIError(result.ScriptException);
 
                     this.Busy = false;
+
+                    // A day chosen while this fetch ran is fetched now, so the times match the date.
+                    if (workTimeRequest.WorkDate != this.ShiftDate.ToDateString())
+                        this.GetEmployeeWorkTimes();
                 }
                 else
                     this.SetMessage("Invalid date. Please select a valid date in past.", true);

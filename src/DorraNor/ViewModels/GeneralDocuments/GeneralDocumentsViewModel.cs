@@ -215,9 +215,11 @@ namespace DorraNor.ViewModels.GeneralDocuments
             // The trailing separator is trimmed so the prefix test below can append exactly one
             // separator.
             string cacheDirectory = Path.TrimEndingDirectorySeparator(Path.GetFullPath(FileSystem.CacheDirectory));
-            // GetFullPath resolves ".." segments. A rooted filename replaces the cache directory
-            // entirely in Path.Combine. The check below catches both cases.
-            string filePath = Path.GetFullPath(Path.Combine(cacheDirectory, filename));
+            // Each folder's files are cached under its own path, so same-named files of two
+            // folders stay apart. GetFullPath resolves ".." segments. A rooted folder path or
+            // filename replaces the cache directory entirely in Path.Combine. The check below
+            // catches both cases.
+            string filePath = Path.GetFullPath(Path.Combine(cacheDirectory, FolderPath, filename));
             // Appending the separator rejects sibling paths that only share the prefix. For
             // example, "/cache2/x" does not match "/cache/". The cache directory itself is also
             // rejected.
@@ -250,11 +252,14 @@ namespace DorraNor.ViewModels.GeneralDocuments
                     {
                         // The path is returned only if the write succeeds. After a failed write,
                         // no caller opens a partial path.
+                        Directory.CreateDirectory(Path.GetDirectoryName(filePath));
                         File.WriteAllBytes(filePath, downloadResult.Model);
                         downloadedFilePath = filePath;
                     }
                     catch (System.Exception exception)
                     {
+                        // A partly written file is not left to be reused as the document.
+                        if (File.Exists(filePath)) File.Delete(filePath);
                         SetMessage("Failed to save file. " + exception.Message, true);
                     }
                 }
@@ -327,6 +332,8 @@ namespace DorraNor.ViewModels.GeneralDocuments
                 ClearMessage();
                 if (!string.IsNullOrEmpty(FolderPath))
                 {
+                    // A failed fetch leaves the old listing on screen, so its path is put back.
+                    string folderPath = FolderPath, currentFolder = CurrentFolder;
                     // Trailing separators are removed first, so GetDirectoryName strips a real
                     // segment and not just the final separator.
                     string parentFolderpath = FolderPath.TrimEnd(Path.DirectorySeparatorChar);
@@ -349,6 +356,11 @@ namespace DorraNor.ViewModels.GeneralDocuments
                             CurrentFolder = string.Empty;
                             await GetGeneralDocuments(string.Empty);
                         }
+                    }
+                    if (!string.IsNullOrEmpty(Message))
+                    {
+                        FolderPath = folderPath;
+                        CurrentFolder = currentFolder;
                     }
                 }
             });

@@ -74,8 +74,8 @@ namespace DorraNor.ViewModels.Shift
 		private async void GetPastShifts()
 		{
 			ClearMessage();
-			// While a load runs, further date changes update ShiftDate but load nothing, so the
-			// list can show an older day than the one selected.
+			// While a load runs, further date changes update ShiftDate and load nothing here; the
+			// running load loads the date selected last when it ends.
 			if (Busy) return;
 			if (IsConnected)
 			{
@@ -100,6 +100,8 @@ namespace DorraNor.ViewModels.Shift
 					}
 
 					Busy = false;
+					if (request.ShiftDate != ShiftDate.ToDateString())
+						GetPastShifts();
 				}
 				else
 				{

@@ -1939,12 +1939,12 @@ namespace DorraNor.ViewModels.Shift
             var teamLeaders = shiftEmployeeViewModels.Where(se => se.TeamLeader).OrderBy(se => se.EmployeeName);
             var controllers = shiftEmployeeViewModels.Where(se => !se.Supervisor && !se.TeamLeader).OrderBy(se => se.EmployeeName);
 
+            // SupervisorCount drives the team-leader rules above, so it has to be set before
+            // anything reads CanAddDocket or CanEditDocket for the new data, to 0 as well when a
+            // reload has no supervisors.
+            SupervisorCount = supervisors.Count();
             if (supervisors.Any())
             {
-                // SupervisorCount drives the team-leader rules above, so it has to be set before
-                // anything reads CanAddDocket or CanEditDocket for the new data. The assignment
-                // sits inside the check for whether any supervisors exist.
-                SupervisorCount = supervisors.Count();
                 trafficControllerGroups.Add(new GroupViewModel<string, ShiftEmployeeViewModel>(AppSetupProvider.GetShiftRoleDisplayName("Supervisor", true), supervisors));
             }
 
@@ -2305,6 +2305,8 @@ namespace DorraNor.ViewModels.Shift
                         }
                         catch (Exception ex)
                         {
+                            // A partly written file is not left to be reused as the document.
+                            if (File.Exists(filePath)) File.Delete(filePath);
                             SetMessage($"Failed to save file. {ex.Message}", isError: true);
                         }
                     }
@@ -2364,6 +2366,8 @@ namespace DorraNor.ViewModels.Shift
                     }
                     catch (Exception ex)
                     {
+                        // A partly written file is not left to be reused as the document.
+                        if (File.Exists(filePath)) File.Delete(filePath);
                         SetMessage($"Failed to save file. {ex.Message}", isError: true);
                     }
                 }

@@ -1107,8 +1107,7 @@ namespace DorraNor.ViewModels.Shift.Docket
                     }
 
                     // When every missing entry is filtered out, this branch ends without blocking,
-                    // and the pending-approval branch below is never reached because it is an
-                    // else-if.
+                    // and the pending-approval check below still runs.
                     if (messageList.Any())
                     {
                         var message = StringExtensions.Concat(Environment.NewLine + Environment.NewLine, true, docketSystemLabel + " can’t be approved.  Please create and submit all mandatory Checklists before approving " + docketSystemLabel.ToLower() + ".", StringExtensions.Concat(Environment.NewLine, true, messageList.ToArray()));
@@ -1116,7 +1115,7 @@ namespace DorraNor.ViewModels.Shift.Docket
                         returnValue = false;
                     }
                 }
-                else if (PendingApprovalChecklists != null && PendingApprovalChecklists.Any())
+                if (returnValue && PendingApprovalChecklists != null && PendingApprovalChecklists.Any())
                 {
                     var message = StringExtensions.Concat(Environment.NewLine + Environment.NewLine, true, docketSystemLabel + " can’t be approved. Following checklist(s) needs to be approved by office before approving " + docketSystemLabel.ToLower() + ".",
                         StringExtensions.Concat(Environment.NewLine, true, PendingApprovalChecklists.ToArray()),
