@@ -127,8 +127,7 @@ namespace DorraNorCore.Providers
         /// </summary>
         public static bool ContainsKey(string key)
         {
-            var result = Preferences.ContainsKey(key);
-            return result;
+            return Preferences.ContainsKey(key);
         }
 
     }
