@@ -292,7 +292,7 @@ namespace RennoNia.Models.Extensions
         /// clock time is earlier. For example, start 22:00 and finish 06:00 gives the next day at
         /// 06:00. An equal start and finish time stays on the same day, giving a zero-length shift.
         /// </summary>
-        public static DateTime? GetShiftFinishDateTime(int? shiftTypeId, DateTime? shiftDate, int? startHours, int? startMinutes, int? finishHours, int? finishMunutes)
+        public static DateTime? GetShiftFinishDateTime(int? shiftTypeId, DateTime? shiftDate, int? startHours, int? startMinutes, int? finishHours, int? finishMinutes)
         {
             DateTime? finishDateTime = null;
 
@@ -302,12 +302,12 @@ namespace RennoNia.Models.Extensions
                 // Without a start time, the finish is placed by the same rule as a start time.
                 if (!startDateTime.HasValue)
                 {
-                    finishDateTime = GetShiftStartDateTime(shiftTypeId, shiftDate, finishHours, finishMunutes);
+                    finishDateTime = GetShiftStartDateTime(shiftTypeId, shiftDate, finishHours, finishMinutes);
                 }
                 else
                 {
                     var date = startDateTime.Value.Date;
-                    var minutes1 = finishMunutes.GetValueOrDefault();
+                    var minutes1 = finishMinutes.GetValueOrDefault();
                     var minutes2 = startMinutes.GetValueOrDefault();
                     DateTime date2;
                     if (finishHours > startHours)

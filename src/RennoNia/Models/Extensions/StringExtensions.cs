@@ -183,13 +183,13 @@ namespace RennoNia.Models.Extensions
         /// Keeps digits only, so a leading "+" is dropped. For example, "+61 (4) 12" becomes
         /// "61412".
         /// </summary>
-        public static string ToCleanPhoneNumber(this string phoneNumer)
+        public static string ToCleanPhoneNumber(this string phoneNumber)
         {
-            if (!string.IsNullOrEmpty(phoneNumer))
+            if (!string.IsNullOrEmpty(phoneNumber))
             {
-                phoneNumer = string.Join("", phoneNumer.Where(c => char.IsDigit(c)).ToArray());
+                phoneNumber = string.Join("", phoneNumber.Where(c => char.IsDigit(c)).ToArray());
             }
-            return phoneNumer;
+            return phoneNumber;
         }
 
         /// <summary>
