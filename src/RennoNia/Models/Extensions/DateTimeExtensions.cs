@@ -140,9 +140,9 @@ namespace RennoNia.Models.Extensions
             // Leniently resolves gap and overlap times. A time skipped by a daylight-saving jump
             // moves forward by the gap, and an ambiguous time takes the earlier offset, so this
             // never throws for a valid zone.
-            var zones = dateTimeZone.AtLeniently(localDateTime);
+            var zonedDateTime = dateTimeZone.AtLeniently(localDateTime);
 
-            return zones.ToDateTimeUtc();
+            return zonedDateTime.ToDateTimeUtc();
         }
 
         /// <summary>
@@ -307,28 +307,28 @@ namespace RennoNia.Models.Extensions
                 else
                 {
                     var date = startDateTime.Value.Date;
-                    var minutes1 = finishMinutes.GetValueOrDefault();
-                    var minutes2 = startMinutes.GetValueOrDefault();
-                    DateTime date2;
+                    var finishMinutesOrZero = finishMinutes.GetValueOrDefault();
+                    var startMinutesOrZero = startMinutes.GetValueOrDefault();
+                    DateTime finishDate;
                     if (finishHours > startHours)
                     {
-                        date2 = date;
+                        finishDate = date;
                     }
                     else if (finishHours < startHours)
                     {
-                        date2 = date.AddDays(1);
+                        finishDate = date.AddDays(1);
                     }
-                    else if (finishHours == startHours && minutes1 < minutes2)
+                    else if (finishHours == startHours && finishMinutesOrZero < startMinutesOrZero)
                     {
-                        date2 = date.AddDays(1);
+                        finishDate = date.AddDays(1);
                     }
                     else
                     {
-                        date2 = date;
+                        finishDate = date;
                     }
 
-                    var date1 = date2.AddHours(finishHours.Value);
-                    finishDateTime = date1.AddMinutes(minutes1);
+                    var date1 = finishDate.AddHours(finishHours.Value);
+                    finishDateTime = date1.AddMinutes(finishMinutesOrZero);
                 }
             }
             return finishDateTime;
