@@ -4,12 +4,10 @@ public static class BooleanExtensions
     public static int ToNumericValue(this bool value)
     {
         // For storage or query values that take 1 and 0.
-        var returnValue = value ? 1 : 0;
-        return returnValue;
+        return value ? 1 : 0;
     }
     public static string ToNumericStringValue(this bool value)
     {
-        var returnValue = value ? "1" : "0";
-        return returnValue;
+        return value ? "1" : "0";
     }
 }

@@ -327,8 +327,7 @@ namespace RennoNia.Models.Extensions
                         finishDate = date;
                     }
 
-                    var date1 = finishDate.AddHours(finishHours.Value);
-                    finishDateTime = date1.AddMinutes(finishMinutesOrZero);
+                    finishDateTime = finishDate.AddHours(finishHours.Value).AddMinutes(finishMinutesOrZero);
                 }
             }
             return finishDateTime;

@@ -7,8 +7,7 @@ public static class EnumExtensions
 {
     public static string? GetName<T> (object value)
     {
-        var returnValue = Enum.GetName(typeof(T), value);
-        return returnValue;
+        return Enum.GetName(typeof(T), value);
     }
 
     /// <summary>

@@ -28,8 +28,7 @@ public static class LinkedItemExtensions
     {
         if (item.HasValue())
         {
-            var queryString = $"{idKey}={item!.Id}&{entityKey}={item.Entity}&{signatureKey}={item.Signature}";
-            return queryString;
+            return $"{idKey}={item!.Id}&{entityKey}={item.Entity}&{signatureKey}={item.Signature}";
         }
 
         return string.Empty;

@@ -10,8 +10,7 @@ public static class NodaTimeExtensions
     {
         if (value.HasValue)
         {
-            var returnValue = value.Value.ToZonedDateTime(timeZoneValue);
-            return returnValue;
+            return value.Value.ToZonedDateTime(timeZoneValue);
         }
 
         return null;
@@ -26,16 +25,14 @@ public static class NodaTimeExtensions
         // ForId throws on an unknown zone id.
         var timeZone = TzdbDateTimeZoneSource.Default.ForId(timeZoneValue);
         var localDate = new LocalDate(value.Year, value.Month, value.Day);
-        var returnValue = timeZone.AtStartOfDay(localDate);
-        return returnValue;
+        return timeZone.AtStartOfDay(localDate);
     }
 
     public static long? ToZonedTicks(this ZonedDateTime? value)
     {
         if (value.HasValue)
         {
-            var returnValue = value.Value.ToZonedTicks();
-            return returnValue;
+            return value.Value.ToZonedTicks();
         }
 
         return null;
@@ -44,16 +41,14 @@ public static class NodaTimeExtensions
     public static long ToZonedTicks(this ZonedDateTime value)
     {
         // Unix ticks are 100-nanosecond units since 1970 UTC.
-        var returnValue = value.ToInstant().ToUnixTimeTicks();
-        return returnValue;
+        return value.ToInstant().ToUnixTimeTicks();
     }
 
     public static long? ToZonedTicks(this DateTime? value, string timeZoneValue)
     {
         if (value.HasValue)
         {
-            var returnValue = value.Value.ToZonedTicks(timeZoneValue);
-            return returnValue;
+            return value.Value.ToZonedTicks(timeZoneValue);
         }
 
         return null;
@@ -61,16 +56,14 @@ public static class NodaTimeExtensions
 
     public static long ToZonedTicks(this DateTime value, string timeZoneValue)
     {
-        var returnValue = value.ToZonedDateTime(timeZoneValue).ToZonedTicks();
-        return returnValue;
+        return value.ToZonedDateTime(timeZoneValue).ToZonedTicks();
     }
 
     public static long? ToZonedTicks(this long? value, string timeZoneValue)
     {
         if (value.HasValue)
         {
-            var returnValue = value.Value.ToZonedTicks(timeZoneValue);
-            return returnValue;
+            return value.Value.ToZonedTicks(timeZoneValue);
         }
 
         return null;
@@ -84,16 +77,14 @@ public static class NodaTimeExtensions
     {
         var timeZone = TzdbDateTimeZoneSource.Default.ForId(timeZoneValue);
         var instant = Instant.FromUnixTimeTicks(value);
-        var returnValue = new ZonedDateTime(instant, timeZone).ToZonedTicks();
-        return returnValue;
+        return new ZonedDateTime(instant, timeZone).ToZonedTicks();
     }
 
     public static long ToLocalTicks(this DateTime value, string timeZoneValue)
     {
         // Dividing by 10,000 turns 100-nanosecond ticks into Unix milliseconds, e.g.
         // 15,000,000,000,000,000 becomes 1,500,000,000,000.
-        var returnValue = value.ToZonedTicks(timeZoneValue) / 10000;
-        return returnValue;
+        return value.ToZonedTicks(timeZoneValue) / 10000;
     }
 
     public static long? ToLocalTicks(this DateTime? value, string
@@ -101,24 +92,21 @@ public static class NodaTimeExtensions
     {
         if (value.HasValue)
         {
-            var returnValue = value.Value.ToLocalTicks(timeZoneValue);
-            return returnValue;
+            return value.Value.ToLocalTicks(timeZoneValue);
         }
         return null;
     }
 
     public static long ToLocalTicks(this long value, string timeZoneValue)
     {
-        var returnValue = value.ToZonedTicks(timeZoneValue) / 10000;
-        return returnValue;
+        return value.ToZonedTicks(timeZoneValue) / 10000;
     }
 
     public static long? ToLocalTicks(this long? value, string timeZoneValue)
     {
         if(value.HasValue)
         {
-            var returnValue = value.Value.ToLocalTicks(timeZoneValue);
-            return returnValue;
+            return value.Value.ToLocalTicks(timeZoneValue);
         }
         return null;
     }
@@ -127,8 +115,7 @@ public static class NodaTimeExtensions
     {
         if (value.HasValue)
         {
-            var returnValue = value.Value.ToZonedOffset(timeZoneValue);
-            return returnValue;
+            return value.Value.ToZonedOffset(timeZoneValue);
         }
 
         return null;
@@ -136,8 +123,7 @@ public static class NodaTimeExtensions
 
     public static decimal ToZonedOffset(this DateTime value, string timeZoneValue)
     {
-        var returnValue = value.ToZonedDateTime(timeZoneValue).ToDecimalOffsetHours();
-        return returnValue;
+        return value.ToZonedDateTime(timeZoneValue).ToDecimalOffsetHours();
     }
 
     public static string? ToZoneDateTimeString
@@ -151,8 +137,7 @@ public static class NodaTimeExtensions
     public static string ToZoneDateTimeString
         (this DateTime value, string timeZoneValue, string format)
     {
-        var returnValue = value.ToZonedDateTime(timeZoneValue).ToZoneDateTimeString(format);
-        return returnValue;
+        return value.ToZonedDateTime(timeZoneValue).ToZoneDateTimeString(format);
     }
 
     public static string? ToZoneDateTimeString
@@ -169,8 +154,7 @@ public static class NodaTimeExtensions
         var timeZone = TzdbDateTimeZoneSource.Default.ForId(timeZoneValue);
         var instant = NodaTime.Instant.FromUnixTimeTicks(value);
         var zonedDateTime = new ZonedDateTime(instant, timeZone);
-        var returnValue = zonedDateTime.ToZoneDateTimeString(format);
-        return returnValue;
+        return zonedDateTime.ToZoneDateTimeString(format);
     }
 
     public static string ToZoneDateTimeString
@@ -181,16 +165,14 @@ public static class NodaTimeExtensions
 
         // Formats the wall-clock time in the zone with the app's default culture, not the device
         // culture.
-        var returnValue = zonedDateTime.LocalDateTime.ToString(format, cultureInfo);
-        return returnValue;
+        return zonedDateTime.LocalDateTime.ToString(format, cultureInfo);
     }
 
     public static DateTime? ToZoneDateTime(this long? value, string timeZoneValue)
     {
         if (value.HasValue)
         {
-            var returnValue = value.Value.ToZoneDateTime(timeZoneValue);
-            return returnValue;
+            return value.Value.ToZoneDateTime(timeZoneValue);
         }
 
         return null;
@@ -202,23 +184,20 @@ public static class NodaTimeExtensions
         var zonedDateTime = new ZonedDateTime(instant, timeZone);
         // Gives wall-clock time with Kind Unspecified, so it does not convert back to the instant
         // alone.
-        var returnValue = zonedDateTime.LocalDateTime.ToDateTimeUnspecified();
-        return returnValue;
+        return zonedDateTime.LocalDateTime.ToDateTimeUnspecified();
     }
 
     public static ZoneTimeModel? ToZoneTimeModel(this string dateTimeText, string timeZoneId)
     {
         // The text must match the default date-time format.
-        var returnValue = dateTimeText.ToDateTime(Constants.DefaultDateTimeFormat).ToZoneTimeModel(timeZoneId);
-        return returnValue;
+        return dateTimeText.ToDateTime(Constants.DefaultDateTimeFormat).ToZoneTimeModel(timeZoneId);
     }
 
     public static ZoneTimeModel? ToZoneTimeModel(this DateTime? dateTime, string timeZoneId)
     {
         if (dateTime.HasValue)
         {
-            var returnValue = dateTime.Value.ToZoneTimeModel(timeZoneId);
-            return returnValue;
+            return dateTime.Value.ToZoneTimeModel(timeZoneId);
         }
 
         return null;
@@ -262,8 +241,7 @@ public static class NodaTimeExtensions
     {
         if (dateTime.HasValue)
         {
-            var returnValue = dateTime.Value.ValidateTime(timeZone);
-            return returnValue;
+            return dateTime.Value.ValidateTime(timeZone);
         }
 
         return new TimeValidationModel
@@ -352,8 +330,6 @@ public static class NodaTimeExtensions
         // 9.5.
         var offset = Convert.ToDecimal(zonedDateTime.Offset.Milliseconds);
         var hour = Convert.ToDecimal(3600000);
-        var returnValue = offset / hour;
-
-        return returnValue;
+        return offset / hour;
     }
 }

@@ -10,15 +10,13 @@ public static class PhraseItemExtensions
     /// </summary>
     public static List<PhraseItemModel>? ToCaptionedList(this List<PhraseItemModel>? items, string captionText)
     {
-        var returnValue = items.ToCaptionedList(new PhraseItemModel
+        return items.ToCaptionedList(new PhraseItemModel
         {
             Text = captionText,
             FormattedText = captionText,
             Id = 0,
             Value = null
         });
-
-        return returnValue;
     }
 
     public static List<PhraseItemModel>? ToCaptionedList(this List<PhraseItemModel>? items, PhraseItemModel caption)
@@ -36,15 +34,13 @@ public static class PhraseItemExtensions
 
     public static List<ClientPhraseItemModel>? ToCaptionedList(this List<ClientPhraseItemModel>? items, string captionText)
     {
-        var returnValue = items.ToCaptionedList(new ClientPhraseItemModel
+        return items.ToCaptionedList(new ClientPhraseItemModel
         {
             Text = captionText,
             FormattedText = captionText,
             Id = 0,
             Value = null
         });
-
-        return returnValue;
     }
 
     /// <summary>
@@ -88,14 +84,12 @@ public static class PhraseItemExtensions
     /// </summary>
     public static PhraseItemModel GetPhraseItem(int id, string text)
     {
-        var returnValue = new PhraseItemModel
+        return new PhraseItemModel
         {
             Id = id,
             Text = text,
             FormattedText = text,
             Value = id.ToString(),
         };
-
-        return returnValue;
     }
 }
