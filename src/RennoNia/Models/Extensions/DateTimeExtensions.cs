@@ -140,9 +140,9 @@ namespace RennoNia.Models.Extensions
             // Leniently resolves gap and overlap times. A time skipped by a daylight-saving jump
             // moves forward by the gap, and an ambiguous time takes the earlier offset, so this
             // never throws for a valid zone.
-            var zones = dateTimeZone.AtLeniently(localDateTime);
+            var zonedDateTime = dateTimeZone.AtLeniently(localDateTime);
 
-            return zones.ToDateTimeUtc();
+            return zonedDateTime.ToDateTimeUtc();
         }
 
         /// <summary>
@@ -292,7 +292,7 @@ namespace RennoNia.Models.Extensions
         /// clock time is earlier. For example, start 22:00 and finish 06:00 gives the next day at
         /// 06:00. An equal start and finish time stays on the same day, giving a zero-length shift.
         /// </summary>
-        public static DateTime? GetShiftFinishDateTime(int? shiftTypeId, DateTime? shiftDate, int? startHours, int? startMinutes, int? finishHours, int? finishMunutes)
+        public static DateTime? GetShiftFinishDateTime(int? shiftTypeId, DateTime? shiftDate, int? startHours, int? startMinutes, int? finishHours, int? finishMinutes)
         {
             DateTime? finishDateTime = null;
 
@@ -302,33 +302,32 @@ namespace RennoNia.Models.Extensions
                 // Without a start time, the finish is placed by the same rule as a start time.
                 if (!startDateTime.HasValue)
                 {
-                    finishDateTime = GetShiftStartDateTime(shiftTypeId, shiftDate, finishHours, finishMunutes);
+                    finishDateTime = GetShiftStartDateTime(shiftTypeId, shiftDate, finishHours, finishMinutes);
                 }
                 else
                 {
                     var date = startDateTime.Value.Date;
-                    var minutes1 = finishMunutes.GetValueOrDefault();
-                    var minutes2 = startMinutes.GetValueOrDefault();
-                    DateTime date2;
+                    var finishMinutesOrZero = finishMinutes.GetValueOrDefault();
+                    var startMinutesOrZero = startMinutes.GetValueOrDefault();
+                    DateTime finishDate;
                     if (finishHours > startHours)
                     {
-                        date2 = date;
+                        finishDate = date;
                     }
                     else if (finishHours < startHours)
                     {
-                        date2 = date.AddDays(1);
+                        finishDate = date.AddDays(1);
                     }
-                    else if (finishHours == startHours && minutes1 < minutes2)
+                    else if (finishHours == startHours && finishMinutesOrZero < startMinutesOrZero)
                     {
-                        date2 = date.AddDays(1);
+                        finishDate = date.AddDays(1);
                     }
                     else
                     {
-                        date2 = date;
+                        finishDate = date;
                     }
 
-                    var date1 = date2.AddHours(finishHours.Value);
-                    finishDateTime = date1.AddMinutes(minutes1);
+                    finishDateTime = finishDate.AddHours(finishHours.Value).AddMinutes(finishMinutesOrZero);
                 }
             }
             return finishDateTime;
