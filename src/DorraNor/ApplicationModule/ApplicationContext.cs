@@ -231,9 +231,9 @@ namespace DorraNor.ApplicationModule
                 else
                 {
                     // Only a 401 asks the user to log in again; any other status is named.
-                    bool unAutorizedAccess = response.StatusCode == HttpStatusCode.Unauthorized;
-                    string error = unAutorizedAccess ? "Authentication Failed. Please re-login." : "Request failed with status code: " + response.StatusCode.ToString();
-                    return GetErrorResult<T>(error, unAutorizedAccess);
+                    bool unAuthorizedAccess = response.StatusCode == HttpStatusCode.Unauthorized;
+                    string error = unAuthorizedAccess ? "Authentication Failed. Please re-login." : "Request failed with status code: " + response.StatusCode.ToString();
+                    return GetErrorResult<T>(error, unAuthorizedAccess);
                 }
             }
             catch (TaskCanceledException )
@@ -296,9 +296,9 @@ namespace DorraNor.ApplicationModule
                 }
                 else
                 {
-                    bool unAutorizedAccess = response.StatusCode == HttpStatusCode.Unauthorized;
-                    string error = unAutorizedAccess ? "Authentication Failed. Please re-login." : "Request failed with status code: " + response.StatusCode.ToString();
-                    return GetErrorResult<T>(error, unAutorizedAccess);
+                    bool unAuthorizedAccess = response.StatusCode == HttpStatusCode.Unauthorized;
+                    string error = unAuthorizedAccess ? "Authentication Failed. Please re-login." : "Request failed with status code: " + response.StatusCode.ToString();
+                    return GetErrorResult<T>(error, unAuthorizedAccess);
                 }
             }
             catch (TaskCanceledException )

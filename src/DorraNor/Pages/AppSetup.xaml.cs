@@ -31,7 +31,7 @@ namespace DorraNor.Pages
 
         async Task<bool> InitializeAppSetup()
         {
-            // On failure AppSetUpError may hold extra detail, which is added to the message shown.
+            // On failure AppSetupError may hold extra detail, which is added to the message shown.
             var appSetupInitialized = await AppSetupProvider.Initialize();
 
             if (appSetupInitialized)
@@ -53,9 +53,9 @@ namespace DorraNor.Pages
                 // Show an error if we couldn't set up
                 string error = "We could not complete the initial setup. Please close the app and try again. If the problem persists, contact support.";
 
-                if (!String.IsNullOrEmpty(AppSetupProvider.AppSetUpError))
+                if (!String.IsNullOrEmpty(AppSetupProvider.AppSetupError))
                 {
-                    error = error + System.Environment.NewLine + AppSetupProvider.AppSetUpError;
+                    error = error + System.Environment.NewLine + AppSetupProvider.AppSetupError;
                 }
 
                 await DisplayAlert("App Setup Error", error, "OK");

@@ -13,7 +13,7 @@ namespace DorraNor.Providers
 		/// <summary>
 		/// Why the last Initialize failed; empty after a success.
 		/// </summary>
-		public static string AppSetUpError { get; private set; }
+		public static string AppSetupError { get; private set; }
 
 		public static async Task<bool> Initialize()
 		{
@@ -22,11 +22,11 @@ namespace DorraNor.Providers
 			if (result.IsSuccess)
 			{
 				AppSetupModel = result.Model;
-				AppSetUpError = string.Empty;
+				AppSetupError = string.Empty;
 			}
 			else
 			{
-				AppSetUpError = result.ScriptException?.Message;
+				AppSetupError = result.ScriptException?.Message;
 			}
 
 			return result.IsSuccess;
