@@ -244,8 +244,7 @@ namespace DorraNor.ApplicationModule
             }
             catch (Exception ex)
             {
-                string error = ex.Message;
-                return GetErrorResult<T>(error);
+                return GetErrorResult<T>(ex.Message);
             }
         }
 
@@ -307,8 +306,7 @@ namespace DorraNor.ApplicationModule
             }
             catch (Exception ex)
             {
-                string error = ex.Message;
-                return GetErrorResult<T>(error);
+                return GetErrorResult<T>(ex.Message);
             }
         }
 

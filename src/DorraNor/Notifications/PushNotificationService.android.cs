@@ -47,7 +47,7 @@ namespace DorraNor.Notifications
                 return null;
 
             // "fcmV1" selects the FCM HTTP v1 platform on the hub. No templates are sent.
-            var deviceInstallation = new DeviceInstallation
+            return new DeviceInstallation
             {
                 InstallationId = installationId,
                 Platform = "fcmV1",
@@ -55,8 +55,6 @@ namespace DorraNor.Notifications
                 Tags = [.. tags],
                 Templates = new Dictionary<string, PushTemplate>()
             };
-
-            return deviceInstallation;
         }
 
         public string GetDeviceId()
