@@ -20,8 +20,8 @@ namespace DorraNor.ApplicationModule
         public SMSController smsController;
         public UserController userController;
         public ChecklistController checklistController;
-        public UIController ui;
-        public EmployeeController employee;
+        public UIController uiController;
+        public EmployeeController employeeController;
 
         public ApplicationContext()
         {
@@ -30,8 +30,8 @@ namespace DorraNor.ApplicationModule
             smsController = new SMSController(this);
             userController = new UserController(this);
             checklistController = new ChecklistController(this);
-            ui = new UIController(this);
-            employee = new EmployeeController(this);
+            uiController = new UIController(this);
+            employeeController = new EmployeeController(this);
         }
 
         /// <summary>

@@ -17,7 +17,7 @@ namespace DorraNor.Providers
 
 		public static async Task<bool> Initialize()
 		{
-			var result = await new ApplicationContext().ui.AppSetupModel();
+			var result = await new ApplicationContext().uiController.AppSetupModel();
 
 			if (result.IsSuccess)
 			{

@@ -118,7 +118,7 @@ namespace DorraNor.ViewModels.Employee
             if (IsConnected)
             {
                 Busy = true;
-                APIResult<EmployeeDocumentWalletModel> result = await applicationContext.employee.EmployeeDocumentWallet();
+                APIResult<EmployeeDocumentWalletModel> result = await applicationContext.employeeController.EmployeeDocumentWallet();
                 if (result.IsSuccess)
                 {
                     EmployeeDocumentWalletModel resultModel = result.Model;
@@ -182,7 +182,7 @@ namespace DorraNor.ViewModels.Employee
             {
                 DocumentName = filename
             };
-            APIResult<byte[]> downloadResult = await applicationContext.employee.DownloadEmployeeWalletDocument(request);
+            APIResult<byte[]> downloadResult = await applicationContext.employeeController.DownloadEmployeeWalletDocument(request);
             if (downloadResult.IsSuccess)
             {
                 if (downloadResult.Model != null)

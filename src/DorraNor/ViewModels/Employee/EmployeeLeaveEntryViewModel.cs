@@ -180,7 +180,7 @@ namespace DorraNor.ViewModels.Employee
                     // get request body
                     EmployeeLeaveRequest leaveRequest = this.GetData();
 
-                    var result = await this.applicationContext.employee.SaveEmployeeLeave(leaveRequest);
+                    var result = await this.applicationContext.employeeController.SaveEmployeeLeave(leaveRequest);
 
                     // let us check success
                     if (result.IsSuccess)
@@ -315,7 +315,7 @@ namespace DorraNor.ViewModels.Employee
 
                 // EmployeeUnavailableItem selects which request to load; it is set by the caller
                 // before OnLoad.
-                var result = await this.applicationContext.employee.EmployeeLeaveEntryModel(this.EmployeeUnavailableItem);
+                var result = await this.applicationContext.employeeController.EmployeeLeaveEntryModel(this.EmployeeUnavailableItem);
 
                 // let us check success
                 if (result.IsSuccess)

@@ -67,7 +67,7 @@ namespace DorraNor.ViewModels.Employee
                 {
                     this.Busy = true;
 
-                    var result = await this.applicationContext.employee.DeleteEmployeeLeave(leaveRequest.EmployeeUnavailableItem);
+                    var result = await this.applicationContext.employeeController.DeleteEmployeeLeave(leaveRequest.EmployeeUnavailableItem);
 
                     // let us check success
                     if (result.IsSuccess)
@@ -120,7 +120,7 @@ namespace DorraNor.ViewModels.Employee
                         Id = Convert.ToInt32(employeeID),
                     };
 
-                    var result = await this.applicationContext.employee.EmployeeLeaveItems(employee);
+                    var result = await this.applicationContext.employeeController.EmployeeLeaveItems(employee);
 
                     // let us check success
                     if (result.IsSuccess)

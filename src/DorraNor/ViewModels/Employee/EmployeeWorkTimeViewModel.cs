@@ -108,7 +108,7 @@ namespace DorraNor.ViewModels.Employee
                     EmployeeWorkTimeRequest workTimeRequest = new EmployeeWorkTimeRequest { WorkDate = this.ShiftDate.ToDateString() };
 
                     // The request holds only the date; the employee is not set here.
-                    var result = await this.applicationContext.employee.EmployeeWorkTimes(workTimeRequest);
+                    var result = await this.applicationContext.employeeController.EmployeeWorkTimes(workTimeRequest);
 
                     // let us check success
                     if (result.IsSuccess)

@@ -173,7 +173,7 @@ namespace DorraNor.ViewModels.GeneralDocuments
             {
                 Busy = true;
                 string newFolderPath = Path.Join(FolderPath, folderName);
-                APIResult<FolderContents> result = await applicationContext.employee.GetGeneralDocuments(newFolderPath);
+                APIResult<FolderContents> result = await applicationContext.employeeController.GetGeneralDocuments(newFolderPath);
                 if (result.IsSuccess)
                 {
                     CurrentFolder = folderName;
@@ -243,7 +243,7 @@ namespace DorraNor.ViewModels.GeneralDocuments
                 FolderPath = FolderPath,
                 DocumentName = filename
             };
-            APIResult<byte[]> downloadResult = await applicationContext.employee.DownloadGeneralDocument(request);
+            APIResult<byte[]> downloadResult = await applicationContext.employeeController.DownloadGeneralDocument(request);
             if (downloadResult.IsSuccess)
             {
                 if (downloadResult.Model != null)

@@ -65,7 +65,7 @@ namespace VelreTec.ViewModels.Employee.Availability {
 							AvailableDay = employeeAvailabilityViewModel.AvailableDay,
 							AvailableNight = employeeAvailabilityViewModel.AvailableNight
 						};
-						APIResult<SaveEmployeeAvailabilityResponse> result = await applicationContext.employee.SaveEmployeeAvailability(request);
+						APIResult<SaveEmployeeAvailabilityResponse> result = await applicationContext.employeeController.SaveEmployeeAvailability(request);
 						if (result.IsSuccess) {
 							// Save original value
 							employeeAvailabilityViewModel.AvailabilityWarning = result.Model.AvailabilityWarning;
@@ -101,7 +101,7 @@ namespace VelreTec.ViewModels.Employee.Availability {
 			if (Busy) return;
 			if (IsConnected) {
 				Busy = true;
-				APIResult<EmployeeAvailabilityListModel> apiResult = await applicationContext.employee.GetEmployeeAvailability();
+				APIResult<EmployeeAvailabilityListModel> apiResult = await applicationContext.employeeController.GetEmployeeAvailability();
 				if (apiResult.IsSuccess) {
 					Update(apiResult.Model);
 				}
