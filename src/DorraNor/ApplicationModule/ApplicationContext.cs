@@ -118,7 +118,7 @@ namespace DorraNor.ApplicationModule
                     // URL is stored.
                     var apiUrl = Preferences.Get(Constants.apiUrlKey, Configuration.baseUrl);
 
-                    var url = $"{apiUrl}/api/{"Notification"}/{"RegisterToAzureNH"}";
+                    var url = $"{apiUrl}/api/Notification/RegisterToAzureNH";
 
                     HttpContent content = null;
                     content = new StringContent(Newtonsoft.Json.JsonConvert.SerializeObject(deviceToken), System.Text.Encoding.UTF8, "application/json");

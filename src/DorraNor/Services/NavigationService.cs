@@ -10,7 +10,7 @@ namespace DorraNor.Services
             // Replaces the page of the first window, which discards any navigation history the old
             // page held.
             if (Application.Current is not null)
-                Application.Current.Windows[0].Page = new Login(); ;
+                Application.Current.Windows[0].Page = new Login();
         }
 
         public static void AppSetupPage()
