@@ -15,14 +15,14 @@ namespace DorraNor.Services
         /// </summary>
         public static byte[] ResizeImage(string filePath, Stream stream)
         {
-            return ResizeImageAsyncAndroid(filePath);
+            return ResizeImageAndroid(filePath);
         }
 
         /// <summary>
         /// Returns null if anything throws, such as a file that cannot be read or decoded, so
         /// callers must check for null.
         /// </summary>
-        public static byte[] ResizeImageAsyncAndroid(string filePath)
+        public static byte[] ResizeImageAndroid(string filePath)
         {
             try
             {
