@@ -15,12 +15,12 @@ public static class DateExtensions
     {
         // Any culture other than "en-US" or "en-Intl", including the "en-AU" default used when no
         // preference is stored, falls back to Constants.DefaultDateFormat.
-        string dateCulture = Preferences.Get(Constants.DateCultureKey, "en-AU");
+        string dateCulture = Preferences.Get(Constants.DateCultureKey, Constants.DefaultCulture);
 
         return dateCulture switch
         {
             "en-US" => "MM/dd/yyyy",
-            "en-Intl" => "yyyy-MM-dd",
+            "en-Intl" => Constants.InternationalDateFormat,
             _ => Constants.DefaultDateFormat,
         };
     }
@@ -137,12 +137,12 @@ public static class DateExtensions
     {
         // This switch must stay in step with GetDisplayDateFormat, or a displayed date would not
         // match the format shown to the user.
-        string dateCulture = Preferences.Get(Constants.DateCultureKey, "en-AU");
+        string dateCulture = Preferences.Get(Constants.DateCultureKey, Constants.DefaultCulture);
 
         return dateCulture switch
         {
             "en-US" => date.ToDateString("MM/dd/yyyy"),
-            "en-Intl" => date.ToDateString("yyyy-MM-dd"),
+            "en-Intl" => date.ToDateString(Constants.InternationalDateFormat),
             _ => date.ToDateString(),
         };
     }
@@ -172,7 +172,7 @@ public static class DateExtensions
         string dateTime = string.Empty;
         // Both preferences are read on every call, so a settings change takes effect on the next
         // format without a restart.
-        string dateCulture = Preferences.Get(Constants.DateCultureKey, "en-AU");
+        string dateCulture = Preferences.Get(Constants.DateCultureKey, Constants.DefaultCulture);
         string timeFormat = Preferences.Get(Constants.DisplayTimeFormatKey, "24H");
 
         switch (dateCulture)
@@ -251,7 +251,7 @@ public static class DateExtensions
     /// <returns>The display date name from date.</returns>
     public static string GetDisplayDateNameFromDate(DateTime date)
     {
-        string dateCulture = Preferences.Get(Constants.DateCultureKey, "en-AU");
+        string dateCulture = Preferences.Get(Constants.DateCultureKey, Constants.DefaultCulture);
 
         // "en-Intl" has no case here and gets the day-first long form, for example "05 March
         // 2024".
