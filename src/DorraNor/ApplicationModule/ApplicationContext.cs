@@ -20,8 +20,8 @@ namespace DorraNor.ApplicationModule
         public SMSController smsController;
         public UserController userController;
         public ChecklistController checklistController;
-        public UIController ui;
-        public EmployeeController employee;
+        public UIController uiController;
+        public EmployeeController employeeController;
 
         public ApplicationContext()
         {
@@ -30,8 +30,8 @@ namespace DorraNor.ApplicationModule
             smsController = new SMSController(this);
             userController = new UserController(this);
             checklistController = new ChecklistController(this);
-            ui = new UIController(this);
-            employee = new EmployeeController(this);
+            uiController = new UIController(this);
+            employeeController = new EmployeeController(this);
         }
 
         /// <summary>
@@ -118,7 +118,7 @@ namespace DorraNor.ApplicationModule
                     // URL is stored.
                     var apiUrl = Preferences.Get(Constants.apiUrlKey, Configuration.baseUrl);
 
-                    var url = $"{apiUrl}/api/{"Notification"}/{"RegisterToAzureNH"}";
+                    var url = $"{apiUrl}/api/Notification/RegisterToAzureNH";
 
                     HttpContent content = null;
                     content = new StringContent(Newtonsoft.Json.JsonConvert.SerializeObject(deviceToken), System.Text.Encoding.UTF8, "application/json");
@@ -231,9 +231,9 @@ namespace DorraNor.ApplicationModule
                 else
                 {
                     // Only a 401 asks the user to log in again; any other status is named.
-                    bool unAutorizedAccess = response.StatusCode == HttpStatusCode.Unauthorized;
-                    string error = unAutorizedAccess ? "Authentication Failed. Please re-login." : "Request failed with status code: " + response.StatusCode.ToString();
-                    return GetErrorResult<T>(error, unAutorizedAccess);
+                    bool unAuthorizedAccess = response.StatusCode == HttpStatusCode.Unauthorized;
+                    string error = unAuthorizedAccess ? "Authentication Failed. Please re-login." : "Request failed with status code: " + response.StatusCode.ToString();
+                    return GetErrorResult<T>(error, unAuthorizedAccess);
                 }
             }
             catch (TaskCanceledException )
@@ -244,8 +244,7 @@ namespace DorraNor.ApplicationModule
             }
             catch (Exception ex)
             {
-                string error = ex.Message;
-                return GetErrorResult<T>(error);
+                return GetErrorResult<T>(ex.Message);
             }
         }
 
@@ -296,9 +295,9 @@ namespace DorraNor.ApplicationModule
                 }
                 else
                 {
-                    bool unAutorizedAccess = response.StatusCode == HttpStatusCode.Unauthorized;
-                    string error = unAutorizedAccess ? "Authentication Failed. Please re-login." : "Request failed with status code: " + response.StatusCode.ToString();
-                    return GetErrorResult<T>(error, unAutorizedAccess);
+                    bool unAuthorizedAccess = response.StatusCode == HttpStatusCode.Unauthorized;
+                    string error = unAuthorizedAccess ? "Authentication Failed. Please re-login." : "Request failed with status code: " + response.StatusCode.ToString();
+                    return GetErrorResult<T>(error, unAuthorizedAccess);
                 }
             }
             catch (TaskCanceledException )
@@ -307,8 +306,7 @@ namespace DorraNor.ApplicationModule
             }
             catch (Exception ex)
             {
-                string error = ex.Message;
-                return GetErrorResult<T>(error);
+                return GetErrorResult<T>(ex.Message);
             }
         }
 

@@ -13,20 +13,20 @@ namespace DorraNor.Providers
 		/// <summary>
 		/// Why the last Initialize failed; empty after a success.
 		/// </summary>
-		public static string AppSetUpError { get; private set; }
+		public static string AppSetupError { get; private set; }
 
 		public static async Task<bool> Initialize()
 		{
-			var result = await new ApplicationContext().ui.AppSetupModel();
+			var result = await new ApplicationContext().uiController.AppSetupModel();
 
 			if (result.IsSuccess)
 			{
 				AppSetupModel = result.Model;
-				AppSetUpError = string.Empty;
+				AppSetupError = string.Empty;
 			}
 			else
 			{
-				AppSetUpError = result.ScriptException?.Message;
+				AppSetupError = result.ScriptException?.Message;
 			}
 
 			return result.IsSuccess;
