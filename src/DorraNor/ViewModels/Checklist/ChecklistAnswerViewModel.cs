@@ -16,8 +16,8 @@ namespace DorraNor.ViewModels.Checklist;
 
 /// <summary>
 /// View model for one answer on a checklist. It belongs to the section passed to the constructor
-/// and reads that section's answers, visibility and edit state. Initilise must run before Update,
-/// because Update writes into the Validatable wrappers and collections that Initilise creates.
+/// and reads that section's answers, visibility and edit state. Initialise must run before Update,
+/// because Update writes into the Validatable wrappers and collections that Initialise creates.
 /// </summary>
 public class ChecklistAnswerViewModel : ViewModelBase
 {
@@ -31,7 +31,7 @@ public class ChecklistAnswerViewModel : ViewModelBase
         // Creates every Validatable wrapper and the photo collection up front. Later code calls
         // .Value and ClearValidationRules on them without null checks, so none of them may be
         // null.
-        Initilise();
+        Initialise();
     }
 
     public int? ChecklistAnswerId { get; set; }
@@ -910,7 +910,7 @@ public class ChecklistAnswerViewModel : ViewModelBase
 
     #region Private
 
-    void Initilise()
+    void Initialise()
     {
         TextValue = new();
         BooleanValue = new();

@@ -294,7 +294,7 @@ namespace DorraNor.ViewModels.Checklist
         public ChecklistEntryViewModel() : base()
         {
             applicationContext = new ApplicationModule.ApplicationContext();
-            Initilise();
+            Initialise();
         }
 
         public override async void OnLoad()
@@ -890,7 +890,7 @@ namespace DorraNor.ViewModels.Checklist
         /// The employee id is stored as a string setting. When it is empty, CurrentEmployeeId stays
         /// null, and the ownership checks compare section creators against null.
         /// </summary>
-        private void Initilise()
+        private void Initialise()
         {
             CheckListSections = new MvvmHelpers.ObservableRangeCollection<ChecklistSectionViewModel>();
             CurrentChecklistPhotos = new MvvmHelpers.ObservableRangeCollection<ChecklistAnswerPhotoViewModel>();

@@ -35,7 +35,7 @@ namespace DorraNor.ViewModels.Checklist
         public ChecklistPhotoViewerViewModel()
         {
             applicationContext = new ApplicationContext();
-            Initilise();
+            Initialise();
         }
 
         #endregion
@@ -84,7 +84,7 @@ namespace DorraNor.ViewModels.Checklist
             }
         }
 
-        private void Initilise()
+        private void Initialise()
         {
             ChecklistPhotos = new ObservableRangeCollection<ChecklistAnswerPhotoViewModel>();
         }

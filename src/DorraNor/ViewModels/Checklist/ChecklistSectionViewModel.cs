@@ -153,7 +153,7 @@ namespace DorraNor.ViewModels.Checklist
         {
             this.checklistEntryViewModel = checklistEntryViewModel;
 
-            Initilise();
+            Initialise();
         }
 
         public void Update(ChecklistSectionModel model)
@@ -393,7 +393,7 @@ namespace DorraNor.ViewModels.Checklist
             }
         }
 
-        private void Initilise()
+        private void Initialise()
         {
             IsVisible = true;
             IsValid = true;

@@ -237,7 +237,7 @@ namespace DorraNor.ViewModels.Checklist
 		{
 			this.applicationContext = new ApplicationContext();
 
-			this.Initilise();
+			this.Initialise();
 		}
 		#endregion
 
@@ -261,7 +261,7 @@ namespace DorraNor.ViewModels.Checklist
 
 		#region --- Private Helpers ---
 
-		private void Initilise()
+		private void Initialise()
 		{
 			Depots = new ObservableRangeCollection<PhraseItemModel>();
 			ChecklistTemplates = new ObservableRangeCollection<PhraseItemModel>();

@@ -82,7 +82,7 @@ namespace DorraNor.ViewModels.Employee
         public DocumentWalletViewModel()
         {
             applicationContext = new ApplicationContext();
-            Initilise();
+            Initialise();
         }
         /// <summary>
         /// Documents is cleared before the fetch starts, so the previous contents are never shown
@@ -98,7 +98,7 @@ namespace DorraNor.ViewModels.Employee
         {
             base.OnUnload();
         }
-        private void Initilise()
+        private void Initialise()
         {
             SourceDocuments = new List<DocumentItem>();
             Documents = new ObservableRangeCollection<DocumentItem>();

@@ -63,7 +63,7 @@ namespace DorraNor.ViewModels.Employee
         {
             this.applicationContext = new ApplicationContext();
 
-            this.Initilise();
+            this.Initialise();
         }
 
         public override void OnLoad()
@@ -79,7 +79,7 @@ namespace DorraNor.ViewModels.Employee
         }
 
 
-        private void Initilise()
+        private void Initialise()
         {
             this.EmployeeWorkTimes = new ObservableRangeCollection<EmployeeWorkTimeItem>();
 

@@ -132,7 +132,7 @@ namespace DorraNor.ViewModels.GeneralDocuments
         public GeneralDocumentsViewModel()
         {
             applicationContext = new ApplicationContext();
-            Initilise();
+            Initialise();
         }
         /// <summary>
         /// Documents is cleared before the fetch starts, so entries from the previous visit are
@@ -149,7 +149,7 @@ namespace DorraNor.ViewModels.GeneralDocuments
         {
             base.OnUnload();
         }
-        private void Initilise()
+        private void Initialise()
         {
             SourceDocuments = new List<DocumentItem>();
             Documents = new ObservableRangeCollection<DocumentItem>();

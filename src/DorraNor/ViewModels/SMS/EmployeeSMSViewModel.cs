@@ -26,10 +26,10 @@ namespace DorraNor.ViewModels.SMS
 		public EmployeeSMSViewModel()
 		{
 			applicationContext = new ApplicationContext();
-			Initilise();
+			Initialise();
 		}
 
-		void Initilise()
+		void Initialise()
 		{
 			SMSes = new ObservableRangeCollection<SMSModel>();
 			Refreshing = false;

@@ -32,7 +32,7 @@ namespace DorraNor.ViewModels.Shift
 		public EmployeeShiftsViewModel()
 		{
 			applicationContext = new ApplicationContext();
-			Initilise();
+			Initialise();
 		}
 
 		public override async void OnLoad()
@@ -45,7 +45,7 @@ namespace DorraNor.ViewModels.Shift
 			base.OnUnload();
 		}
 
-		void Initilise()
+		void Initialise()
 		{
 			Shifts = new ObservableRangeCollection<ShiftEmployeeViewModel>();
 			Refreshing = false;

@@ -32,7 +32,7 @@ namespace DorraNor.ViewModels.Shift
 		{
 			applicationContext = new ApplicationContext();
 		
-			Initilise();
+			Initialise();
 		}
 
 		public override async void OnLoad()
@@ -45,7 +45,7 @@ namespace DorraNor.ViewModels.Shift
 			base.OnUnload();
 		}
 
-		void Initilise()
+		void Initialise()
 		{
 			LinkedShifts = new ObservableRangeCollection<LinkedShiftItemViewModel>();
 			Refreshing = false;

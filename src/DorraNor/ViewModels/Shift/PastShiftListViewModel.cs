@@ -48,7 +48,7 @@ namespace DorraNor.ViewModels.Shift
 		public PastShiftListViewModel()
 		{
 			applicationContext = new ApplicationContext();
-			Initilise();
+			Initialise();
 		}
 
 
@@ -61,7 +61,7 @@ namespace DorraNor.ViewModels.Shift
 			base.OnUnload();
 		}
 
-		void Initilise()
+		void Initialise()
 		{
 			PastShifts = new ObservableRangeCollection<PastShiftItem>();
 			RegisterCommands();

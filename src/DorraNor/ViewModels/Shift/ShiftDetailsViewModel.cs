@@ -1358,7 +1358,7 @@ namespace DorraNor.ViewModels.Shift
         {
             this.ShiftViewModel = new ShiftViewModel();
             this.applicationContext = new ApplicationContext();
-            Initilise();
+            Initialise();
         }
 
         #region Data Methods
@@ -1823,7 +1823,7 @@ namespace DorraNor.ViewModels.Shift
         /// that blocks dockets before the shift starts. Until the first load this hides the Add
         /// docket button.
         /// </summary>
-        private void Initilise()
+        private void Initialise()
         {
             this.ShowShiftDetails = true;
             this.Supervisor = false;
