@@ -19,6 +19,6 @@ public partial class ChecklistAnswerHeader : ContentView
 		// The tap handler is wired in XAML whose x:DataType is ChecklistAnswerViewModel, so
 		// BindingContext is expected to be that view model.
 		var vm = (BindingContext as ViewModels.Checklist.ChecklistAnswerViewModel)!;
-		await vm.OpenDodument(vm.DescriptionImageUrl);
+		await vm.OpenDocument(vm.DescriptionImageUrl);
 	}
 }

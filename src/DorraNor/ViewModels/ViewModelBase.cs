@@ -244,7 +244,7 @@ namespace DorraNor.ViewModels
         /// file goes to the platform launcher. Everything else, including an empty path, ends at
         /// the "does not exist" message.
         /// </summary>
-        public async Task OpenDodument(string filepath)
+        public async Task OpenDocument(string filepath)
         {
             if (!string.IsNullOrEmpty(filepath))
             {
@@ -299,7 +299,7 @@ namespace DorraNor.ViewModels
         /// Opens an existing local file with the platform launcher, with no image or PDF viewer
         /// branch.
         /// </summary>
-        public async Task OpenDodumentInApp(string filepath)
+        public async Task OpenDocumentInApp(string filepath)
         {
             if (!string.IsNullOrEmpty(filepath) && File.Exists(filepath))
             {

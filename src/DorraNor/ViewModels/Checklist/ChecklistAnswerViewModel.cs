@@ -1277,7 +1277,7 @@ public class ChecklistAnswerViewModel : ViewModelBase
             {
                 string filePath = await DownloadChecklistQuestionDocument();
                 if (!string.IsNullOrEmpty(filePath))
-                    await OpenDodument(filePath);
+                    await OpenDocument(filePath);
             }
         });
         OpenChecklistQuestionDocumentCommand = new Command(async () =>
@@ -1287,7 +1287,7 @@ public class ChecklistAnswerViewModel : ViewModelBase
             {
                 string filePath = await DownloadChecklistQuestionDocument();
                 if (!string.IsNullOrEmpty(filePath))
-                    await OpenDodumentInApp(filePath);
+                    await OpenDocumentInApp(filePath);
             }
         });
     }

@@ -571,7 +571,7 @@ namespace DorraNor.ViewModels.Checklist
 						var filePath = await this.DownloadChecklistDocument(checklist.Checklist, checklist.ChecklistReportURL);
 						if (!string.IsNullOrEmpty(filePath))
 						{
-							await this.OpenDodument(filePath);
+							await this.OpenDocument(filePath);
 						}
 					}
 				}
@@ -588,7 +588,7 @@ namespace DorraNor.ViewModels.Checklist
 						var filePath = await this.DownloadChecklistDocument(checklist.Checklist, checklist.ChecklistReportURL);
 						if (!string.IsNullOrEmpty(filePath))
 						{
-							await this.OpenDodumentInApp(filePath);
+							await this.OpenDocumentInApp(filePath);
 						}
 					}
 				}

@@ -222,7 +222,7 @@ namespace DorraNor.ViewModels.Employee
                 string path = await DownloadDocument(filename);
                 if (!string.IsNullOrEmpty(path))
                 {
-                    await OpenDodument(path);
+                    await OpenDocument(path);
                 }
             });
             OpenDocumentInAppCommand = new Command<string>(async (filename) =>
@@ -231,7 +231,7 @@ namespace DorraNor.ViewModels.Employee
                 string path = await DownloadDocument(filename);
                 if (!string.IsNullOrEmpty(path))
                 {
-                    await OpenDodumentInApp(path);
+                    await OpenDocumentInApp(path);
                 }
             });
             SaveDocumentCommand = new Command<string>(async (filename) =>

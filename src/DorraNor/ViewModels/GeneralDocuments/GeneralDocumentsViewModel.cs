@@ -288,7 +288,7 @@ namespace DorraNor.ViewModels.GeneralDocuments
                 string path = await DownloadDocument(filename);
                 if (!string.IsNullOrEmpty(path))
                 {
-                    await OpenDodument(path);
+                    await OpenDocument(path);
                 }
             });
             OpenDocumentInAppCommand = new Command<string>(async (filename) =>
@@ -297,7 +297,7 @@ namespace DorraNor.ViewModels.GeneralDocuments
                 string path = await DownloadDocument(filename);
                 if (!string.IsNullOrEmpty(path))
                 {
-                    await OpenDodumentInApp(path);
+                    await OpenDocumentInApp(path);
                 }
             });
             SaveDocumentCommand = new Command<string>(async (filename) =>

@@ -2506,7 +2506,7 @@ namespace DorraNor.ViewModels.Shift
                     var filePath = await DownloadShiftDocument(documentUrl);
                     if (!string.IsNullOrEmpty(filePath))
                     {
-                        await OpenDodument(filePath);
+                        await OpenDocument(filePath);
                     }
                 }
             });
@@ -2520,7 +2520,7 @@ namespace DorraNor.ViewModels.Shift
                     var filePath = await DownloadShiftDocument(documentUrl);
                     if (!string.IsNullOrEmpty(filePath))
                     {
-                        await OpenDodumentInApp(filePath);
+                        await OpenDocumentInApp(filePath);
                     }
                 }
             });
@@ -2552,7 +2552,7 @@ namespace DorraNor.ViewModels.Shift
                     var filePath = await DownloadChecklistDocument(checklistItem.Checklist, checklistItem.ChecklistReportURL);
                     if (!string.IsNullOrEmpty(filePath))
                     {
-                        await OpenDodument(filePath);
+                        await OpenDocument(filePath);
                     }
                 }
             });
@@ -2568,7 +2568,7 @@ namespace DorraNor.ViewModels.Shift
                     var filePath = await DownloadChecklistDocument(checklistItem.Checklist, checklistItem.ChecklistReportURL);
                     if (!string.IsNullOrEmpty(filePath))
                     {
-                        await OpenDodumentInApp(filePath);
+                        await OpenDocumentInApp(filePath);
                     }
                 }
             });
