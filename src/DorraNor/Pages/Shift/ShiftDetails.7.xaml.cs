@@ -58,9 +58,9 @@ namespace DorraNor.Pages.Shift
 			depotStartValue.Style = (Style)FindTemplateResource("dd");
 			var depotStartText = new FormattedString();
 			var depotStartTime = new Span { FontAttributes = FontAttributes.Bold };
-			// Bound to "DeportStartTime" as spelled; the bound property name must match exactly or
+			// Bound to "DepotStartTime"; the bound property name must match exactly or
 			// the time stays blank.
-			depotStartTime.SetBinding(Span.TextProperty, new Binding("DeportStartTime", converter: (IValueConverter)FindTemplateResource("DisplayTimeTextConverter")));
+			depotStartTime.SetBinding(Span.TextProperty, new Binding("DepotStartTime", converter: (IValueConverter)FindTemplateResource("DisplayTimeTextConverter")));
 			depotStartText.Spans.Add(depotStartTime);
 			depotStartText.Spans.Add(new Span { Text = " " });
 			var depotStartDate = new Span { TextColor = Colors.Red, FontAttributes = FontAttributes.Bold };

@@ -27,7 +27,7 @@ public partial class ShiftDetails : ContentPage
             meetAtSite.SetBinding(CheckBox.IsCheckedProperty, static (ShiftEmployeeViewModel vm) => vm.MeetAtSite);
 
             var depotStartTime = new Label();
-            depotStartTime.SetBinding(Label.TextProperty, static (ShiftEmployeeViewModel vm) => vm.DeportStartTime);
+            depotStartTime.SetBinding(Label.TextProperty, static (ShiftEmployeeViewModel vm) => vm.DepotStartTime);
 
             var depotStartDate = new Label();
             depotStartDate.SetBinding(Label.TextProperty, static (ShiftEmployeeViewModel vm) => vm.DepotStartDateText);

@@ -47,7 +47,7 @@ namespace DorraNor.ViewModels.Shift
         private bool teamLeader;
         private string smsComments;
         private string depotStartDateText;
-        private string deportStartTime;
+        private string depotStartTime;
         private string siteStartDateText;
         private string siteStartTime;
         private string workType;
@@ -572,18 +572,18 @@ namespace DorraNor.ViewModels.Shift
             }
         }
 
-        public string DeportStartTime
+        public string DepotStartTime
         {
-            get { return this.deportStartTime; }
+            get { return this.depotStartTime; }
             set
             {
-                if (string.Equals(this.deportStartTime, value))
+                if (string.Equals(this.depotStartTime, value))
                 {
                     return;
                 }
 
-                this.deportStartTime = value;
-                OnPropertyChanged(nameof(DeportStartTime));
+                this.depotStartTime = value;
+                OnPropertyChanged(nameof(DepotStartTime));
             }
         }
 
@@ -1925,7 +1925,7 @@ namespace DorraNor.ViewModels.Shift
                     // the depot time are blank. Otherwise the depot date follows the same "only if
                     // different from the shift date" rule as the site date.
                     this.DepotStartDateText = shiftEmployee.MeetAtSite ? string.Empty : (!string.IsNullOrEmpty(shiftEmployee.DepotStartDate) && shiftEmployee.DepotStartDate != shiftDateString ? shiftEmployee.DepotStartDate : string.Empty);
-                    this.DeportStartTime = shiftEmployee.MeetAtSite ? string.Empty : shiftEmployee.StartDepotTimeText;
+                    this.DepotStartTime = shiftEmployee.MeetAtSite ? string.Empty : shiftEmployee.StartDepotTimeText;
                     this.WorkType = shiftEmployee.WorkType;
                     this.PersonalProtectionEquipments = shiftEmployee.PersonalProtectionEquipments;
                 }

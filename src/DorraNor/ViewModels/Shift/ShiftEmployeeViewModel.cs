@@ -64,8 +64,8 @@ namespace DorraNor.ViewModels.Shift
 		private string depotStartDateText;
 		public string DepotStartDateText { get { return depotStartDateText; } set { if (string.Equals(depotStartDateText, value, StringComparison.Ordinal)) return; depotStartDateText = value; OnPropertyChanged(nameof(DepotStartDateText)); } }
 
-		private string deportStartTime;
-		public string DeportStartTime { get { return deportStartTime; } set { if (string.Equals(deportStartTime, value, StringComparison.Ordinal)) return; deportStartTime = value; OnPropertyChanged(nameof(DeportStartTime)); } }
+		private string depotStartTime;
+		public string DepotStartTime { get { return depotStartTime; } set { if (string.Equals(depotStartTime, value, StringComparison.Ordinal)) return; depotStartTime = value; OnPropertyChanged(nameof(DepotStartTime)); } }
 
 		private string siteStartDateText;
 		public string SiteStartDateText { get { return siteStartDateText; } set { if (string.Equals(siteStartDateText, value, StringComparison.Ordinal)) return; siteStartDateText = value; OnPropertyChanged(nameof(SiteStartDateText)); } }
@@ -146,7 +146,7 @@ namespace DorraNor.ViewModels.Shift
 			// the site has no depot start.
 			MeetingDateText = model.MeetingDateText != model.ShiftDate ? model.MeetingDateText : string.Empty;
 			DepotStartDateText = model.MeetAtSite || model.DepotStartDate == model.ShiftDate ? string.Empty : model.DepotStartDate;
-			DeportStartTime = model.MeetAtSite ? string.Empty : model.StartDepotTimeText;
+			DepotStartTime = model.MeetAtSite ? string.Empty : model.StartDepotTimeText;
 			SiteStartDateText = model.SiteStartDate != model.ShiftDate ? model.SiteStartDate : string.Empty;
 			SiteStartTime = model.StartSiteTimeText;
 			Confirmed = model.Confirmed;
