@@ -62,7 +62,7 @@ public partial class ShiftDocket : ContentPage
         // an absent value leaves the view model's flag as it was.
         if (!string.IsNullOrEmpty(IgnoreIncompleteChecklists))
         {
-            shiftDocketViewModel.IgnoreIncompleteChecllists = Convert.ToBoolean(IgnoreIncompleteChecklists);
+            shiftDocketViewModel.IgnoreIncompleteChecklists = Convert.ToBoolean(IgnoreIncompleteChecklists);
         }
 
         shiftDocketViewModel.OnLoad();
@@ -97,7 +97,7 @@ public partial class ShiftDocket : ContentPage
             shiftDocketViewModel.Busy = true;
             // The bool interpolates as "True" or "False", which the approval page can read back
             // with Convert.ToBoolean.
-            await NavigationService.NavigateTo($"{nameof(ShiftDocketApproval)}?shiftDocketId={shiftDocketViewModel.shiftDocketId}&iic={shiftDocketViewModel.IgnoreIncompleteChecllists}");
+            await NavigationService.NavigateTo($"{nameof(ShiftDocketApproval)}?shiftDocketId={shiftDocketViewModel.shiftDocketId}&iic={shiftDocketViewModel.IgnoreIncompleteChecklists}");
             shiftDocketViewModel.Busy = false;
         });
 

@@ -114,7 +114,7 @@ public partial class ShiftDocketApproval : ContentPage
 
         if (!string.IsNullOrEmpty(IgnoreIncompleteChecklists))
         {
-            shiftDocketViewModel.IgnoreIncompleteChecllists = Convert.ToBoolean(IgnoreIncompleteChecklists);
+            shiftDocketViewModel.IgnoreIncompleteChecklists = Convert.ToBoolean(IgnoreIncompleteChecklists);
         }
 
         if (!string.IsNullOrEmpty(ShiftDocketId))

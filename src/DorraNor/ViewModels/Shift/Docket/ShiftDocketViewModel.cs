@@ -36,12 +36,12 @@ namespace DorraNor.ViewModels.Shift.Docket
         }
         private bool readOnly;
 
-        public bool IgnoreIncompleteChecllists
+        public bool IgnoreIncompleteChecklists
         {
-            get { return ignoreIncompleteChecllists; }
-            set { if (ignoreIncompleteChecllists == value) return; ignoreIncompleteChecllists = value; NotifyPropertyChanged(nameof(IgnoreIncompleteChecllists)); }
+            get { return ignoreIncompleteChecklists; }
+            set { if (ignoreIncompleteChecklists == value) return; ignoreIncompleteChecklists = value; NotifyPropertyChanged(nameof(IgnoreIncompleteChecklists)); }
         }
-        private bool ignoreIncompleteChecllists;
+        private bool ignoreIncompleteChecklists;
 
         private string shiftDate;
         public string ShiftDate
@@ -1082,7 +1082,7 @@ namespace DorraNor.ViewModels.Shift.Docket
                 }
 
                 //Incomplete Checklists ?
-                else if (HasIncompleteChecklists && !IgnoreIncompleteChecllists)
+                else if (HasIncompleteChecklists && !IgnoreIncompleteChecklists)
                 {
                     await AlertService.Alert("Incomplete Checklists", docketSystemLabel + " can't be approved. Please complete all checklists on the shift before approving " + docketSystemLabel + ".", "Ok");
                     returnValue = false;
