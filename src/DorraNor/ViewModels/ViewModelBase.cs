@@ -166,8 +166,7 @@ namespace DorraNor.ViewModels
                         var addressLine2 = RennoNia.Models.Extensions.StringExtensions.Concat(true, new[] { placemark.Locality, placemark.AdminArea });
                         // The two lines and the country are joined with ", ", giving
                         // "addressLine1, addressLine2, CountryName".
-                        var address = RennoNia.Models.Extensions.StringExtensions.Concat(", ", true, new[] { addressLine1, addressLine2, placemark.CountryName });
-                        returnValue.Address = address;
+                        returnValue.Address = RennoNia.Models.Extensions.StringExtensions.Concat(", ", true, new[] { addressLine1, addressLine2, placemark.CountryName });
                     }
 
                     // If Geocoding throws, the catch blocks run before this line, so Latitude and

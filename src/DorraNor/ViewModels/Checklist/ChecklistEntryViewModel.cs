@@ -534,10 +534,7 @@ namespace DorraNor.ViewModels.Checklist
 
                 if (result.IsSuccess)
                 {
-
-                    var data = result.Model;
-
-                    Update(data);
+                    Update(result.Model);
                 }
                 else
                     HandleAPIError(result.ScriptException);

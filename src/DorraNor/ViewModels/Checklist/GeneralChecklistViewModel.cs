@@ -285,8 +285,7 @@ namespace DorraNor.ViewModels.Checklist
 				var result = await this.applicationContext.checklistController.GeneralChecklistModel(request);
 				if (result.IsSuccess)
 				{
-					var model = result.Model;
-					this.Update(model);
+					this.Update(result.Model);
 				}
 				else
 				{
@@ -435,8 +434,7 @@ namespace DorraNor.ViewModels.Checklist
 					var result = await this.applicationContext.checklistController.GeneralChecklistTemplates(request);
 					if (result.IsSuccess)
 					{
-						var checklists = result.Model;
-						this.ChecklistTemplates.ReplaceRange(checklists);
+						this.ChecklistTemplates.ReplaceRange(result.Model);
 					}
 					else
 					{

@@ -121,8 +121,7 @@ namespace DorraNor.ViewModels.Employee
                 APIResult<EmployeeDocumentWalletModel> result = await applicationContext.employee.EmployeeDocumentWallet();
                 if (result.IsSuccess)
                 {
-                    EmployeeDocumentWalletModel resultModel = result.Model;
-                    Update(resultModel);
+                    Update(result.Model);
                 }
                 else
                 {

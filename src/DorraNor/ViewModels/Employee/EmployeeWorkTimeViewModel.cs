@@ -113,9 +113,7 @@ namespace DorraNor.ViewModels.Employee
                     // let us check success
                     if (result.IsSuccess)
                     {
-                        var model = result.Model;
-
-                        this.EmployeeWorkTimes.ReplaceRange(model.EmployeeWorkTimeItems);
+                        this.EmployeeWorkTimes.ReplaceRange(result.Model.EmployeeWorkTimeItems);
                     }
                     else
                         this.HandleAPIError(result.ScriptException);

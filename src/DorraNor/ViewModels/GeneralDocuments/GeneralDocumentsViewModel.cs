@@ -178,8 +178,7 @@ namespace DorraNor.ViewModels.GeneralDocuments
                 {
                     CurrentFolder = folderName;
                     FolderPath = newFolderPath;
-                    FolderContents resultModel = result.Model;
-                    Update(resultModel);
+                    Update(result.Model);
                 }
                 else
                 {

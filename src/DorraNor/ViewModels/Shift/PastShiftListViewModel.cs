@@ -90,9 +90,7 @@ namespace DorraNor.ViewModels.Shift
 					var result = await applicationContext.shiftController.PastShiftList(request);
 					if (result.IsSuccess)
 					{
-						var model = result.Model;
-					
-						PastShifts.ReplaceRange(model.PastShifts);
+						PastShifts.ReplaceRange(result.Model.PastShifts);
 					}
 					else
 					{

@@ -1416,8 +1416,7 @@ namespace DorraNor.ViewModels.Shift
 
                 if (apiResult.IsSuccess)
                 {
-                    var shiftDetails = apiResult.Model;
-                    Update(shiftDetails);
+                    Update(apiResult.Model);
                 }
                 else
                 {

@@ -455,8 +455,7 @@ namespace DorraNor.ViewModels.Shift
         {
             if (Updating)
                 return;
-            bool isRequired = EnableQuantity;
-            SelectedEquipment.SetRequired(isRequired);
+            SelectedEquipment.SetRequired(EnableQuantity);
         }
     }
 }

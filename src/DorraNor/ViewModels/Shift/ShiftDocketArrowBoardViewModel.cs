@@ -138,8 +138,7 @@ namespace DorraNor.ViewModels.Shift
 
         private void AddToAfterCare()
         {
-            ShiftDocketAfterCareModel shiftDocketAfterCareModel = GetShiftDocketAfterCareModel();
-            parent.AddToAfterCare(shiftDocketAfterCareModel);
+            parent.AddToAfterCare(GetShiftDocketAfterCareModel());
         }
 
         /// <summary>

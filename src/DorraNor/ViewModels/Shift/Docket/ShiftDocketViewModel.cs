@@ -536,8 +536,7 @@ namespace DorraNor.ViewModels.Shift.Docket
                 var response = await applicationContext.shiftController.GetShiftDocket(request);
                 if (response.IsSuccess)
                 {
-                    var model = response.Model;
-                    Update(model);
+                    Update(response.Model);
                     Loaded = true;
                 }
                 else
@@ -799,8 +798,7 @@ namespace DorraNor.ViewModels.Shift.Docket
                             // GetSignature is called a second time here, after
                             // ValidateDocketApproval has already checked that it returned non-null
                             // for this same case.
-                            var signature = await GetSignature();
-                            approvalRequest.Signature = signature;
+                            approvalRequest.Signature = await GetSignature();
                         }
 
                         if (ShiftDocketRating)
