@@ -557,7 +557,7 @@ public class ChecklistAnswerViewModel : ViewModelBase
                 {
                     case DataTypes.MultiSelectTickBoxes:
                     case DataTypes.OptionButtons:
-                        answerChoiceViewModel.OnSelectionChanged = new Action(AnswerValueChanged);
+                        answerChoiceViewModel.OnSelectionChanged = AnswerValueChanged;
                         break;
                 }
             }
@@ -957,7 +957,7 @@ public class ChecklistAnswerViewModel : ViewModelBase
             case DataTypes.Text:
             case DataTypes.TextMultiLine:
                 TextValue.Value = model.Answer;
-                TextValue.OnValueChanged = new Action(AnswerValueChanged);
+                TextValue.OnValueChanged = AnswerValueChanged;
                 break;
             case DataTypes.UniqueId:
                 TextValue.Value = model.Answer;
@@ -967,34 +967,34 @@ public class ChecklistAnswerViewModel : ViewModelBase
                 {
                     NumberValue.Value = number;
                 }
-                NumberValue.OnValueChanged = new Action(AnswerValueChanged);
+                NumberValue.OnValueChanged = AnswerValueChanged;
                 break;
             case DataTypes.Date:
                 DateValue.Value = model.Answer.ToDateTime();
-                DateValue.OnValueChanged = new Action(AnswerValueChanged);
+                DateValue.OnValueChanged = AnswerValueChanged;
                 break;
             case DataTypes.Time:
                 TimeValue.Value = model.Answer.ToTimeSpan();
-                TimeValue.OnValueChanged = new Action(AnswerValueChanged);
+                TimeValue.OnValueChanged = AnswerValueChanged;
                 break;
             case DataTypes.Tickbox:
                 BooleanValue.Value = model.Answer.ToBooleanValue();
-                BooleanValue.OnValueChanged = new Action(AnswerValueChanged);
+                BooleanValue.OnValueChanged = AnswerValueChanged;
                 break;
             case DataTypes.MultiSelectTickBoxes:
             case DataTypes.OptionButtons:
-                AnswerChoices.OnValueChanged = new Action(AnswerValueChanged);
+                AnswerChoices.OnValueChanged = AnswerValueChanged;
                 break;
             case DataTypes.DropDownList:
                 // The dropdown stores only the choice id, so the id is matched against the choices
                 // already loaded. If no choice matches, nothing is selected.
                 SelectedChoice.Value = AnswerChoices.Value.FirstOrDefault(c => c.Id == model.ChecklistMultiChoiceAnswerId);
-                SelectedChoice.OnValueChanged = new Action(AnswerValueChanged);
+                SelectedChoice.OnValueChanged = AnswerValueChanged;
                 break;
             case DataTypes.Signature:
                 SignatoryName = model.Answer;
                 Signature.Value = model.AnswerBinary;
-                Signature.OnValueChanged = new Action(AnswerValueChanged);
+                Signature.OnValueChanged = AnswerValueChanged;
                 break;
         }
     }
