@@ -215,7 +215,7 @@ namespace DorraNor.ViewModels.Account
         /// </summary>
         bool GetCanLogin()
         {
-            var notificationHubInstalltionID = SettingProvider.NotificationHubInstallationId;
+            var notificationHubInstallationId = SettingProvider.NotificationHubInstallationId;
             var pushNotificationRegistrationStatus = SettingProvider.PushNotificationRegistrationStatus;
             string token = null;
 
@@ -230,7 +230,7 @@ namespace DorraNor.ViewModels.Account
                 token = SettingProvider.IOSDeviceToken;
             }
 
-            if((string.IsNullOrEmpty(notificationHubInstalltionID) && string.IsNullOrEmpty(token)) || 
+            if((string.IsNullOrEmpty(notificationHubInstallationId) && string.IsNullOrEmpty(token)) || 
                 pushNotificationRegistrationStatus == PushNotificationRegistrationStatus.InProgress.ToString())
             {
                 SetMessage("Waiting for Push Notification Registration to complete.",false);

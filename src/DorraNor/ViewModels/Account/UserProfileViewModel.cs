@@ -55,7 +55,7 @@ namespace DorraNor.ViewModels.Account
 
         private string pushNotificationDeviceToken;
 
-        private ICommand registerPushnotificationCommand;
+        private ICommand registerPushNotificationCommand;
         #endregion
 
         #region Properties
@@ -78,7 +78,7 @@ namespace DorraNor.ViewModels.Account
         public string PushNotificationError { get => pushNotificationError; set { if (string.Equals(pushNotificationError, value, StringComparison.Ordinal)) return; pushNotificationError = value; UpdateProperty(nameof(PushNotificationError)); } }
         public bool CanRegisterPushNotifications { get => canRegisterPushNotifications; set { if (canRegisterPushNotifications == value) return; canRegisterPushNotifications = value; UpdateProperty(nameof(CanRegisterPushNotifications)); } }
         public string PushNotificationDeviceToken { get => pushNotificationDeviceToken; set { if (string.Equals(pushNotificationDeviceToken, value, StringComparison.Ordinal)) return; pushNotificationDeviceToken = value; UpdateProperty(nameof(PushNotificationDeviceToken)); } }
-        public ICommand RegisterPushnotificationCommand { get => registerPushnotificationCommand; set { if (Equals(registerPushnotificationCommand, value)) return; registerPushnotificationCommand = value; UpdateProperty(nameof(RegisterPushnotificationCommand)); } }
+        public ICommand RegisterPushNotificationCommand { get => registerPushNotificationCommand; set { if (Equals(registerPushNotificationCommand, value)) return; registerPushNotificationCommand = value; UpdateProperty(nameof(RegisterPushNotificationCommand)); } }
         #endregion
 
         #region Constructors
@@ -137,7 +137,7 @@ namespace DorraNor.ViewModels.Account
             CanRegisterPushNotifications = status == PushNotificationRegistrationStatus.Failed.ToString();
             // The button reads CanExecute again only when told; a failure that arrives while the page
             // is open would otherwise leave it disabled.
-            (RegisterPushnotificationCommand as Command)?.ChangeCanExecute();
+            (RegisterPushNotificationCommand as Command)?.ChangeCanExecute();
             string token = string.Empty;
             // Same platform split as at login; other platforms show an empty token.
             if (DeviceInfo.Current.Platform == DevicePlatform.Android || DeviceInfo.Platform == DevicePlatform.WinUI)
@@ -206,7 +206,7 @@ namespace DorraNor.ViewModels.Account
         {
             // The command can only run while the last registration failed; CanExecute is read from
             // CanRegisterPushNotifications.
-            RegisterPushnotificationCommand = new Command(RegisterPushNotifications, () => CanRegisterPushNotifications);
+            RegisterPushNotificationCommand = new Command(RegisterPushNotifications, () => CanRegisterPushNotifications);
         }
 
         #endregion
