@@ -376,7 +376,7 @@ namespace DorraNor.ViewModels.Shift
                 model.ShiftDocketVehicleId = SelectedShiftDocketVehicle.Id;
             }
 
-            model.Quantity = (short?)quantity;
+            model.Quantity = quantity;
             model.RowVersion = RowVersion;
 
             return model;
