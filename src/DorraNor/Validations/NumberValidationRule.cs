@@ -32,13 +32,13 @@ namespace DorraNor.Validations
         {
             Error = string.Empty;
             if (value == null) return true;
-            bool result = decimal.TryParse(value.ToString(), out decimal temp);
+            bool result = decimal.TryParse(value.ToString(), out decimal number);
             bool decimalValid = true;
             if(result && !AllowDecimal)
             {
                 // With decimals disallowed the text must also parse as a long, so "5.0" fails even
                 // though its value is whole.
-                decimalValid = long.TryParse(value.ToString(), out long nopoint);
+                decimalValid = long.TryParse(value.ToString(), out long _);
             }
 
             bool rangeValid = true;
@@ -46,10 +46,10 @@ namespace DorraNor.Validations
             {
                 // Bounds are inclusive, e.g. Min 1 and Max 10 accept 1 and 10; Max is only checked
                 // when Min passed.
-                if (MinValue != null) rangeValid = temp >= (decimal)MinValue;
+                if (MinValue != null) rangeValid = number >= (decimal)MinValue;
                 if (rangeValid)
                 {
-                    if (MaxValue != null) rangeValid = temp <= (decimal)MaxValue;
+                    if (MaxValue != null) rangeValid = number <= (decimal)MaxValue;
                 }
             }
 

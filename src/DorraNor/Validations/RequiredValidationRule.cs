@@ -39,26 +39,26 @@ namespace DorraNor.Validations
                         if (string.IsNullOrEmpty(value.ToString().Trim())) valid = false;
                         break;
                     case DataTypes.DropDownList:
-                        string mydropdowntextValue = null;
+                        string dropDownTextValue = null;
                         // Only these two item types give a value; any other T leaves it null, so
                         // the check fails.
                         if (typeof(T) == typeof(PhraseItemViewModel))
                         {
-                            mydropdowntextValue = (value as PhraseItemViewModel)?.Value;
+                            dropDownTextValue = (value as PhraseItemViewModel)?.Value;
                         }
                         else if (typeof(T) == typeof(RennoNia.Models.PhraseItemModel))
                         {
-                            mydropdowntextValue = (value as RennoNia.Models.PhraseItemModel)?.Value;
+                            dropDownTextValue = (value as RennoNia.Models.PhraseItemModel)?.Value;
                         }
-                        if (string.IsNullOrEmpty(mydropdowntextValue)) valid = false;
+                        if (string.IsNullOrEmpty(dropDownTextValue)) valid = false;
                         break;
                     case DataTypes.OptionButtons:
                     case DataTypes.MultiSelectTickBoxes:
                         // Passes only for a collection of these items with at least one selected;
                         // any other type fails.
-                        if (value is MvvmHelpers.ObservableRangeCollection<PhraseItemViewModel> myoptions)
+                        if (value is MvvmHelpers.ObservableRangeCollection<PhraseItemViewModel> options)
                         {
-                            if (!myoptions.Any(v => v.Selected)) valid = false;
+                            if (!options.Any(v => v.Selected)) valid = false;
                         }
                         else
                         {

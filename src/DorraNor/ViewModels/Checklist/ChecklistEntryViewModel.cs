@@ -576,14 +576,14 @@ namespace DorraNor.ViewModels.Checklist
 
                 AllowMultiple = multiple;
 
-                var currentEmployee = section.CreatedByEmployeeID == CurrentEmployeeId;
-                var existingSection = section.ChecklistSectionId == null;
+                var createdByCurrentEmployee = section.CreatedByEmployeeID == CurrentEmployeeId;
+                var unsavedSection = section.ChecklistSectionId == null;
 
                 // Delete is offered only for a repeatable section that has more than one copy. It
                 // must also meet one of these: it is unsaved, it was created by the current
                 // employee, or the user is a supervisor or team leader and the section is not
                 // staff-editable.
-                CanDeleteSection = section.AllowMultiple && CheckListSections.Count(s => s.ChecklistTemplateSectionId == section.ChecklistTemplateSectionId) > 1 && (existingSection || currentEmployee || (SupervisorTeamLeaderEdit && !section.EditableByTC));
+                CanDeleteSection = section.AllowMultiple && CheckListSections.Count(s => s.ChecklistTemplateSectionId == section.ChecklistTemplateSectionId) > 1 && (unsavedSection || createdByCurrentEmployee || (SupervisorTeamLeaderEdit && !section.EditableByTC));
 
                 SetCurrentAnswers();
             }
@@ -872,12 +872,12 @@ namespace DorraNor.ViewModels.Checklist
         /// </summary>
         private void ResetSections()
         {
-            var multiCount = 1;
+            var sectionNumber = 1;
 
             foreach (var section in CheckListSections)
             {
-                section.SectionNumber = (short)multiCount;
-                multiCount++;
+                section.SectionNumber = (short)sectionNumber;
+                sectionNumber++;
 
                 section.SetVisibility();
             }

@@ -335,19 +335,19 @@ namespace DorraNor.ViewModels.GeneralDocuments
                     string folderPath = FolderPath, currentFolder = CurrentFolder;
                     // Trailing separators are removed first, so GetDirectoryName strips a real
                     // segment and not just the final separator.
-                    string parentFolderpath = FolderPath.TrimEnd(Path.DirectorySeparatorChar);
-                    if (!string.IsNullOrEmpty(parentFolderpath))
+                    string parentFolderPath = FolderPath.TrimEnd(Path.DirectorySeparatorChar);
+                    if (!string.IsNullOrEmpty(parentFolderPath))
                     {
                         // A single-segment path has no separator, so its parent is the root. That
                         // case is handled by the else branch.
-                        if (parentFolderpath.Contains(Path.DirectorySeparatorChar))
+                        if (parentFolderPath.Contains(Path.DirectorySeparatorChar))
                         {
-                            parentFolderpath = Path.GetDirectoryName(parentFolderpath);
+                            parentFolderPath = Path.GetDirectoryName(parentFolderPath);
                             // FolderPath is set to the grandparent because GetGeneralDocuments
                             // joins the parent's name back onto it.
-                            FolderPath = Path.GetDirectoryName(parentFolderpath) ?? string.Empty;
-                            CurrentFolder = Path.GetFileName(parentFolderpath);
-                            await GetGeneralDocuments(Path.GetFileName(parentFolderpath));
+                            FolderPath = Path.GetDirectoryName(parentFolderPath) ?? string.Empty;
+                            CurrentFolder = Path.GetFileName(parentFolderPath);
+                            await GetGeneralDocuments(Path.GetFileName(parentFolderPath));
                         }
                         else
                         {

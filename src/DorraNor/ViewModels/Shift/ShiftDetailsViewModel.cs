@@ -1605,14 +1605,14 @@ namespace DorraNor.ViewModels.Shift
         public List<string> GetMissingRequiredChecklistTemplates()
         {
             // required for docket
-            IEnumerable<ChecklistTemplateItem> requiredDocumentTemplates = ChecklistTemplates.Where(ct => ct.ChecklistTemplate.HasValue() && ct.RequiredWithDocket && !ct.RequiredForDriver);
+            IEnumerable<ChecklistTemplateItem> requiredDocketTemplates = ChecklistTemplates.Where(ct => ct.ChecklistTemplate.HasValue() && ct.RequiredWithDocket && !ct.RequiredForDriver);
 
             // required for driver
             IEnumerable<ChecklistTemplateItem> requiredDriverTemplates = ChecklistTemplates.Where(ct => ct.ChecklistTemplate.HasValue() && ct.RequiredForDriver);
 
             List<string> missingRequiredChecklistTemplates = new List<string>();
 
-            foreach (var templateItem in requiredDocumentTemplates)
+            foreach (var templateItem in requiredDocketTemplates)
             {
                 var templateId = templateItem.ChecklistTemplate.Id.Value;
                 // A docket-required template is satisfied by any checklist made from it, whoever
