@@ -358,12 +358,11 @@ namespace DorraNor.ViewModels.Checklist
 					Busy = false;
 					if (result.IsSuccess)
 					{
-						var newChecklist = result.Model;
 						ShowCreateChecklist = false;
 						// The new checklist is announced through the messenger rather than added
 						// to ChecklistItems here. This needs the server to return a ChecklistId,
 						// because .Value is read on it.
-						WeakReferenceMessenger.Default.Send(new OnChecklistCreatedMessage(newChecklist.ChecklistId.Value));
+						WeakReferenceMessenger.Default.Send(new OnChecklistCreatedMessage(result.Model.ChecklistId.Value));
 					}
 					else
 					{

@@ -1862,9 +1862,8 @@ namespace DorraNor.ViewModels.Shift
         /// </summary>
         private void Update(ShiftDetailsModel model)
         {
-            var shiftModel = model.ShiftModel;
             var shiftViewModel = new ShiftViewModel();
-            shiftViewModel.Update(shiftModel);
+            shiftViewModel.Update(model.ShiftModel);
             this.ShiftViewModel = shiftViewModel;
 
             this.ShiftDocketId = model.ShiftDocketId;
@@ -2077,11 +2076,10 @@ namespace DorraNor.ViewModels.Shift
 
                     if (apiResult.IsSuccess)
                     {
-                        var checklistModel = apiResult.Model;
                         this.ShowCreateChecklist = false;
                         // This assumes a successful create always returns a checklist Id.
                         // Listeners open the new checklist from this message.
-                        WeakReferenceMessenger.Default.Send(new OnChecklistCreatedMessage(checklistModel.ChecklistId.Value));
+                        WeakReferenceMessenger.Default.Send(new OnChecklistCreatedMessage(apiResult.Model.ChecklistId.Value));
 
                     }
                     else
