@@ -65,7 +65,7 @@ namespace DorraNor.Validations
             }
             else if (!result)
             {
-                Error = $"Invalid number value.";
+                Error = "Invalid number value.";
             }
             return result && decimalValid && rangeValid;
         }

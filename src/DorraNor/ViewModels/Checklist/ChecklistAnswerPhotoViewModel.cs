@@ -37,7 +37,7 @@ namespace DorraNor.ViewModels.Checklist
         /// </summary>
         public void Update(ChecklistAnswerPhotoModel model)
         {
-            ChecklistPhotoId = model.ChecklistPhotoId; ;
+            ChecklistPhotoId = model.ChecklistPhotoId;
             ChecklistId = model.ChecklistId;
             ChecklistSectionId  = model.ChecklistSectionId;          
             ChecklistAnswerId = model.ChecklistAnswerId;
@@ -53,7 +53,7 @@ namespace DorraNor.ViewModels.Checklist
         /// </summary>
         public ChecklistAnswerPhotoModel GetData()
         {
-            var result = new ChecklistAnswerPhotoModel
+            return new ChecklistAnswerPhotoModel
             {
                 ChecklistPhotoId = ChecklistPhotoId,               
                 ChecklistId = ChecklistId,
@@ -64,8 +64,6 @@ namespace DorraNor.ViewModels.Checklist
                 FileSize = FileSize,
                 DateTimeUploaded = DateTimeUploaded
             };
-
-            return result;
         }
 
 
