@@ -79,8 +79,7 @@ namespace DorraNor.ViewModels.Account
         #region Methods
         public void CheckLoginStatus()
         {
-            var canLogin = GetCanLogin();
-            SetCanLogin(canLogin);
+            SetCanLogin(GetCanLogin());
         }
 
         public void SetCanLogin(bool canLogin)

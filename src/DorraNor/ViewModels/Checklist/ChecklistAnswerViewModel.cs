@@ -747,8 +747,7 @@ public class ChecklistAnswerViewModel : ViewModelBase
     public string GetAnswerValueAsString()
     {
         string answerValue = null;
-        DataTypes data = ((int)ChecklistAnswerTypeId.Value).ToEnumValue<DataTypes>();
-        switch (data)
+        switch (((int)ChecklistAnswerTypeId.Value).ToEnumValue<DataTypes>())
         {
             case DataTypes.Text:
             case DataTypes.TextMultiLine:

@@ -384,10 +384,9 @@ namespace DorraNor.ViewModels.Checklist
 
 			this.EmployeeActiveShifts = model.EmployeeActiveShifts;
 
-			var depotsCount = Depots.Count;
 			// The depot picker is shown only when there are two or more depots. With zero or one
 			// depot, templates come straight from the model.
-			this.ShowDepotSelection = depotsCount > 1;
+			this.ShowDepotSelection = Depots.Count > 1;
 
 			this.ShowCreateChecklist = false;
 		}
