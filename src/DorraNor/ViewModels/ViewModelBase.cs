@@ -166,8 +166,7 @@ namespace DorraNor.ViewModels
                         var addressLine2 = RennoNia.Models.Extensions.StringExtensions.Concat(true, new[] { placemark.Locality, placemark.AdminArea });
                         // The two lines and the country are joined with ", ", giving
                         // "addressLine1, addressLine2, CountryName".
-                        var address = RennoNia.Models.Extensions.StringExtensions.Concat(", ", true, new[] { addressLine1, addressLine2, placemark.CountryName });
-                        returnValue.Address = address;
+                        returnValue.Address = RennoNia.Models.Extensions.StringExtensions.Concat(", ", true, new[] { addressLine1, addressLine2, placemark.CountryName });
                     }
 
                     // If Geocoding throws, the catch blocks run before this line, so Latitude and
@@ -244,7 +243,7 @@ namespace DorraNor.ViewModels
         /// file goes to the platform launcher. Everything else, including an empty path, ends at
         /// the "does not exist" message.
         /// </summary>
-        public async Task OpenDodument(string filepath)
+        public async Task OpenDocument(string filepath)
         {
             if (!string.IsNullOrEmpty(filepath))
             {
@@ -299,7 +298,7 @@ namespace DorraNor.ViewModels
         /// Opens an existing local file with the platform launcher, with no image or PDF viewer
         /// branch.
         /// </summary>
-        public async Task OpenDodumentInApp(string filepath)
+        public async Task OpenDocumentInApp(string filepath)
         {
             if (!string.IsNullOrEmpty(filepath) && File.Exists(filepath))
             {

@@ -16,8 +16,8 @@ namespace DorraNor.ViewModels.Checklist;
 
 /// <summary>
 /// View model for one answer on a checklist. It belongs to the section passed to the constructor
-/// and reads that section's answers, visibility and edit state. Initilise must run before Update,
-/// because Update writes into the Validatable wrappers and collections that Initilise creates.
+/// and reads that section's answers, visibility and edit state. Initialise must run before Update,
+/// because Update writes into the Validatable wrappers and collections that Initialise creates.
 /// </summary>
 public class ChecklistAnswerViewModel : ViewModelBase
 {
@@ -31,7 +31,7 @@ public class ChecklistAnswerViewModel : ViewModelBase
         // Creates every Validatable wrapper and the photo collection up front. Later code calls
         // .Value and ClearValidationRules on them without null checks, so none of them may be
         // null.
-        Initilise();
+        Initialise();
     }
 
     public int? ChecklistAnswerId { get; set; }
@@ -557,7 +557,7 @@ public class ChecklistAnswerViewModel : ViewModelBase
                 {
                     case DataTypes.MultiSelectTickBoxes:
                     case DataTypes.OptionButtons:
-                        answerChoiceViewModel.OnSelectionChanged = new Action(AnswerValueChanged);
+                        answerChoiceViewModel.OnSelectionChanged = AnswerValueChanged;
                         break;
                 }
             }
@@ -747,8 +747,7 @@ public class ChecklistAnswerViewModel : ViewModelBase
     public string GetAnswerValueAsString()
     {
         string answerValue = null;
-        DataTypes data = ((int)ChecklistAnswerTypeId.Value).ToEnumValue<DataTypes>();
-        switch (data)
+        switch (((int)ChecklistAnswerTypeId.Value).ToEnumValue<DataTypes>())
         {
             case DataTypes.Text:
             case DataTypes.TextMultiLine:
@@ -910,7 +909,7 @@ public class ChecklistAnswerViewModel : ViewModelBase
 
     #region Private
 
-    void Initilise()
+    void Initialise()
     {
         TextValue = new();
         BooleanValue = new();
@@ -957,7 +956,7 @@ public class ChecklistAnswerViewModel : ViewModelBase
             case DataTypes.Text:
             case DataTypes.TextMultiLine:
                 TextValue.Value = model.Answer;
-                TextValue.OnValueChanged = new Action(AnswerValueChanged);
+                TextValue.OnValueChanged = AnswerValueChanged;
                 break;
             case DataTypes.UniqueId:
                 TextValue.Value = model.Answer;
@@ -967,34 +966,34 @@ public class ChecklistAnswerViewModel : ViewModelBase
                 {
                     NumberValue.Value = number;
                 }
-                NumberValue.OnValueChanged = new Action(AnswerValueChanged);
+                NumberValue.OnValueChanged = AnswerValueChanged;
                 break;
             case DataTypes.Date:
                 DateValue.Value = model.Answer.ToDateTime();
-                DateValue.OnValueChanged = new Action(AnswerValueChanged);
+                DateValue.OnValueChanged = AnswerValueChanged;
                 break;
             case DataTypes.Time:
                 TimeValue.Value = model.Answer.ToTimeSpan();
-                TimeValue.OnValueChanged = new Action(AnswerValueChanged);
+                TimeValue.OnValueChanged = AnswerValueChanged;
                 break;
             case DataTypes.Tickbox:
                 BooleanValue.Value = model.Answer.ToBooleanValue();
-                BooleanValue.OnValueChanged = new Action(AnswerValueChanged);
+                BooleanValue.OnValueChanged = AnswerValueChanged;
                 break;
             case DataTypes.MultiSelectTickBoxes:
             case DataTypes.OptionButtons:
-                AnswerChoices.OnValueChanged = new Action(AnswerValueChanged);
+                AnswerChoices.OnValueChanged = AnswerValueChanged;
                 break;
             case DataTypes.DropDownList:
                 // The dropdown stores only the choice id, so the id is matched against the choices
                 // already loaded. If no choice matches, nothing is selected.
                 SelectedChoice.Value = AnswerChoices.Value.FirstOrDefault(c => c.Id == model.ChecklistMultiChoiceAnswerId);
-                SelectedChoice.OnValueChanged = new Action(AnswerValueChanged);
+                SelectedChoice.OnValueChanged = AnswerValueChanged;
                 break;
             case DataTypes.Signature:
                 SignatoryName = model.Answer;
                 Signature.Value = model.AnswerBinary;
-                Signature.OnValueChanged = new Action(AnswerValueChanged);
+                Signature.OnValueChanged = AnswerValueChanged;
                 break;
         }
     }
@@ -1277,7 +1276,7 @@ public class ChecklistAnswerViewModel : ViewModelBase
             {
                 string filePath = await DownloadChecklistQuestionDocument();
                 if (!string.IsNullOrEmpty(filePath))
-                    await OpenDodument(filePath);
+                    await OpenDocument(filePath);
             }
         });
         OpenChecklistQuestionDocumentCommand = new Command(async () =>
@@ -1287,7 +1286,7 @@ public class ChecklistAnswerViewModel : ViewModelBase
             {
                 string filePath = await DownloadChecklistQuestionDocument();
                 if (!string.IsNullOrEmpty(filePath))
-                    await OpenDodumentInApp(filePath);
+                    await OpenDocumentInApp(filePath);
             }
         });
     }

@@ -237,7 +237,7 @@ namespace DorraNor.ViewModels.Checklist
 		{
 			this.applicationContext = new ApplicationContext();
 
-			this.Initilise();
+			this.Initialise();
 		}
 		#endregion
 
@@ -261,7 +261,7 @@ namespace DorraNor.ViewModels.Checklist
 
 		#region --- Private Helpers ---
 
-		private void Initilise()
+		private void Initialise()
 		{
 			Depots = new ObservableRangeCollection<PhraseItemModel>();
 			ChecklistTemplates = new ObservableRangeCollection<PhraseItemModel>();
@@ -285,8 +285,7 @@ namespace DorraNor.ViewModels.Checklist
 				var result = await this.applicationContext.checklistController.GeneralChecklistModel(request);
 				if (result.IsSuccess)
 				{
-					var model = result.Model;
-					this.Update(model);
+					this.Update(result.Model);
 				}
 				else
 				{
@@ -359,12 +358,11 @@ namespace DorraNor.ViewModels.Checklist
 					Busy = false;
 					if (result.IsSuccess)
 					{
-						var newChecklist = result.Model;
 						ShowCreateChecklist = false;
 						// The new checklist is announced through the messenger rather than added
 						// to ChecklistItems here. This needs the server to return a ChecklistId,
 						// because .Value is read on it.
-						WeakReferenceMessenger.Default.Send(new OnChecklistCreatedMessage(newChecklist.ChecklistId.Value));
+						WeakReferenceMessenger.Default.Send(new OnChecklistCreatedMessage(result.Model.ChecklistId.Value));
 					}
 					else
 					{
@@ -386,10 +384,9 @@ namespace DorraNor.ViewModels.Checklist
 
 			this.EmployeeActiveShifts = model.EmployeeActiveShifts;
 
-			var depotsCount = Depots.Count;
 			// The depot picker is shown only when there are two or more depots. With zero or one
 			// depot, templates come straight from the model.
-			this.ShowDepotSelection = depotsCount > 1;
+			this.ShowDepotSelection = Depots.Count > 1;
 
 			this.ShowCreateChecklist = false;
 		}
@@ -435,8 +432,7 @@ namespace DorraNor.ViewModels.Checklist
 					var result = await this.applicationContext.checklistController.GeneralChecklistTemplates(request);
 					if (result.IsSuccess)
 					{
-						var checklists = result.Model;
-						this.ChecklistTemplates.ReplaceRange(checklists);
+						this.ChecklistTemplates.ReplaceRange(result.Model);
 					}
 					else
 					{
@@ -571,7 +567,7 @@ namespace DorraNor.ViewModels.Checklist
 						var filePath = await this.DownloadChecklistDocument(checklist.Checklist, checklist.ChecklistReportURL);
 						if (!string.IsNullOrEmpty(filePath))
 						{
-							await this.OpenDodument(filePath);
+							await this.OpenDocument(filePath);
 						}
 					}
 				}
@@ -588,7 +584,7 @@ namespace DorraNor.ViewModels.Checklist
 						var filePath = await this.DownloadChecklistDocument(checklist.Checklist, checklist.ChecklistReportURL);
 						if (!string.IsNullOrEmpty(filePath))
 						{
-							await this.OpenDodumentInApp(filePath);
+							await this.OpenDocumentInApp(filePath);
 						}
 					}
 				}

@@ -82,7 +82,7 @@ namespace DorraNor.ViewModels.Employee
         public DocumentWalletViewModel()
         {
             applicationContext = new ApplicationContext();
-            Initilise();
+            Initialise();
         }
         /// <summary>
         /// Documents is cleared before the fetch starts, so the previous contents are never shown
@@ -98,7 +98,7 @@ namespace DorraNor.ViewModels.Employee
         {
             base.OnUnload();
         }
-        private void Initilise()
+        private void Initialise()
         {
             SourceDocuments = new List<DocumentItem>();
             Documents = new ObservableRangeCollection<DocumentItem>();
@@ -121,8 +121,7 @@ namespace DorraNor.ViewModels.Employee
                 APIResult<EmployeeDocumentWalletModel> result = await applicationContext.employeeController.EmployeeDocumentWallet();
                 if (result.IsSuccess)
                 {
-                    EmployeeDocumentWalletModel resultModel = result.Model;
-                    Update(resultModel);
+                    Update(result.Model);
                 }
                 else
                 {
@@ -222,7 +221,7 @@ namespace DorraNor.ViewModels.Employee
                 string path = await DownloadDocument(filename);
                 if (!string.IsNullOrEmpty(path))
                 {
-                    await OpenDodument(path);
+                    await OpenDocument(path);
                 }
             });
             OpenDocumentInAppCommand = new Command<string>(async (filename) =>
@@ -231,7 +230,7 @@ namespace DorraNor.ViewModels.Employee
                 string path = await DownloadDocument(filename);
                 if (!string.IsNullOrEmpty(path))
                 {
-                    await OpenDodumentInApp(path);
+                    await OpenDocumentInApp(path);
                 }
             });
             SaveDocumentCommand = new Command<string>(async (filename) =>

@@ -63,7 +63,7 @@ namespace DorraNor.ViewModels.Employee
         {
             this.applicationContext = new ApplicationContext();
 
-            this.Initilise();
+            this.Initialise();
         }
 
         public override void OnLoad()
@@ -79,7 +79,7 @@ namespace DorraNor.ViewModels.Employee
         }
 
 
-        private void Initilise()
+        private void Initialise()
         {
             this.EmployeeWorkTimes = new ObservableRangeCollection<EmployeeWorkTimeItem>();
 
@@ -113,9 +113,7 @@ namespace DorraNor.ViewModels.Employee
                     // let us check success
                     if (result.IsSuccess)
                     {
-                        var model = result.Model;
-
-                        this.EmployeeWorkTimes.ReplaceRange(model.EmployeeWorkTimeItems);
+                        this.EmployeeWorkTimes.ReplaceRange(result.Model.EmployeeWorkTimeItems);
                     }
                     else
                         this.HandleAPIError(result.ScriptException);

@@ -132,7 +132,7 @@ namespace DorraNor.ViewModels.GeneralDocuments
         public GeneralDocumentsViewModel()
         {
             applicationContext = new ApplicationContext();
-            Initilise();
+            Initialise();
         }
         /// <summary>
         /// Documents is cleared before the fetch starts, so entries from the previous visit are
@@ -149,7 +149,7 @@ namespace DorraNor.ViewModels.GeneralDocuments
         {
             base.OnUnload();
         }
-        private void Initilise()
+        private void Initialise()
         {
             SourceDocuments = new List<DocumentItem>();
             Documents = new ObservableRangeCollection<DocumentItem>();
@@ -178,8 +178,7 @@ namespace DorraNor.ViewModels.GeneralDocuments
                 {
                     CurrentFolder = folderName;
                     FolderPath = newFolderPath;
-                    FolderContents resultModel = result.Model;
-                    Update(resultModel);
+                    Update(result.Model);
                 }
                 else
                 {
@@ -288,7 +287,7 @@ namespace DorraNor.ViewModels.GeneralDocuments
                 string path = await DownloadDocument(filename);
                 if (!string.IsNullOrEmpty(path))
                 {
-                    await OpenDodument(path);
+                    await OpenDocument(path);
                 }
             });
             OpenDocumentInAppCommand = new Command<string>(async (filename) =>
@@ -297,7 +296,7 @@ namespace DorraNor.ViewModels.GeneralDocuments
                 string path = await DownloadDocument(filename);
                 if (!string.IsNullOrEmpty(path))
                 {
-                    await OpenDodumentInApp(path);
+                    await OpenDocumentInApp(path);
                 }
             });
             SaveDocumentCommand = new Command<string>(async (filename) =>
@@ -336,19 +335,19 @@ namespace DorraNor.ViewModels.GeneralDocuments
                     string folderPath = FolderPath, currentFolder = CurrentFolder;
                     // Trailing separators are removed first, so GetDirectoryName strips a real
                     // segment and not just the final separator.
-                    string parentFolderpath = FolderPath.TrimEnd(Path.DirectorySeparatorChar);
-                    if (!string.IsNullOrEmpty(parentFolderpath))
+                    string parentFolderPath = FolderPath.TrimEnd(Path.DirectorySeparatorChar);
+                    if (!string.IsNullOrEmpty(parentFolderPath))
                     {
                         // A single-segment path has no separator, so its parent is the root. That
                         // case is handled by the else branch.
-                        if (parentFolderpath.Contains(Path.DirectorySeparatorChar))
+                        if (parentFolderPath.Contains(Path.DirectorySeparatorChar))
                         {
-                            parentFolderpath = Path.GetDirectoryName(parentFolderpath);
+                            parentFolderPath = Path.GetDirectoryName(parentFolderPath);
                             // FolderPath is set to the grandparent because GetGeneralDocuments
                             // joins the parent's name back onto it.
-                            FolderPath = Path.GetDirectoryName(parentFolderpath) ?? string.Empty;
-                            CurrentFolder = Path.GetFileName(parentFolderpath);
-                            await GetGeneralDocuments(Path.GetFileName(parentFolderpath));
+                            FolderPath = Path.GetDirectoryName(parentFolderPath) ?? string.Empty;
+                            CurrentFolder = Path.GetFileName(parentFolderPath);
+                            await GetGeneralDocuments(Path.GetFileName(parentFolderPath));
                         }
                         else
                         {

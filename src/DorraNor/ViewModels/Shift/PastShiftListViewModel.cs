@@ -48,7 +48,7 @@ namespace DorraNor.ViewModels.Shift
 		public PastShiftListViewModel()
 		{
 			applicationContext = new ApplicationContext();
-			Initilise();
+			Initialise();
 		}
 
 
@@ -61,7 +61,7 @@ namespace DorraNor.ViewModels.Shift
 			base.OnUnload();
 		}
 
-		void Initilise()
+		void Initialise()
 		{
 			PastShifts = new ObservableRangeCollection<PastShiftItem>();
 			RegisterCommands();
@@ -90,9 +90,7 @@ namespace DorraNor.ViewModels.Shift
 					var result = await applicationContext.shiftController.PastShiftList(request);
 					if (result.IsSuccess)
 					{
-						var model = result.Model;
-					
-						PastShifts.ReplaceRange(model.PastShifts);
+						PastShifts.ReplaceRange(result.Model.PastShifts);
 					}
 					else
 					{

@@ -47,7 +47,7 @@ namespace DorraNor.ViewModels.Shift
         private bool teamLeader;
         private string smsComments;
         private string depotStartDateText;
-        private string deportStartTime;
+        private string depotStartTime;
         private string siteStartDateText;
         private string siteStartTime;
         private string workType;
@@ -572,18 +572,18 @@ namespace DorraNor.ViewModels.Shift
             }
         }
 
-        public string DeportStartTime
+        public string DepotStartTime
         {
-            get { return this.deportStartTime; }
+            get { return this.depotStartTime; }
             set
             {
-                if (string.Equals(this.deportStartTime, value))
+                if (string.Equals(this.depotStartTime, value))
                 {
                     return;
                 }
 
-                this.deportStartTime = value;
-                OnPropertyChanged(nameof(DeportStartTime));
+                this.depotStartTime = value;
+                OnPropertyChanged(nameof(DepotStartTime));
             }
         }
 
@@ -1358,7 +1358,7 @@ namespace DorraNor.ViewModels.Shift
         {
             this.ShiftViewModel = new ShiftViewModel();
             this.applicationContext = new ApplicationContext();
-            Initilise();
+            Initialise();
         }
 
         #region Data Methods
@@ -1416,8 +1416,7 @@ namespace DorraNor.ViewModels.Shift
 
                 if (apiResult.IsSuccess)
                 {
-                    var shiftDetails = apiResult.Model;
-                    Update(shiftDetails);
+                    Update(apiResult.Model);
                 }
                 else
                 {
@@ -1606,14 +1605,14 @@ namespace DorraNor.ViewModels.Shift
         public List<string> GetMissingRequiredChecklistTemplates()
         {
             // required for docket
-            IEnumerable<ChecklistTemplateItem> requiredDocumentTemplates = ChecklistTemplates.Where(ct => ct.ChecklistTemplate.HasValue() && ct.RequiredWithDocket && !ct.RequiredForDriver);
+            IEnumerable<ChecklistTemplateItem> requiredDocketTemplates = ChecklistTemplates.Where(ct => ct.ChecklistTemplate.HasValue() && ct.RequiredWithDocket && !ct.RequiredForDriver);
 
             // required for driver
             IEnumerable<ChecklistTemplateItem> requiredDriverTemplates = ChecklistTemplates.Where(ct => ct.ChecklistTemplate.HasValue() && ct.RequiredForDriver);
 
             List<string> missingRequiredChecklistTemplates = new List<string>();
 
-            foreach (var templateItem in requiredDocumentTemplates)
+            foreach (var templateItem in requiredDocketTemplates)
             {
                 var templateId = templateItem.ChecklistTemplate.Id.Value;
                 // A docket-required template is satisfied by any checklist made from it, whoever
@@ -1823,7 +1822,7 @@ namespace DorraNor.ViewModels.Shift
         /// that blocks dockets before the shift starts. Until the first load this hides the Add
         /// docket button.
         /// </summary>
-        private void Initilise()
+        private void Initialise()
         {
             this.ShowShiftDetails = true;
             this.Supervisor = false;
@@ -1863,9 +1862,8 @@ namespace DorraNor.ViewModels.Shift
         /// </summary>
         private void Update(ShiftDetailsModel model)
         {
-            var shiftModel = model.ShiftModel;
             var shiftViewModel = new ShiftViewModel();
-            shiftViewModel.Update(shiftModel);
+            shiftViewModel.Update(model.ShiftModel);
             this.ShiftViewModel = shiftViewModel;
 
             this.ShiftDocketId = model.ShiftDocketId;
@@ -1925,7 +1923,7 @@ namespace DorraNor.ViewModels.Shift
                     // the depot time are blank. Otherwise the depot date follows the same "only if
                     // different from the shift date" rule as the site date.
                     this.DepotStartDateText = shiftEmployee.MeetAtSite ? string.Empty : (!string.IsNullOrEmpty(shiftEmployee.DepotStartDate) && shiftEmployee.DepotStartDate != shiftDateString ? shiftEmployee.DepotStartDate : string.Empty);
-                    this.DeportStartTime = shiftEmployee.MeetAtSite ? string.Empty : shiftEmployee.StartDepotTimeText;
+                    this.DepotStartTime = shiftEmployee.MeetAtSite ? string.Empty : shiftEmployee.StartDepotTimeText;
                     this.WorkType = shiftEmployee.WorkType;
                     this.PersonalProtectionEquipments = shiftEmployee.PersonalProtectionEquipments;
                 }
@@ -2078,11 +2076,10 @@ namespace DorraNor.ViewModels.Shift
 
                     if (apiResult.IsSuccess)
                     {
-                        var checklistModel = apiResult.Model;
                         this.ShowCreateChecklist = false;
                         // This assumes a successful create always returns a checklist Id.
                         // Listeners open the new checklist from this message.
-                        WeakReferenceMessenger.Default.Send(new OnChecklistCreatedMessage(checklistModel.ChecklistId.Value));
+                        WeakReferenceMessenger.Default.Send(new OnChecklistCreatedMessage(apiResult.Model.ChecklistId.Value));
 
                     }
                     else
@@ -2506,7 +2503,7 @@ namespace DorraNor.ViewModels.Shift
                     var filePath = await DownloadShiftDocument(documentUrl);
                     if (!string.IsNullOrEmpty(filePath))
                     {
-                        await OpenDodument(filePath);
+                        await OpenDocument(filePath);
                     }
                 }
             });
@@ -2520,7 +2517,7 @@ namespace DorraNor.ViewModels.Shift
                     var filePath = await DownloadShiftDocument(documentUrl);
                     if (!string.IsNullOrEmpty(filePath))
                     {
-                        await OpenDodumentInApp(filePath);
+                        await OpenDocumentInApp(filePath);
                     }
                 }
             });
@@ -2552,7 +2549,7 @@ namespace DorraNor.ViewModels.Shift
                     var filePath = await DownloadChecklistDocument(checklistItem.Checklist, checklistItem.ChecklistReportURL);
                     if (!string.IsNullOrEmpty(filePath))
                     {
-                        await OpenDodument(filePath);
+                        await OpenDocument(filePath);
                     }
                 }
             });
@@ -2568,7 +2565,7 @@ namespace DorraNor.ViewModels.Shift
                     var filePath = await DownloadChecklistDocument(checklistItem.Checklist, checklistItem.ChecklistReportURL);
                     if (!string.IsNullOrEmpty(filePath))
                     {
-                        await OpenDodumentInApp(filePath);
+                        await OpenDocumentInApp(filePath);
                     }
                 }
             });

@@ -376,7 +376,7 @@ namespace DorraNor.ViewModels.Shift
                 model.ShiftDocketVehicleId = SelectedShiftDocketVehicle.Id;
             }
 
-            model.Quantity = (short?)quantity;
+            model.Quantity = quantity;
             model.RowVersion = RowVersion;
 
             return model;
@@ -455,8 +455,7 @@ namespace DorraNor.ViewModels.Shift
         {
             if (Updating)
                 return;
-            bool isRequired = EnableQuantity;
-            SelectedEquipment.SetRequired(isRequired);
+            SelectedEquipment.SetRequired(EnableQuantity);
         }
     }
 }

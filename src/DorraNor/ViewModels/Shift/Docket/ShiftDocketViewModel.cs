@@ -36,12 +36,12 @@ namespace DorraNor.ViewModels.Shift.Docket
         }
         private bool readOnly;
 
-        public bool IgnoreIncompleteChecllists
+        public bool IgnoreIncompleteChecklists
         {
-            get { return ignoreIncompleteChecllists; }
-            set { if (ignoreIncompleteChecllists == value) return; ignoreIncompleteChecllists = value; NotifyPropertyChanged(nameof(IgnoreIncompleteChecllists)); }
+            get { return ignoreIncompleteChecklists; }
+            set { if (ignoreIncompleteChecklists == value) return; ignoreIncompleteChecklists = value; NotifyPropertyChanged(nameof(IgnoreIncompleteChecklists)); }
         }
-        private bool ignoreIncompleteChecllists;
+        private bool ignoreIncompleteChecklists;
 
         private string shiftDate;
         public string ShiftDate
@@ -536,8 +536,7 @@ namespace DorraNor.ViewModels.Shift.Docket
                 var response = await applicationContext.shiftController.GetShiftDocket(request);
                 if (response.IsSuccess)
                 {
-                    var model = response.Model;
-                    Update(model);
+                    Update(response.Model);
                     Loaded = true;
                 }
                 else
@@ -799,8 +798,7 @@ namespace DorraNor.ViewModels.Shift.Docket
                             // GetSignature is called a second time here, after
                             // ValidateDocketApproval has already checked that it returned non-null
                             // for this same case.
-                            var signature = await GetSignature();
-                            approvalRequest.Signature = signature;
+                            approvalRequest.Signature = await GetSignature();
                         }
 
                         if (ShiftDocketRating)
@@ -1082,7 +1080,7 @@ namespace DorraNor.ViewModels.Shift.Docket
                 }
 
                 //Incomplete Checklists ?
-                else if (HasIncompleteChecklists && !IgnoreIncompleteChecllists)
+                else if (HasIncompleteChecklists && !IgnoreIncompleteChecklists)
                 {
                     await AlertService.Alert("Incomplete Checklists", docketSystemLabel + " can't be approved. Please complete all checklists on the shift before approving " + docketSystemLabel + ".", "Ok");
                     returnValue = false;
