@@ -9,33 +9,33 @@ namespace DorraNor.Pages.Shift;
 [QueryProperty(nameof(IgnoreIncompleteChecklists), "iic")]
 public partial class ShiftDocket : ContentPage
 {
-    private string dax;
+    private string shiftDocketId;
 
     public string ShiftDocketId
     {
-        get => dax;
+        get => shiftDocketId;
         set
         {
-            if (String.Equals(dax, value, StringComparison.Ordinal))
+            if (String.Equals(shiftDocketId, value, StringComparison.Ordinal))
                 return;
 
-            dax = value;
+            shiftDocketId = value;
             OnPropertyChanged(nameof(ShiftDocketId));
         }
     }
 
-    private string day;
+    private string ignoreIncompleteChecklists;
 
     public string IgnoreIncompleteChecklists
     {
-        get => day;
+        get => ignoreIncompleteChecklists;
 
         set
         {
-            if (String.Equals(day, value, StringComparison.Ordinal))
+            if (String.Equals(ignoreIncompleteChecklists, value, StringComparison.Ordinal))
                 return;
 
-            day = value;
+            ignoreIncompleteChecklists = value;
             OnPropertyChanged(nameof(IgnoreIncompleteChecklists));
         }
     }

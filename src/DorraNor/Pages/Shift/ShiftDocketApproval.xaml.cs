@@ -17,61 +17,61 @@ namespace DorraNor.Pages.Shift;
 [QueryProperty(nameof(IgnoreIncompleteChecklists), "iic")]
 public partial class ShiftDocketApproval : ContentPage
 {
-    string dra;
+    string shiftDocketId;
 
     public string ShiftDocketId
     {
         get
         {
-            return dra;
+            return shiftDocketId;
         }
 
         set
         {
             // Ordinal equality skips reassigning and raising a change notification when the same
             // query value is applied again.
-            if (string.Equals(dra, value, StringComparison.Ordinal))
+            if (string.Equals(shiftDocketId, value, StringComparison.Ordinal))
                 return;
 
-            dra = value;
+            shiftDocketId = value;
             OnPropertyChanged();
         }
     }
 
-    string drb;
+    string readOnly;
 
     public string ReadOnly
     {
         get
         {
-            return drb;
+            return readOnly;
         }
 
         set
         {
-            if (string.Equals(drb, value, StringComparison.Ordinal))
+            if (string.Equals(readOnly, value, StringComparison.Ordinal))
                 return;
 
-            drb = value;
+            readOnly = value;
             OnPropertyChanged();
         }
     }
 
-    string drc;
+    string ignoreIncompleteChecklists;
 
     public string IgnoreIncompleteChecklists
     {
         get
         {
-            return drc;
+            return ignoreIncompleteChecklists;
         }
 
         set
         {
-            if (string.Equals(drc, value, StringComparison.Ordinal))
+            if (string.Equals(ignoreIncompleteChecklists, value, StringComparison.Ordinal))
                 return;
 
-            drc = value;
+            ignoreIncompleteChecklists = value;
             OnPropertyChanged();
         }
     }
