@@ -14,7 +14,7 @@ public partial class ShiftDocketApproval : ContentPage {
     /// Holds one signature entry: the image as a data URI string, an optional id and the signature
     /// type.
     /// </summary>
-    private sealed class kv {
+    private sealed class SignatureEntry {
         public string ImageDataUri { get; set; }
         /// <summary>
         /// Nullable, so an entry can lack an id; any reader of this value must handle null.
