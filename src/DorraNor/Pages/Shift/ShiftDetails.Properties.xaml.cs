@@ -17,7 +17,7 @@ namespace DorraNor.Pages.Shift;
 [QueryProperty(nameof(ReadOnly), "readOnly")]
 public partial class ShiftDetails : ContentPage
 {
-    #region Properies
+    #region Properties
 
     #region Setup
 
@@ -29,7 +29,7 @@ public partial class ShiftDetails : ContentPage
 
     #endregion
 
-    #region Properies Implementation
+    #region Properties Implementation
 
     #region Setup
 
