@@ -59,7 +59,7 @@ public partial class Checklist : ContentPage
 	}
 
 	/// <summary>
-	/// Hands the question type selector the answer templates built in code: number (.4), time (.5)
+	/// Hands the question type selector the answer templates built in code: number (.NumberAnswer), time (.TimeAnswer)
 	/// and drop down list (above). Each shows the question header above the answer and the photo
 	/// footer below it, as the drop down list template does.
 	/// </summary>
