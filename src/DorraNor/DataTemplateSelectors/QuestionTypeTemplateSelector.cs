@@ -84,7 +84,7 @@ public class QuestionTypeTemplateSelector : DataTemplateSelector
     {
         // Types with no case in the switch below keep DefaultTemplate, so adding a DataTypes
         // member needs a new case here.
-        DataTemplate automationResultTemplate = this.DefaultTemplate;
+        DataTemplate selectedTemplate = this.DefaultTemplate;
 
         // Only ChecklistAnswerViewModel items are accepted; any other item type makes the cast
         // throw.
@@ -97,49 +97,49 @@ public class QuestionTypeTemplateSelector : DataTemplateSelector
         switch (dataTypes)
         {
             case DataTypes.Text:
-                automationResultTemplate = this.TextTemplate;
+                selectedTemplate = this.TextTemplate;
                 break;
             // Multi-line text uses an editor instead of the single-line text template.
             case DataTypes.TextMultiLine:
-                automationResultTemplate = this.EditorTemplate;
+                selectedTemplate = this.EditorTemplate;
                 break;
             case DataTypes.Number:
-                automationResultTemplate = this.NumberTemplate;
+                selectedTemplate = this.NumberTemplate;
                 break;
             case DataTypes.Date:
-                automationResultTemplate = this.DateTemplate;
+                selectedTemplate = this.DateTemplate;
                 break;
             case DataTypes.Time:
-                automationResultTemplate = this.TimeTemplate;
+                selectedTemplate = this.TimeTemplate;
                 break;
             // A single tick box and multi-select tick boxes are different types with different
             // templates.
             case DataTypes.Tickbox:
-                automationResultTemplate = this.TickTemplate;
+                selectedTemplate = this.TickTemplate;
                 break;
             case DataTypes.MultiSelectTickBoxes:
-                automationResultTemplate = this.TickBoxesTemplate;
+                selectedTemplate = this.TickBoxesTemplate;
                 break;
             case DataTypes.OptionButtons:
-                automationResultTemplate = this.OptionButtonsTemplate;
+                selectedTemplate = this.OptionButtonsTemplate;
                 break;
             case DataTypes.DropDownList:
-                automationResultTemplate = this.DropDownListTemplate;
+                selectedTemplate = this.DropDownListTemplate;
                 break;
             case DataTypes.Signature:
-                automationResultTemplate = this.SignatureTemplate;
+                selectedTemplate = this.SignatureTemplate;
                 break;
             case DataTypes.Drawing:
-                automationResultTemplate = this.DrawingTemplate;
+                selectedTemplate = this.DrawingTemplate;
                 break;
             case DataTypes.UniqueId:
-                automationResultTemplate = this.UniqueIdTemplate;
+                selectedTemplate = this.UniqueIdTemplate;
                 break;
             case DataTypes.Document:
-                automationResultTemplate = this.DocumentTemplate;
+                selectedTemplate = this.DocumentTemplate;
                 break;
         }
 
-        return automationResultTemplate;
+        return selectedTemplate;
     }
 }

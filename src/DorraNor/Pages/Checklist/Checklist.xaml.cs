@@ -219,10 +219,10 @@ namespace DorraNor.Pages.Checklist
                 }
 
                 //draw completed paths
-                foreach (SKDrawingPathData temporaryPath in completedDrawingPaths)
+                foreach (SKDrawingPathData completedPath in completedDrawingPaths)
                 {
-                    linePaint.Color = temporaryPath.Color;
-                    canvas.DrawPath(temporaryPath.Path, linePaint);
+                    linePaint.Color = completedPath.Color;
+                    canvas.DrawPath(completedPath.Path, linePaint);
                 }
 
                 //Dispose the existing image snapshot if there is one.

@@ -111,12 +111,12 @@ public partial class GeneralChecklists : ContentPage
 
 	private async void btnStart_Clicked(object sender, EventArgs e)
 	{
-		var playlistItem = this.generalChecklistViewModel.SelectedChecklistTemplateItem;
-		if (playlistItem.Validate())
+		var templateItem = this.generalChecklistViewModel.SelectedChecklistTemplateItem;
+		if (templateItem.Validate())
 		{
 			// The shift question is only asked when the selected template is marked and the
 			// employee has at least one active shift. Otherwise the checklist starts directly.
-			if (playlistItem.Value.Selected && (generalChecklistViewModel.EmployeeActiveShifts > 0))
+			if (templateItem.Value.Selected && (generalChecklistViewModel.EmployeeActiveShifts > 0))
 			{
 				string message = "It looks like there is a shift that this Checklist could be attached to." + System.Environment.NewLine + System.Environment.NewLine +
 					"Do you want to attach the Checklist to a Shift, or continue to create this as a Non - Shift Checklist?";

@@ -136,9 +136,9 @@ public partial class ShiftDetails
                 // Busy stays true.
                 shiftDetailsViewModel.Busy = true;
 
-                bool isc = shiftDetailsViewModel.DocketPerEmployee;
+                bool ignoreIncompleteChecklists = shiftDetailsViewModel.DocketPerEmployee;
 
-                await NavigationService.NavigateTo("ShiftDocket" + $"?shiftDocketId={shiftDetailsViewModel.ShiftDocketId.Value}&iic={isc}");
+                await NavigationService.NavigateTo("ShiftDocket" + $"?shiftDocketId={shiftDetailsViewModel.ShiftDocketId.Value}&iic={ignoreIncompleteChecklists}");
 
                 shiftDetailsViewModel.Busy = false;
             }
@@ -248,8 +248,8 @@ public partial class ShiftDetails
         {
             // Only offered when CanTakeOverLinkedShiftDocket is true; otherwise the click does
             // nothing.
-            var chkRemoveMessage = $@"Are you sure that you want to take over editing this {docketSystemLabel.ToLower()} that was created by {shiftDetailsViewModel.DocketCreatedByEmployeeName}? {Environment.NewLine}{Environment.NewLine}Please note that after you take over editing, you cannot then hand it back to {shiftDetailsViewModel.DocketCreatedByEmployeeName}.";
-            if (await DisplayAlert($"Confirm", chkRemoveMessage, "Yes", "No"))
+            var confirmMessage = $@"Are you sure that you want to take over editing this {docketSystemLabel.ToLower()} that was created by {shiftDetailsViewModel.DocketCreatedByEmployeeName}? {Environment.NewLine}{Environment.NewLine}Please note that after you take over editing, you cannot then hand it back to {shiftDetailsViewModel.DocketCreatedByEmployeeName}.";
+            if (await DisplayAlert($"Confirm", confirmMessage, "Yes", "No"))
             {
                 await shiftDetailsViewModel.TakeOverLinkedShiftDocket();
             }
@@ -332,8 +332,8 @@ public partial class ShiftDetails
         if (shiftDetailsViewModel.LinkedShift)
         {
             // Returning False if confirm no and True if confirm yes.
-            var chkRemoveMessage = $@"Are you sure you want to add the {docketSystemLabel.ToLower()} for this shift?{Environment.NewLine}{Environment.NewLine}Please note that normally the Team Leader will add the {docketSystemLabel.ToLower()} for this shift.{Environment.NewLine}{Environment.NewLine}If you add the {docketSystemLabel.ToLower()}, then the Team Leader will not be able to edit it.";
-            return await DisplayAlert($"Confirm", chkRemoveMessage, "Yes", "No");
+            var confirmMessage = $@"Are you sure you want to add the {docketSystemLabel.ToLower()} for this shift?{Environment.NewLine}{Environment.NewLine}Please note that normally the Team Leader will add the {docketSystemLabel.ToLower()} for this shift.{Environment.NewLine}{Environment.NewLine}If you add the {docketSystemLabel.ToLower()}, then the Team Leader will not be able to edit it.";
+            return await DisplayAlert($"Confirm", confirmMessage, "Yes", "No");
         }
 
         return true;

@@ -16,7 +16,7 @@ public partial class ShiftDocket : ContentPage
 		private const string ClearGlyph = "\uDB80\uDC6E";
 
 		private readonly ShiftDocket root;
-		private readonly INameScope _scope0;
+		private readonly INameScope _pageScope;
 
 		/// <summary>
 		/// Rows look up "AfterCaresList" in the page's name scope and resources in the page first.
@@ -24,7 +24,7 @@ public partial class ShiftDocket : ContentPage
 		internal AfterCareItemTemplate(ShiftDocket root)
 		{
 			this.root = root;
-			_scope0 = NameScope.GetNameScope(root);
+			_pageScope = NameScope.GetNameScope(root);
 		}
 
 		/// <summary>
@@ -231,7 +231,7 @@ public partial class ShiftDocket : ContentPage
 			// Scopes are searched from the row's own scope outward and the first match wins, so a
 			// nearer scope that also registers "AfterCaresList" hides the outer one. Null scopes
 			// are skipped, and a name found nowhere gives a null source.
-			foreach (var scope in new INameScope[] { templateScope, _scope0 })
+			foreach (var scope in new INameScope[] { templateScope, _pageScope })
 			{
 				var found = scope?.FindByName(name);
 				if (found != null)
