@@ -480,8 +480,7 @@ namespace DorraNor.Pages.Checklist
         {
             // The pad is cleared so lines from the previously opened answer do not carry over.
             dvSignaturePad.Clear();
-            var ev = e as TappedEventArgs;
-            selectedAnswer = ev.Parameter as ChecklistAnswerViewModel;
+            selectedAnswer = e.Parameter as ChecklistAnswerViewModel;
 
             // Saved lines are reloaded so the user can continue an existing signature instead of
             // starting over.

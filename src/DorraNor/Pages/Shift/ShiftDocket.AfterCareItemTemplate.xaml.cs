@@ -39,7 +39,7 @@ public partial class ShiftDocket : ContentPage
 			itemLayout.SetValue(VisualElement.StyleProperty, FindResource("sl-listitem"));
 
 			var equipmentTitle = new RequiredLabel();
-			equipmentTitle.SetValue(RequiredLabel.TitleProperty, ((IMarkupExtension)new DisplayLabelMarkupExtension { LabelKey = "Equipment", DefaultValue = "Equipment" }).ProvideValue(null));
+			equipmentTitle.SetValue(RequiredLabel.TitleProperty, new DisplayLabelMarkupExtension { LabelKey = "Equipment", DefaultValue = "Equipment" }.ProvideValue(null));
 			equipmentTitle.SetBinding(RequiredLabel.RequiredProperty, new Binding("EnableQuantity"));
 			equipmentTitle.SetValue(VisualElement.StyleProperty, FindResource("dt"));
 			itemLayout.Children.Add(equipmentTitle);
@@ -100,7 +100,7 @@ public partial class ShiftDocket : ContentPage
 			itemLayout.Children.Add(CreateErrorLabel("Quantity.Errors"));
 
 			var replacementLabel = new Label();
-			replacementLabel.SetValue(Label.TextProperty, ((IMarkupExtension)new DisplayLabelMarkupExtension { LabelKey = "Equipment", DefaultValue = "Equipment", Prefix = "This replaces damaged or missing" }).ProvideValue(null));
+			replacementLabel.SetValue(Label.TextProperty, new DisplayLabelMarkupExtension { LabelKey = "Equipment", DefaultValue = "Equipment", Prefix = "This replaces damaged or missing" }.ProvideValue(null));
 			replacementLabel.SetValue(VisualElement.StyleProperty, FindResource("dt"));
 			replacementLabel.Margin = new Thickness(0, 10, 0, 0);
 			itemLayout.Children.Add(replacementLabel);
@@ -137,7 +137,7 @@ public partial class ShiftDocket : ContentPage
 			itemLayout.Children.Add(pickupGrid);
 
 			var vehicleLabel = new Label();
-			vehicleLabel.SetValue(Label.TextProperty, ((IMarkupExtension)new DisplayLabelMarkupExtension { LabelKey = "Equipment", DefaultValue = "Equipment", Suffix = "Taken From Vehicle" }).ProvideValue(null));
+			vehicleLabel.SetValue(Label.TextProperty, new DisplayLabelMarkupExtension { LabelKey = "Equipment", DefaultValue = "Equipment", Suffix = "Taken From Vehicle" }.ProvideValue(null));
 			vehicleLabel.SetValue(VisualElement.StyleProperty, FindResource("dt"));
 			vehicleLabel.Margin = new Thickness(0, 10, 0, 0);
 			vehicleLabel.SetBinding(VisualElement.IsVisibleProperty, new Binding("EnableQuantity"));

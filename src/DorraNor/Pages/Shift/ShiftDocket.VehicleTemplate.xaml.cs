@@ -64,7 +64,7 @@ public partial class ShiftDocket : ContentPage
             };
             // ProvideValue is called directly because the label is built in code, outside XAML, so
             // no service provider is passed.
-            arrowBoardLabel.SetValue(RequiredLabel.TitleProperty, ((IMarkupExtension)labelExtension).ProvideValue(null!));
+            arrowBoardLabel.SetValue(RequiredLabel.TitleProperty, labelExtension.ProvideValue(null!));
             arrowBoardLabel.SetValue(RequiredLabel.RequiredProperty, true);
             arrowBoardLabel.SetDynamicResource(VisualElement.StyleProperty, "dt");
             arrowBoardGrid.Children.Add(arrowBoardLabel);

@@ -117,7 +117,7 @@ public partial class ShiftDocketApproval : ContentPage
 	{
 		// Called outside XAML, so no service provider exists; the extension must build its text
 		// without one.
-		return ((IMarkupExtension)extension).ProvideValue(null);
+		return extension.ProvideValue(null);
 	}
 
 	/// <summary>
