@@ -8,8 +8,7 @@ public partial class GeneralDocuments : ContentPage
     public GeneralDocuments()
     {
         InitializeComponent();
-        GeneralDocumentsViewModel viewModel = new GeneralDocumentsViewModel();
-        BindingContext = viewModel;
+        BindingContext = new GeneralDocumentsViewModel();
     }
 
     protected override void OnAppearing()
