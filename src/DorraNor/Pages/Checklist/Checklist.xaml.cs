@@ -219,10 +219,10 @@ namespace DorraNor.Pages.Checklist
                 }
 
                 //draw completed paths
-                foreach (SKDrawingPathData temporaryPath in completedDrawingPaths)
+                foreach (SKDrawingPathData completedPath in completedDrawingPaths)
                 {
-                    linePaint.Color = temporaryPath.Color;
-                    canvas.DrawPath(temporaryPath.Path, linePaint);
+                    linePaint.Color = completedPath.Color;
+                    canvas.DrawPath(completedPath.Path, linePaint);
                 }
 
                 //Dispose the existing image snapshot if there is one.
@@ -480,8 +480,7 @@ namespace DorraNor.Pages.Checklist
         {
             // The pad is cleared so lines from the previously opened answer do not carry over.
             dvSignaturePad.Clear();
-            var ev = e as TappedEventArgs;
-            selectedAnswer = ev.Parameter as ChecklistAnswerViewModel;
+            selectedAnswer = e.Parameter as ChecklistAnswerViewModel;
 
             // Saved lines are reloaded so the user can continue an existing signature instead of
             // starting over.

@@ -16,7 +16,7 @@ public partial class ShiftDocket : ContentPage
 		private const string ClearGlyph = "\uDB80\uDC6E";
 
 		private readonly ShiftDocket root;
-		private readonly INameScope _scope0;
+		private readonly INameScope _pageScope;
 
 		/// <summary>
 		/// Rows look up "AfterCaresList" in the page's name scope and resources in the page first.
@@ -24,7 +24,7 @@ public partial class ShiftDocket : ContentPage
 		internal AfterCareItemTemplate(ShiftDocket root)
 		{
 			this.root = root;
-			_scope0 = NameScope.GetNameScope(root);
+			_pageScope = NameScope.GetNameScope(root);
 		}
 
 		/// <summary>
@@ -39,7 +39,7 @@ public partial class ShiftDocket : ContentPage
 			itemLayout.SetValue(VisualElement.StyleProperty, FindResource("sl-listitem"));
 
 			var equipmentTitle = new RequiredLabel();
-			equipmentTitle.SetValue(RequiredLabel.TitleProperty, ((IMarkupExtension)new DisplayLabelMarkupExtension { LabelKey = "Equipment", DefaultValue = "Equipment" }).ProvideValue(null));
+			equipmentTitle.SetValue(RequiredLabel.TitleProperty, new DisplayLabelMarkupExtension { LabelKey = "Equipment", DefaultValue = "Equipment" }.ProvideValue(null));
 			equipmentTitle.SetBinding(RequiredLabel.RequiredProperty, new Binding("EnableQuantity"));
 			equipmentTitle.SetValue(VisualElement.StyleProperty, FindResource("dt"));
 			itemLayout.Children.Add(equipmentTitle);
@@ -100,7 +100,7 @@ public partial class ShiftDocket : ContentPage
 			itemLayout.Children.Add(CreateErrorLabel("Quantity.Errors"));
 
 			var replacementLabel = new Label();
-			replacementLabel.SetValue(Label.TextProperty, ((IMarkupExtension)new DisplayLabelMarkupExtension { LabelKey = "Equipment", DefaultValue = "Equipment", Prefix = "This replaces damaged or missing" }).ProvideValue(null));
+			replacementLabel.SetValue(Label.TextProperty, new DisplayLabelMarkupExtension { LabelKey = "Equipment", DefaultValue = "Equipment", Prefix = "This replaces damaged or missing" }.ProvideValue(null));
 			replacementLabel.SetValue(VisualElement.StyleProperty, FindResource("dt"));
 			replacementLabel.Margin = new Thickness(0, 10, 0, 0);
 			itemLayout.Children.Add(replacementLabel);
@@ -137,7 +137,7 @@ public partial class ShiftDocket : ContentPage
 			itemLayout.Children.Add(pickupGrid);
 
 			var vehicleLabel = new Label();
-			vehicleLabel.SetValue(Label.TextProperty, ((IMarkupExtension)new DisplayLabelMarkupExtension { LabelKey = "Equipment", DefaultValue = "Equipment", Suffix = "Taken From Vehicle" }).ProvideValue(null));
+			vehicleLabel.SetValue(Label.TextProperty, new DisplayLabelMarkupExtension { LabelKey = "Equipment", DefaultValue = "Equipment", Suffix = "Taken From Vehicle" }.ProvideValue(null));
 			vehicleLabel.SetValue(VisualElement.StyleProperty, FindResource("dt"));
 			vehicleLabel.Margin = new Thickness(0, 10, 0, 0);
 			vehicleLabel.SetBinding(VisualElement.IsVisibleProperty, new Binding("EnableQuantity"));
@@ -231,7 +231,7 @@ public partial class ShiftDocket : ContentPage
 			// Scopes are searched from the row's own scope outward and the first match wins, so a
 			// nearer scope that also registers "AfterCaresList" hides the outer one. Null scopes
 			// are skipped, and a name found nowhere gives a null source.
-			foreach (var scope in new INameScope[] { templateScope, _scope0 })
+			foreach (var scope in new INameScope[] { templateScope, _pageScope })
 			{
 				var found = scope?.FindByName(name);
 				if (found != null)
