@@ -23,7 +23,7 @@ public static class IntegerExtensions
     public static double MetersToKm(this int meters)
     {
         // Floating division, so 1500 gives 1.5 and not 1.
-        return Convert.ToDouble(meters) / Convert.ToDouble(1000);
+        return Convert.ToDouble(meters) / 1000;
     }
 
     public static double? SecondsToHours(this int? seconds)

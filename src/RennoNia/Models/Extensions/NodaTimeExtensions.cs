@@ -329,7 +329,7 @@ public static class NodaTimeExtensions
         // Offset in milliseconds over 3,600,000 gives hours, e.g. +09:30 is 34,200,000 ms, giving
         // 9.5.
         var offset = Convert.ToDecimal(zonedDateTime.Offset.Milliseconds);
-        var millisecondsPerHour = Convert.ToDecimal(3600000);
+        var millisecondsPerHour = 3600000m;
         return offset / millisecondsPerHour;
     }
 }
