@@ -35,9 +35,8 @@ namespace DorraNor.Bindings
             get { return (byte?)GetValue(MinuteStepProperty); }
             set
             {
-                // Compared as int? so null and equal values skip SetValue; e.g. 15 to 15 writes
-                // nothing.
-                if ((int?)value != (int?)MinuteStep)
+                // Null to null and equal values skip SetValue; e.g. 15 to 15 writes nothing.
+                if (value != MinuteStep)
                 {
                     SetValue(MinuteStepProperty, value);
                 }
